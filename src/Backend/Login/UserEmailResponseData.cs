@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace Sydenor.Backend.Login
+{
+    /// <summary>
+    /// The isRegistered field of the email-check response.
+    /// </summary>
+    public class UserEmailResponseData
+    {
+        [DataMember(Name = "isRegistered")]
+        public bool IsRegistered;
+    }
+}

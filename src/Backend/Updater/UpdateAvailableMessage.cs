@@ -1,0 +1,12 @@
+namespace Sydenor.Backend.Updater
+{
+    public class UpdateAvailableMessage
+    {
+        public VersionUpdateInfo UpdateInfo {get;}
+
+        public UpdateAvailableMessage(VersionUpdateInfo info)
+        {
+            this.UpdateInfo = info;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Sydenor.UI.Login.SignUp
+{
+    /// <summary>
+    /// AppleTV view implementation
+    /// </summary>
+    public class SignupScreenAppleTV : SignupScreenDesktop
+    {
+    }
+}
