@@ -14,6 +14,12 @@ namespace Sydenor.Utils
                 : Color.white;
 
         /// <summary>
+        /// The "#RRGGBB" of the colour, as FromHex reads it.
+        /// </summary>
+        public static string ToHex(Color color) =>
+            $"#{(int)Mathf.Round(color.r * 255):X2}{(int)Mathf.Round(color.g * 255):X2}{(int)Mathf.Round(color.b * 255):X2}";
+
+        /// <summary>
         /// Index of the colour nearest to <paramref name="color"/> (RGB distance); -1 for no colours.
         /// </summary>
         public static int IndexOfClosest(Color[] colors, Color color)

@@ -4,6 +4,7 @@ using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.Career;
 using Sydenor.Tests.Start;
+using Sydenor.UI.Common;
 using Sydenor.UI.Common.Models;
 using Sydenor.UI.UserProfile.New;
 using Sydenor.UI.UserProfile.New.Career;
@@ -11,6 +12,7 @@ using Sydenor.UI.UserProfile.New.Career.Achievement;
 using Sydenor.UI.UserProfile.New.Info;
 using Sydenor.UI.UserProfile.New.Settings;
 using Sydenor.UI.Workout.Common;
+using Sydenor.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -127,6 +129,31 @@ namespace Sydenor.Tests.Profile
             Assert.Equal(new Color(0x29 / 255f, 0x80 / 255f, 0xF0 / 255f), rider.JerseyColor);
             Press(profile, "AppearanceSettingsButton");
             Assert.Equal("APPEARANCE", Label(StartScene.WaitFor<ModelSetupScreenBase>(), "titleLabel"));
+        }
+
+        [Fact]
+        public void TheAppearanceSlidersRecolourTheModelAndOnlySaveChangesTheUsersLook()
+        {
+            var profile = Open((user, id) => user["JerseyColor"] = "#0000FF");
+            var card = profile.GetComponentInChildren<RenderedRiderModelView>();
+
+            foreach (var save in new[] { false, true })
+            {
+                Press(profile, "AppearanceSettingsButton");
+                var screen = StartScene.WaitFor<ModelSetupScreenBase>();
+                EngineLoop.Frame();
+                var model = screen.GetComponentInChildren<RenderedRiderModelView>();
+                Assert.Equal("#0000FF", ColorUtils.ToHex(model.JerseyColor));
+                Find<UIColorSlider>(screen, "skinColorSlider").Value = 1f;
+                Find<UIColorSlider>(screen, "jerseyColorSlider").Value = 0f;
+                Assert.Equal(("#5C3D2B", "#FF0000"), (ColorUtils.ToHex(model.SkinColor), ColorUtils.ToHex(model.JerseyColor)));
+                Press(screen, save ? "SaveButton" : "BackButton");
+                EngineLoop.Frame();
+                Assert.Same(profile, StartScene.Top);
+                Assert.Equal(save ? ("#5C3D2B", "#FF0000") : ("#FFFFFF", "#0000FF"), (ColorUtils.ToHex(card.SkinColor), ColorUtils.ToHex(card.JerseyColor)));
+            }
+
+            Assert.True(EngineLoop.RunUntil(() => (string)ServerUser()["SkinColor"] == "#5C3D2B" && (string)ServerUser()["JerseyColor"] == "#FF0000"));
         }
 
         [Fact]

@@ -1,17 +1,30 @@
+using System;
+using System.Linq;
+using Caliburn.Micro;
 using PeldaRia.UI;
+using Sydenor.Backend.User;
+using Sydenor.UI.Common;
 using Sydenor.UI.Factories;
+using Sydenor.UI.UserProfile.New.Career;
 using Sydenor.UI.Workout.Common;
+using Sydenor.Utils;
 using UnityEngine;
 
 namespace Sydenor.UI.UserProfile.New
 {
     /// <summary>
-    /// The appearance settings of the user's rider: a back arrow and the title.
+    /// The appearance settings of the user's rider: a back arrow, the title, the model as the
+    /// avatar card shows it and a skin and a jersey colour slider, which recolour the model at
+    /// once. Save stores the colours on the user's account; leaving without it keeps the old look.
     /// </summary>
     public class ModelSetupScreenBase : BaseWorkoutScreen
     {
         private UIIconButton backButton;
         private UILabel titleLabel;
+        private AvatarView avatarView;
+        private UIColorSlider skinColorSlider;
+        private UIColorSlider jerseyColorSlider;
+        private UIButton saveButton;
 
         public override string DisplayName => I18n.Other.Get("profileAppearanceSettings");
 
@@ -30,6 +43,53 @@ namespace Sydenor.UI.UserProfile.New
             titleLabel = LabelFactory.Create(transform, DisplayName.ToUpper(), 80, Fonts.Workouts.BarlowCondensed600);
             titleLabel.name = "titleLabel";
             titleLabel.Color = Colors.Workouts.White;
+
+            avatarView = Create<AvatarView>(transform);
+            avatarView.AppearanceSettingsButton.Hidden = true;
+
+            skinColorSlider = CreateColorSlider("skinColorSlider", avatarView.SetModelSkinColor);
+            skinColorSlider.SetGradient(Colors.SkinColors, Colors.SkinColors.Select((color, i) => (float)i / (Colors.SkinColors.Length - 1)).ToArray());
+            jerseyColorSlider = CreateColorSlider("jerseyColorSlider", avatarView.SetModelJerseyColor);
+
+            saveButton = ButtonFactory.Workouts.CreateJonquil(transform, I18n.Other.Get("save"), null, ButtonSize.Plain, ButtonFactory.Workouts.ButtonStyle.Plain);
+            saveButton.name = "SaveButton";
+            saveButton.OnClick.AddListener(Save);
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+
+            var user = IoC.Get<IUserManager>().GetUser();
+            SetColor(skinColorSlider, user.SkinColor);
+            SetColor(jerseyColorSlider, user.JerseyColor);
+        }
+
+        private UIColorSlider CreateColorSlider(string name, Action<Color> colorChanged)
+        {
+            var slider = Create<UIColorSlider>(transform, name);
+            slider.Size = new Vector2(640f, 40f);
+            slider.HandleSize = 40f;
+            slider.BackgroundThickness = 16f;
+            slider.ColorChanged = colorChanged;
+            return slider;
+        }
+
+        private static void SetColor(UIColorSlider slider, string hex)
+        {
+            // The slider has its gradient, and so can take a colour, after its first layout.
+            slider.LayoutChildrenIfNeeded();
+            slider.ColorValue = ColorUtils.FromHex(hex);
+        }
+
+        private void Save()
+        {
+            IoC.Get<IUserManager>().Save(user =>
+            {
+                user.SkinColor = ColorUtils.ToHex(skinColorSlider.ColorValue);
+                user.JerseyColor = ColorUtils.ToHex(jerseyColorSlider.ColorValue);
+            });
+            Close();
         }
 
         protected override void LayoutChildren()
@@ -42,6 +102,16 @@ namespace Sydenor.UI.UserProfile.New
             titleLabel.TrimSize();
             titleLabel.Left = 160f;
             titleLabel.CenterY = backButton.CenterY;
+
+            avatarView.Left = 160f;
+            avatarView.Top = topBar.Bottom + 208f;
+
+            skinColorSlider.Left = avatarView.Right + 160f;
+            skinColorSlider.Top = avatarView.Top + 160f;
+            jerseyColorSlider.Left = skinColorSlider.Left;
+            jerseyColorSlider.Top = skinColorSlider.Bottom + 96f;
+            saveButton.Left = skinColorSlider.Left;
+            saveButton.Top = jerseyColorSlider.Bottom + 96f;
         }
     }
 }
