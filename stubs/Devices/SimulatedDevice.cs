@@ -1,6 +1,6 @@
 // Stand-in for the devices that the ANT+, Bluetooth LE and partner adapters drive (no radio here): a
 // smart trainer with a power meter (power, cadence, speed, crank length, calibration; it takes the
-// slope and the brake resistance) or a heart-rate strap. A simulated rider pedals about 200 W at
+// slope or a power to hold, and the brake resistance) or a heart-rate strap. A simulated rider pedals about 200 W at
 // about 85 rpm; the trainer's speed follows from that power against rolling, slope, brake and air.
 using System;
 using System.Threading.Tasks;
@@ -20,6 +20,7 @@ namespace Sydenor.Backend.Device.Simulated
         private readonly bool trainer;
         private double slope;
         private double resistance;
+        private double targetPower = double.NaN;
         private double time;
 
         internal SimulatedDevice(ConnectionInterface connection, bool trainer)
@@ -54,7 +55,13 @@ namespace Sydenor.Backend.Device.Simulated
 
         public override Task<bool> Calibrate() => Task.FromResult(State == DeviceConnectionState.Connected);
 
-        public override void SetSlope(double percent) => slope = percent / 100;
+        public override void SetSlope(double percent)
+        {
+            slope = percent / 100;
+            targetPower = double.NaN;
+        }
+
+        public override void SetTargetPower(double watts) => targetPower = watts;
 
         public override void SetResistance(double resistance) => this.resistance = Math.Clamp(resistance, 0, 1);
 
@@ -77,7 +84,7 @@ namespace Sydenor.Backend.Device.Simulated
                 return;
             }
 
-            Power = RiderPower + 10 * Math.Sin(time);
+            Power = (double.IsNaN(targetPower) ? RiderPower : targetPower) + 10 * Math.Sin(time);
             Cadence = 85 + 3 * Math.Sin(time / 2);
             var speed = double.IsNaN(Speed) ? 0 : Speed;
             var force = Mass * 9.81 * (RollingResistance + slope) + resistance * MaxBrakeForce + HalfAirDensityTimesDragArea * speed * speed;

@@ -6,7 +6,7 @@ namespace Sydenor.Backend.Device
     /// <summary>
     /// A sensor or trainer that an adapter found. The adapter keeps its state and live values, on
     /// the main thread; a value is NaN while the device does not measure it or is not connected. A
-    /// trainer (a controllable source) takes the route's slope or a brake resistance.
+    /// trainer (a controllable source) takes the route's slope, a power to hold or a brake resistance.
     /// </summary>
     public abstract class BaseDevice
     {
@@ -72,6 +72,13 @@ namespace Sydenor.Backend.Device
         /// The slope the trainer simulates, in percent (negative downhill).
         /// </summary>
         public virtual void SetSlope(double percent)
+        {
+        }
+
+        /// <summary>
+        /// The power in watts the trainer holds, whatever the cadence, until a slope is set.
+        /// </summary>
+        public virtual void SetTargetPower(double watts)
         {
         }
 

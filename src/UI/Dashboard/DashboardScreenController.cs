@@ -28,6 +28,7 @@ using Sydenor.UI.Map;
 using Sydenor.UI.Menu;
 using Sydenor.UI.Training;
 using Sydenor.UI.UserProfile.New;
+using Sydenor.UI.Workout.WorkoutList;
 using UnityEngine.Purchasing;
 
 namespace Sydenor.UI.Dashboard
@@ -171,11 +172,9 @@ namespace Sydenor.UI.Dashboard
             ScreensController.Push(partnersScreen);
         }
 
-        /// <summary>
-        /// The workouts screens come with the workouts issue.
-        /// </summary>
         public void ShowWorkouts()
         {
+            ScreensController.Push(UIRect.Create<WorkoutListScreen>());
         }
 
         /// <summary>

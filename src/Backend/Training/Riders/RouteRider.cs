@@ -15,7 +15,7 @@ namespace Sydenor.Backend.Training.Riders
     /// <summary>
     /// A rider on a route (without one, a warm-up's flat road without end). The main rider has the
     /// device set: each update it takes the power, cadence and heart rate from it (a runner also the
-    /// speed) and sends the slope to the trainer. A cyclist's speed follows from the power against
+    /// speed) and sends the slope to the trainer (or TargetPower). A cyclist's speed follows from the power against
     /// rolling, gravity and the air (less what drafting takes off) on the slope at its distance, of
     /// which the ride has RealityLevel percent. A sample of each value is taken every second.
     /// </summary>
@@ -120,6 +120,11 @@ namespace Sydenor.Backend.Training.Riders
         /// Percent of the route's slope that the ride has.
         /// </summary>
         public double RealityLevel { get; set; } = 100;
+
+        /// <summary>
+        /// Watts the trainer holds instead of following the slope (a workout's interval); NaN for none.
+        /// </summary>
+        public double TargetPower { get; set; } = double.NaN;
 
         public double Altitude { get; private set; }
 
@@ -236,12 +241,16 @@ namespace Sydenor.Backend.Training.Riders
         private void SendSlope(double slope)
         {
             var trainer = deviceSet?.GetTrainer();
-            if (trainer == null || trainer == slopeTrainer && slope == sentSlope)
+            var sent = double.IsNaN(TargetPower) ? slope : TargetPower;
+            if (trainer == null || trainer == slopeTrainer && sent == sentSlope)
                 return;
 
-            trainer.SetSlope(slope);
+            if (double.IsNaN(TargetPower))
+                trainer.SetSlope(slope);
+            else
+                trainer.SetTargetPower(TargetPower);
             slopeTrainer = trainer;
-            sentSlope = slope;
+            sentSlope = sent;
         }
 
         private void Sample(double deltaTime)
