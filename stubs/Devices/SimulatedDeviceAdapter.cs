@@ -1,5 +1,6 @@
 // Stand-in for the ANT+, Bluetooth LE and partner device adapters (no radio here): each one offers a
-// simulated smart trainer and a heart-rate strap (SimulatedDevice), found half a second into a search,
+// simulated smart trainer and a heart-rate strap (SimulatedDevice), the ANT+ one also a CTF power meter
+// (SimulatedCtfPowerMeter, whose pages go to the app's AntBikePowerDevice), found half a second into a search,
 // connected half a second after asked, sending their values four times a second while connected. It
 // runs on the engine's frames, as a Unity plug-in's callbacks come on the main thread. With debug set
 // (AppConfig.DebugAntAdapter, DebugBleAdapter) it logs what it does.
@@ -18,12 +19,13 @@ namespace Sydenor.Backend.Device.Simulated
         private const float ValuesEvery = 0.25f;
 
         private readonly List<SimulatedDevice> devices = new List<SimulatedDevice>();
-        private readonly HashSet<SimulatedDevice> found = new HashSet<SimulatedDevice>();
+        private readonly HashSet<BaseDevice> found = new HashSet<BaseDevice>();
         private readonly NLogger log = new NLogger(typeof(SimulatedDeviceAdapter).FullName);
         private bool debug;
         private bool searching;
         private float searchStarted;
         private float nextValues;
+        private SimulatedCtfPowerMeter ctfPowerMeter;
 
         public static SimulatedDeviceAdapter Create(ConnectionInterface connection, bool debug)
         {
@@ -32,6 +34,8 @@ namespace Sydenor.Backend.Device.Simulated
             adapter.debug = debug;
             adapter.devices.Add(new SimulatedDevice(connection, true));
             adapter.devices.Add(new SimulatedDevice(connection, false));
+            if (connection == ConnectionInterface.Ant)
+                adapter.ctfPowerMeter = new SimulatedCtfPowerMeter();
             return adapter;
         }
 
@@ -55,6 +59,9 @@ namespace Sydenor.Backend.Device.Simulated
 
         public Task<bool> Connect(BaseDevice device)
         {
+            if (device == ctfPowerMeter?.Device)
+                return ctfPowerMeter.Connect(Time.time + ConnectedAfter);
+
             var simulated = (SimulatedDevice)device;
             if (simulated.State == DeviceConnectionState.Connected)
                 return Task.FromResult(true);
@@ -73,6 +80,12 @@ namespace Sydenor.Backend.Device.Simulated
         public void Disconnect(BaseDevice device)
         {
             Log("disconnected " + device.DeviceInfo.Id);
+            if (device == ctfPowerMeter?.Device)
+            {
+                ctfPowerMeter.Disconnect();
+                return;
+            }
+
             var simulated = (SimulatedDevice)device;
             simulated.SetState(DeviceConnectionState.Disconnected);
             simulated.Connecting?.TrySetResult(false);
@@ -90,6 +103,9 @@ namespace Sydenor.Backend.Device.Simulated
                         DeviceFound?.Invoke(device);
                     }
                 }
+
+                if (ctfPowerMeter != null && found.Add(ctfPowerMeter.Device))
+                    DeviceFound?.Invoke(ctfPowerMeter.Device);
             }
 
             var sendValues = Time.time >= nextValues;
@@ -109,6 +125,8 @@ namespace Sydenor.Backend.Device.Simulated
                     Log($"{device.DeviceInfo.Id}: {device.Power:0} W {device.Cadence:0} rpm {device.Speed:0.0} m/s {device.HeartRate:0} bpm");
                 }
             }
+
+            ctfPowerMeter?.Update(Time.time, sendValues, ValuesEvery);
         }
 
         private void Log(string message)

@@ -51,9 +51,11 @@ namespace UnityEngine
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 
-    // No animation runs: parameters and states set are ignored.
+    // No animation runs: parameters set are ignored; the state last played is kept.
     public sealed class Animator : Behaviour
     {
+        string state;
+
         // A stable hash of the name (FNV-1a).
         public static int StringToHash(string name)
         {
@@ -66,6 +68,16 @@ namespace UnityEngine
         public void SetFloat(int id, float value) { }
         public void SetInteger(int id, int value) { }
         public void SetTrigger(int id) { }
-        public void Play(string stateName) { }
+        public void Play(string stateName) { state = stateName; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
+    }
+
+    public readonly struct AnimatorStateInfo
+    {
+        readonly string name;
+
+        internal AnimatorStateInfo(string name) { this.name = name; }
+
+        public bool IsName(string name) => name == this.name;
     }
 }

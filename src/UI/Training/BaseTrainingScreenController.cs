@@ -27,7 +27,7 @@ namespace Sydenor.UI.Training
     /// the ride (TryAutoStartTraining), pauses it when the rider stops (CheckAndPerformAutoPause,
     /// once a stop) and resumes an automatic pause when the rider moves again (OnMovingChanged).
     /// </summary>
-    public abstract class BaseTrainingScreenController : BaseScreenController
+    public abstract class BaseTrainingScreenController : BaseScreenController, IHandle<CareerLevelChangedMessage>
     {
         protected TrainingScreenSettings settings;
         protected ITraining training;
@@ -72,6 +72,11 @@ namespace Sydenor.UI.Training
         /// the app downloads the routes' AR data.
         /// </summary>
         protected ARData ArData { get; private set; }
+
+        /// <summary>
+        /// The Sydenor points of the ride's activity, as the results show them.
+        /// </summary>
+        protected virtual int RoundedSydenorPoints => CareerHelper.RoundSydenorPoints(training?.CareerSession?.SydenorPoints ?? 0);
 
         /// <summary>
         /// The user's sport, known from Awake on.
@@ -208,12 +213,25 @@ namespace Sydenor.UI.Training
             if (!(training is RouteTraining ride) || ride.IsPrepared)
                 return false;
 
-            activity = ActivityBuilder.Build(ride, startTimeUtc, CareerHelper.RoundSydenorPoints(ride.CareerSession?.SydenorPoints ?? 0));
+            activity = ActivityBuilder.Build(ride, startTimeUtc, RoundedSydenorPoints);
             IoC.Get<IActivityManager>()?.StartImport(activity);
             return true;
         }
 
         protected abstract void OnMovingChanged(bool isMoving);
+
+        /// <summary>
+        /// The logged user reached a new level with the ride's points: the level-up view plays the
+        /// animation of the main level reached.
+        /// </summary>
+        void IHandle<CareerLevelChangedMessage>.Handle(CareerLevelChangedMessage message)
+        {
+            if (message.UserId != userManager.GetUser()?.Id)
+                return;
+
+            IoC.Get<CareerManager>().GetCurrentMainLevel(out var mainLevelIndex);
+            screen.LevelUpView.PlayAnimation(mainLevelIndex);
+        }
 
         protected virtual void CheckAndPerformAutoPause()
         {

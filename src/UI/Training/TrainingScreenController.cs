@@ -137,7 +137,7 @@ namespace Sydenor.UI.Training
         /// </summary>
         private double SydenorPoints => trainingCareerSessions.Count <= 0 ? 0 : trainingCareerSessions.Sum(s => s.SydenorPoints);
 
-        private int RoundedSydenorPoints => CareerHelper.RoundSydenorPoints(SydenorPoints);
+        protected override int RoundedSydenorPoints => CareerHelper.RoundSydenorPoints(SydenorPoints);
 
         public bool RaceMode => settings.RaceMode;
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using Caliburn.Micro;
 using PeldaRia.UI;
@@ -84,16 +85,24 @@ namespace Sydenor.UI.Video
                 var routeId = video.RouteId;
                 var delete = ButtonFactory.CreateWhite25(row.transform, I18n.Other.Get("videoManagerDelete"));
                 delete.name = "DeleteButton";
-                delete.OnClick.AddListener(() => dialogsView.ShowDialog<DeleteVideoDialog>().RightButtonClickAction = () =>
+                delete.OnClick.AddListener(() => (videoManager.GetVideoDownloadStatus(routeId) == RouteVideoDownloadStatus.Running
+                    ? (TwoButtonDialog)dialogsView.ShowDialog<CancelVideoDownloadDialog>()
+                    : dialogsView.ShowDialog<DeleteVideoDialog>()).RightButtonClickAction = () =>
                 {
                     if (!videoManager.DeleteVideo(routeId))
                         videoManager.CancelVideoDownload(routeId);
-                    ShowVideos();
+                    StartCoroutine(ShowVideosWhenCancelled(routeId));
                 });
                 delete.Layout(1, 0.5f, 1, 0.5f, 0, 0, 16);
                 rows.Add(row);
             }
             NeedsLayoutChildren = true;
+        }
+
+        private IEnumerator ShowVideosWhenCancelled(int routeId)
+        {
+            yield return new WaitWhile(() => videoManager.GetVideoDownloadStatus(routeId) == RouteVideoDownloadStatus.Cancelling);
+            ShowVideos();
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Sydenor.Tests.Dashboard
         }
 
         [Fact]
-        public void TheChosenQualityIsDownloadedWithProgressAndIsPausedResumedDeletedAndCancelled()
+        public void TheChosenQualityIsDownloadedWithProgressAndIsPausedResumedAndAfterAskingDeletedAndCancelled()
         {
             DashboardScene.Start();
             var videos = IoC.Get<RouteVideoManager>();
@@ -68,13 +68,20 @@ namespace Sydenor.Tests.Dashboard
             Assert.Equal("Downloaded", DashboardScene.Label(detail, "downloadStatusLabel"));
 
             DashboardScene.Press(detail, "DeleteButton");
+            Object.FindObjectOfType<DeleteVideoDialog>().RightButton.OnClick.Invoke();
             Assert.True(EngineLoop.RunUntil(() => DashboardScene.Button(detail, "DownloadButton") != null));
             Assert.False(File.Exists(file));
 
             DashboardScene.Press(detail, "DownloadButton");
             DashboardScene.Press(StartScene.WaitFor<VideoQualityScreen>(), "VideoQualityButton0");
             Assert.True(EngineLoop.RunUntil(() => DashboardScene.Button(detail, "CancelButton") != null));
+            // No keeps the download; Yes cancels it.
             DashboardScene.Press(detail, "CancelButton");
+            Object.FindObjectOfType<CancelVideoDownloadDialog>().MainButton.OnClick.Invoke();
+            EngineLoop.Frame();
+            Assert.Equal(RouteVideoDownloadStatus.Running, videos.GetVideoDownloadStatus(78174));
+            DashboardScene.Press(detail, "CancelButton");
+            Object.FindObjectOfType<CancelVideoDownloadDialog>().RightButton.OnClick.Invoke();
             Assert.True(EngineLoop.RunUntil(() => DashboardScene.Button(detail, "DownloadButton") != null));
             Assert.Equal(RouteVideoDownloadStatus.None, videos.GetVideoDownloadStatus(78174));
             Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(file)));
@@ -99,6 +106,25 @@ namespace Sydenor.Tests.Dashboard
 
             dialog.RightButton.OnClick.Invoke();
             StartScene.WaitFor<VideoManagerScreenBase>();
+        }
+
+        [Fact]
+        public void TheVideoManagerAsksToCancelARunningDownloadAndDropsItsRowOnceCancelled()
+        {
+            DashboardScene.Start();
+            DashboardScene.Press(DashboardScene.RouteDetail, "DownloadButton");
+            DashboardScene.Press(StartScene.WaitFor<VideoQualityScreen>(), "VideoQualityButton1");
+            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Button(DashboardScene.RouteDetail, "PauseButton") != null));
+            DashboardScene.Press(StartScene.Top, "menuButton");
+            DashboardScene.Press(StartScene.WaitFor<Sydenor.UI.Menu.MenuScreen>(), "videoButtonView");
+            var manager = StartScene.WaitFor<VideoManagerScreenBase>();
+            EngineLoop.Frame();
+
+            DashboardScene.Press(manager, "DeleteButton");
+            Assert.Null(Object.FindObjectOfType<DeleteVideoDialog>());
+            Object.FindObjectOfType<CancelVideoDownloadDialog>().RightButton.OnClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => manager.transform.Find("VideoRow78174") == null));
+            Assert.Equal(RouteVideoDownloadStatus.None, IoC.Get<RouteVideoManager>().GetVideoDownloadStatus(78174));
         }
     }
 }

@@ -132,6 +132,28 @@ namespace Sydenor.Tests.Devices
         }
 
         [Fact]
+        public void TheCtfPowerMeterGivesThePowerAndCadenceOfItsPagesOnceCalibratedConnected()
+        {
+            StartScene.Start();
+            LogIn();
+            var screen = OpenSensors();
+            Press(screen, "SourceCyclingPower");
+            Press(screen, "Simulated CTF Power Meter · ANT+");
+            Press(screen, "CalibrationButton");
+            Press(screen, "MainButton");
+            Assert.True(StartScene.ShowsFlash("Calibration failed"));
+            Assert.True(EngineLoop.RunUntil(() => Label(screen, "connectionStatusLabel") == "Connected"));
+            // Until calibrated, the sensor's zero offset counts as torque.
+            Assert.True(EngineLoop.RunUntil(() => int.TryParse(Label(screen, "valueLabels0"), out var watts) && watts > 350));
+
+            Press(screen, "CalibrationButton");
+            Press(screen, "MainButton");
+            Assert.True(StartScene.ShowsFlash("Calibration done"));
+            Assert.True(EngineLoop.RunUntil(() => int.TryParse(Label(screen, "valueLabels0"), out var watts) && watts is > 180 and < 220));
+            Assert.InRange(int.Parse(Label(screen, "valueLabels1")), 80, 90);
+        }
+
+        [Fact]
         public void DisconnectTakesTheDeviceOffTheSourcesAndDisconnectsIt()
         {
             StartScene.Start();

@@ -1,10 +1,13 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Caliburn.Micro;
 using PeldaRia.UI;
+using Sydenor.Backend.Career;
 using Sydenor.Backend.Device;
 using Sydenor.Tests.Dashboard;
 using Sydenor.Tests.Start;
 using Sydenor.UI.Activity;
+using Sydenor.UI.Career;
 using Sydenor.UI.Common.CurrentValues;
 using Sydenor.UI.Device;
 using Sydenor.UI.Training;
@@ -118,6 +121,40 @@ namespace Sydenor.Tests.Training
             Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(coolDown, "PowerLabel")?.StartsWith("Power  ") == true));
             TrainingScene.Press(coolDown, "MainButton");
             StartScene.WaitFor<ActivityDetailScreenBase>();
+        }
+
+        [Fact]
+        public void TheUploadedActivityCarriesTheWarmUpRideAndCoolDownPointsThatTheSummaryShows()
+        {
+            var screen = TrainingScene.Open();
+            TrainingScene.Press(TrainingScene.Dialog<StartTrainingDialog>(screen), "RightButton");
+            TrainingScene.Frames(600);
+            TrainingScene.Press(TrainingScene.Dialog<WarmUpDialog>(screen), "MainButton");
+            Assert.True(EngineLoop.RunUntil(() => TrainingScene.Training(screen).IsRunning));
+            TrainingScene.Frames(600);
+            var ridePoints = CareerHelper.RoundSydenorPoints(TrainingScene.Training(screen).CareerSession.SydenorPoints);
+            TrainingScene.Press(screen, "menuButton");
+            TrainingScene.Press(StartScene.WaitFor<MenuScreen>(), "endRideButton");
+            TrainingScene.Press(TrainingScene.Dialog<EndTrainingConfirmationDialog>(screen), "RightButton");
+            TrainingScene.Frames(600);
+            TrainingScene.Press(TrainingScene.Dialog<CoolDownDialog>(screen), "MainButton");
+
+            var summary = StartScene.WaitFor<ActivityDetailScreenBase>();
+            JsonNode uploaded = null;
+            Assert.True(EngineLoop.RunUntil(() => { lock (TestApp.Server.Lock) return (uploaded = TestApp.Server.Array("activities").SingleOrDefault()?.DeepClone()) != null; }));
+            Assert.Equal(DashboardScene.Label(summary, "sydenorPointsValueLabel"), (string)uploaded["SydenorPoints"].ToString());
+            Assert.True((int)uploaded["SydenorPoints"] > ridePoints + 2);
+        }
+
+        [Fact]
+        public void ReachingANewLevelInTheRidePlaysTheLevelUp()
+        {
+            var screen = TrainingScene.Open();
+            var animator = Object.FindObjectOfType<AnimatedModelComponent>().GetComponent<Animator>();
+            IoC.Get<CareerManager>().Save(career => career.SydenorPointsOverall = 99);
+            TrainingScene.StartRide(screen);
+            Assert.False(animator.GetCurrentAnimatorStateInfo(0).IsName("LevelUp1"));
+            Assert.True(EngineLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("LevelUp1"), 1200));
         }
 
         [Fact]

@@ -122,8 +122,8 @@ namespace Sydenor.UI.Common.Dashboard
             downloadButton = CreateVideoButton("DownloadButton", I18n.Other.Get("videoManagerDownload"), () => Controller.DownloadVideo());
             pauseButton = CreateVideoButton("PauseButton", I18n.Other.Get("videoManagerPause"), () => Controller.PauseVideoDownload());
             resumeButton = CreateVideoButton("ResumeButton", I18n.Other.Get("videoManagerResume"), () => Controller.ResumeVideoDownload());
-            cancelButton = CreateVideoButton("CancelButton", I18n.General.Get("cancelButton"), () => Controller.CancelVideoDownload());
-            deleteButton = CreateVideoButton("DeleteButton", I18n.Other.Get("videoManagerDelete"), () => Controller.DeleteVideo());
+            cancelButton = CreateVideoButton("CancelButton", I18n.General.Get("cancelButton"), () => Controller.AskCancelVideoDownload());
+            deleteButton = CreateVideoButton("DeleteButton", I18n.Other.Get("videoManagerDelete"), () => Controller.AskDeleteVideo());
             downloadStatusLabel = LabelFactory.Create(routeVideo.transform, 14);
             downloadStatusLabel.name = nameof(downloadStatusLabel);
             downloadStatusLabel.Color = Colors.LightGray;

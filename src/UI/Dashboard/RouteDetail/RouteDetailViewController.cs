@@ -167,6 +167,22 @@ namespace Sydenor.UI.Dashboard.RouteDetail
         }
 
         /// <summary>
+        /// Cancels the download once the cancel dialog's Yes is pressed.
+        /// </summary>
+        public void AskCancelVideoDownload()
+        {
+            DialogsView.ShowDialog<CancelVideoDownloadDialog>().RightButtonClickAction = CancelVideoDownload;
+        }
+
+        /// <summary>
+        /// Deletes the video once the delete dialog's Yes is pressed, as the video manager does.
+        /// </summary>
+        public void AskDeleteVideo()
+        {
+            DialogsView.ShowDialog<DeleteVideoDialog>().RightButtonClickAction = () => DeleteVideo();
+        }
+
+        /// <summary>
         /// With no route set the status and progress getters return None instead of asking the
         /// manager.
         /// </summary>
