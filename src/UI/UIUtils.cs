@@ -47,7 +47,7 @@ namespace Sydenor.UI
 
         public static string GetAvatarUrl(int userId)
         {
-            return $"https://cdn.example/useravatar/{userId}/avatar_mobile.jpg";
+            return $"{AppConfig.CdnUrl}/useravatar/{userId}/avatar_mobile.jpg";
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the app's CDN pictures: every .png or .jpg path under /cdn that the state names is served
-// as a small PNG drawn here, one colour per path, its size from a "_<w>x<h>" suffix in the name (else 64x64).
+// as a small PNG drawn here, one colour per path, its size from a "_<w>x<h>" suffix in the name (else 64x64);
+// so is a user's avatar (/cdn/useravatar/<id>/avatar_mobile.jpg) where the user has a picture (AvatarUrl).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -19,8 +20,11 @@ namespace ApiServer
             {
                 path = "/cdn/" + path;
                 bool named;
+                var avatar = Regex.Match(path, @"^/cdn/useravatar/(\d+)/avatar_mobile\.jpg$");
                 lock (state.Lock)
-                    named = Names(state.Data, path);
+                    named = avatar.Success
+                        ? state.Array("users").Any(u => (int)u["Id"] == int.Parse(avatar.Groups[1].Value) && !string.IsNullOrEmpty((string)u["AvatarUrl"]))
+                        : Names(state.Data, path);
                 if (!named || !Regex.IsMatch(path, @"\.(png|jpg)$")) return Results.NotFound();
                 var size = Regex.Match(path, @"_(\d+)x(\d+)\.");
                 int w = size.Success ? Math.Min(int.Parse(size.Groups[1].Value), 1024) : 64;

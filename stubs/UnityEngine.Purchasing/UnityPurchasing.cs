@@ -72,6 +72,9 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; } = new ProductMetadata { localizedPriceString = "$9.99" };
+
+        /// <summary>Never paid here.</summary>
+        public bool hasReceipt => false;
     }
 
     public class ProductCollection

@@ -1,6 +1,10 @@
 using System;
 using System.Linq;
+using Sydenor.Backend.Route.Detail;
 using Sydenor.Backend.Training;
+using Sydenor.Backend.Training.Riders;
+using Sydenor.Backend.Training.Riders.Settings;
+using Sydenor.Backend.User;
 using Sydenor.Backend.User.Settings;
 
 namespace Sydenor.Backend.Activity
@@ -36,6 +40,24 @@ namespace Sydenor.Backend.Activity
                 SydenorPoints = sydenorPoints,
                 Samples = rider.SamplesBuffers.ToDictionary(pair => pair.Key, pair => pair.Value.Samples.ToArray()),
             };
+        }
+
+        /// <summary>
+        /// The user's rider of a saved activity, as it ended the ride: its samples, work and climb.
+        /// </summary>
+        public static RouteRider Rider(ActivityData activity, RouteDetailData route, UserData user)
+        {
+            var rider = new RouteRider(new RiderSettings
+            {
+                UserId = user.Id, UserName = user.Username, Gender = user.Gender, Ftp = user.Ftp, Weight = user.Weight,
+                Sport = activity.SportId == ActivitySportId.ErgoRunning ? SportProfile.Running : SportProfile.Cycling, Route = route
+            });
+            foreach (var pair in activity.Samples)
+                foreach (var value in pair.Value)
+                    rider.SamplesBuffers[pair.Key].Add(value);
+            rider.Work = activity.Work;
+            rider.Climb = activity.Climb;
+            return rider;
         }
     }
 }

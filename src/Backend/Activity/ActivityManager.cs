@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using AiUnity.NLog.Core;
 using Caliburn.Micro;
@@ -48,6 +50,13 @@ namespace Sydenor.Backend.Activity
                 Publish(activity, ActivitySendState.Error, ActivityImportState.Error);
             }
         }
+
+        public IReadOnlyList<ActivityData> GetActivities() =>
+            storage.GetSubKeys(StorageManager.CreateUserKey(userId, "activities"))
+                .Select(localId => storage.LoadJson<ActivityData>(StorageManager.CreateUserKey(userId, "activities", localId)))
+                .Where(activity => activity != null)
+                .OrderByDescending(activity => activity.StartTimeUtc)
+                .ToList();
 
         private void Publish(ActivityData activity, ActivitySendState sendState, ActivityImportState importState)
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Sydenor.Backend.Activity
@@ -14,5 +15,10 @@ namespace Sydenor.Backend.Activity
         /// server's id, or Error). Called again for an activity whose upload failed.
         /// </summary>
         Task StartImport(ActivityData activity);
+
+        /// <summary>
+        /// The activities saved in the user's storage, newest first.
+        /// </summary>
+        IReadOnlyList<ActivityData> GetActivities();
     }
 }

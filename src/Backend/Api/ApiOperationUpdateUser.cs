@@ -34,6 +34,7 @@ namespace Sydenor.Backend.Api
             p["UnitSystem"] = user.UnitSystem.ToString();
             p["SkinColor"] = user.SkinColor;
             p["JerseyColor"] = user.JerseyColor;
+            p["Country"] = user.Country;
         }
     }
 }

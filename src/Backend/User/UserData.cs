@@ -37,6 +37,10 @@ namespace Sydenor.Backend.User
         public string JerseyColor;
         public string Email;
         public string AvatarUrl;
+        /// <summary>
+        /// The country's English name.
+        /// </summary>
+        public string Country;
         public bool AccountSet;
         public int JerseyId;
         public UserSubscriptionData Subscription = new UserSubscriptionData();

@@ -271,7 +271,13 @@ namespace Sydenor.UI.Dashboard
 
         public void RestoreSubscription()
         {
-            storeExtensions?.GetExtension<IAppleExtensions>().RestoreTransactions(done => log.Info($"Subscription restore ended: {done}"));
+            storeExtensions?.GetExtension<IAppleExtensions>().RestoreTransactions(done =>
+            {
+                log.Info($"Subscription restore ended: {done}");
+                // A restore that found no subscription is told, as a failed purchase is.
+                if (store?.products.WithID(SubscriptionProductId)?.hasReceipt != true)
+                    FlashMessageFactory.CreateError(I18n.Dashboard.Get("subscriptionRestoreFailed")).Show();
+            });
         }
 
         public void OnInitialized(IStoreController controller, IExtensionProvider extensions)

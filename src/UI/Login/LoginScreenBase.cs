@@ -1,7 +1,11 @@
+using System.Threading.Tasks;
 using Caliburn.Micro;
 using PeldaRia.UI;
 using PeldaRia.UI.Controller;
+using Sydenor.Backend.ExceptionHandling;
 using Sydenor.Backend.Login;
+using Sydenor.Backend.Login.AuthProvider;
+using Sydenor.Backend.Login.AuthProvider.Apple;
 using Sydenor.UI.Common;
 using Sydenor.UI.Factories;
 using Sydenor.UI.Login.SignUp;
@@ -11,8 +15,9 @@ using UnityEngine.UI;
 namespace Sydenor.UI.Login
 {
     /// <summary>
-    /// Sign-in with email and password, with remember me and the way to sign up. A signed-in user
-    /// goes on to the app's start-up screen; a refused one sees why in an error flash message.
+    /// Sign-in with email and password, with remember me and the way to sign up, and with Facebook
+    /// and Apple where the platform has them. A signed-in user goes on to the app's start-up screen;
+    /// a refused one sees why in an error flash message.
     /// </summary>
     public abstract class LoginScreenBase : BaseSignUpScreen
     {
@@ -24,7 +29,14 @@ namespace Sydenor.UI.Login
         public UIButton LoginButton { get; private set; }
         public UIButton SignUpButton { get; private set; }
 
+        /// <summary>
+        /// Null where the platform has no such sign-in.
+        /// </summary>
+        public UIButton FacebookButton { get; private set; }
+        public UIButton AppleButton { get; private set; }
+
         private UILabel rememberMeLabel;
+        private IAppleAuthProvider appleAuthProvider;
 
         /// <summary>
         /// The width of the form's column.
@@ -60,6 +72,11 @@ namespace Sydenor.UI.Login
             SignUpButton.name = "SignUpButton";
             SignUpButton.OnClick.AddListener(ShowSignUp);
 
+            if (AuthProviderFactory.IsFacebookAuthSupported)
+                FacebookButton = CreateProviderButton("FacebookButton", "loginFacebookButton", SignInWithFacebook);
+            if (AuthProviderFactory.IsAppleLoginSupported)
+                AppleButton = CreateProviderButton("AppleButton", "loginAppleButton", SignInWithApple);
+
             WaitingScreen = UIRect.Create<UIWaitingIndicatorView>(transform, "WaitingScreen");
             WaitingScreen.SetTarget(this);
         }
@@ -70,6 +87,7 @@ namespace Sydenor.UI.Login
 
             RemoveErrorIfFocused(EmailInput);
             RemoveErrorIfFocused(PasswordInput);
+            appleAuthProvider?.UpdateCallbacks();
         }
 
         protected override void LayoutChildren()
@@ -99,15 +117,61 @@ namespace Sydenor.UI.Login
             SignUpButton.SetPreferredWidth();
             SignUpButton.CenterX = Width / 2;
             SignUpButton.Top = LoginButton.Bottom + Space;
+
+            var top = SignUpButton.Bottom + Space;
+            foreach (var button in new[] { FacebookButton, AppleButton })
+            {
+                if (button == null)
+                    continue;
+                button.Width = ContentWidth;
+                button.CenterX = Width / 2;
+                button.Top = top;
+                top = button.Bottom + Space;
+            }
         }
 
         private async void OnLoginButtonClick()
         {
-            await DoLoginWith(async () =>
-            {
-                var user = await IoC.Get<ILoginManager>().LoginByPassword(EmailInput.Text, PasswordInput.Text, RememberMeSwitch.IsOn);
-                GetComponentInParent<UIController>().NavigateToStartupScreen(user);
-            });
+            await DoLoginWith(() => NavigateAfter(IoC.Get<ILoginManager>().LoginByPassword(EmailInput.Text, PasswordInput.Text, RememberMeSwitch.IsOn)));
+        }
+
+        private async Task NavigateAfter(Task<LoggedUserInfo> login)
+        {
+            var user = await login;
+            GetComponentInParent<UIController>().NavigateToStartupScreen(user);
+        }
+
+        private UIButton CreateProviderButton(string buttonName, string textKey, UnityEngine.Events.UnityAction signIn)
+        {
+            var button = ButtonFactory.CreateWhite(transform, I18n.Other.Get(textKey));
+            button.name = buttonName;
+            button.Height = 44;
+            button.OnClick.AddListener(signIn);
+            return button;
+        }
+
+        /// <summary>
+        /// A cancelled or refused Facebook sign-in leaves the screen as it was.
+        /// </summary>
+        private async void SignInWithFacebook()
+        {
+            var result = await AuthProviderFactory.GetFacebookAuthProvider(GetComponentInParent<ScreensController>()).SignInWithFacebookAsync();
+            if (result.Success)
+                await DoLoginWith(() => NavigateAfter(IoC.Get<ILoginManager>().SignInWithFacebook(result.AccessToken, RememberMeSwitch.IsOn)));
+        }
+
+        /// <summary>
+        /// A cancelled Apple sign-in leaves the screen as it was; a failed one is told.
+        /// </summary>
+        private async void SignInWithApple()
+        {
+            appleAuthProvider = AuthProviderFactory.GetAppleAuthProvider();
+            var result = await appleAuthProvider.SignInWithAppleAsync();
+            appleAuthProvider = null;
+            if (result.Status != SignInWithAppleStatus.Cancelled)
+                await DoLoginWith(() => result.Status == SignInWithAppleStatus.Success
+                    ? NavigateAfter(IoC.Get<ILoginManager>().SignInWithApple(result, RememberMeSwitch.IsOn))
+                    : throw new AuthException(AuthErrorReason.Unknown, $"Sign in with Apple: {result.Status}", null));
         }
 
         private void ShowSignUp()

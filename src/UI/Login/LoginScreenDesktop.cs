@@ -26,6 +26,14 @@ namespace Sydenor.UI.Login
             rememberMe.Up(password).Down(login);
             login.Up(rememberMe).Down(signUp);
             signUp.Up(login);
+            foreach (var button in new[] { FacebookButton, AppleButton })
+            {
+                if (button == null)
+                    continue;
+                var node = navigation.Add(button.ButtonComponent).Up(signUp);
+                signUp.Down(node);
+                signUp = node;
+            }
             navigation.Default = email;
             navigation.UpdateTopology();
         }

@@ -1,11 +1,12 @@
 using PeldaRia.UI;
+using PeldaRia.UI.Controller;
 using Sydenor.UI.Factories;
 using Sydenor.UI.Login.SignUp;
 
 namespace Sydenor.UI.Login
 {
     /// <summary>
-    /// Greets a user whose account is not set up yet, over the dashboard; Continue goes on.
+    /// Greets a user whose account is not set up yet, over the dashboard; Continue goes on to set it up.
     /// </summary>
     public abstract class WelcomeScreenBase : BaseSignUpScreen
     {
@@ -30,11 +31,13 @@ namespace Sydenor.UI.Login
         }
 
         /// <summary>
-        /// Back to the dashboard below.
+        /// On to the form that sets the account up; only phones have a variant of their own.
         /// </summary>
         protected virtual void Continue()
         {
+            var screens = GetComponentInParent<ScreensController>();
             Close();
+            screens.Push(UIScreen.CreateScreen<EditUserProfileScreenBase, EditUserProfileScreenMobile, EditUserProfileScreenMobile, EditUserProfileScreenMobile>());
         }
 
         /// <summary>

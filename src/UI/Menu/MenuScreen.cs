@@ -134,7 +134,9 @@ namespace Sydenor.UI.Menu
             var lastActivitiesButtonNode = Navigation.Add(lastActivities.Button.ButtonComponent);
             var aboutButtonNode = Navigation.Add(about.Button.ButtonComponent);
             var tutorialButtonNode = Navigation.Add(tutorial.Button.ButtonComponent);
-            var logoutButtonNode = Navigation.Add(logout.Button.ButtonComponent);
+            // The Lorvavo build has Bluetooth and volume where the others have logout.
+            var logoutButtonNode = Navigation.Add((logout ?? bt).Button.ButtonComponent);
+            var volumeButtonNode = Navigation.Add(volume?.Button.ButtonComponent);
             var exitButtonNode = Navigation.Add(exit.Button.ButtonComponent);
             // The close button acts as a hub: the top row wraps to it at both ends, and every
             // top-row Up leads to it.
@@ -148,10 +150,11 @@ namespace Sydenor.UI.Menu
             lastActivitiesButtonNode.Left(liveVideoButtonNode).Right(aboutButtonNode).Down(exitButtonNode).Up(closeButtonNode);
             aboutButtonNode.Left(lastActivitiesButtonNode).Right(tutorialButtonNode).Down(exitButtonNode).Up(closeButtonNode);
             tutorialButtonNode.Left(aboutButtonNode).Right(closeButtonNode).Down(exitButtonNode).Up(closeButtonNode);
-            // The two bottom buttons swap with each other on both Left and Right. Logout goes up
-            // to in-ride settings, and exit goes up to last activities.
-            logoutButtonNode.Left(exitButtonNode).Right(exitButtonNode).Down(closeButtonNode).Up(inRideButtonNode);
-            exitButtonNode.Left(logoutButtonNode).Right(logoutButtonNode).Down(closeButtonNode).Up(lastActivitiesButtonNode);
+            // The bottom buttons wrap round on Left and Right. Logout goes up to in-ride settings,
+            // volume to video, and exit goes up to last activities.
+            logoutButtonNode.Left(exitButtonNode).Right(volumeButtonNode ?? exitButtonNode).Down(closeButtonNode).Up(inRideButtonNode);
+            exitButtonNode.Left(volumeButtonNode ?? logoutButtonNode).Right(logoutButtonNode).Down(closeButtonNode).Up(lastActivitiesButtonNode);
+            volumeButtonNode?.Left(logoutButtonNode).Right(exitButtonNode).Down(closeButtonNode).Up(liveVideoButtonNode);
             // From close, Left and Down go to tutorial, Right goes to sensors, and Up goes to
             // exit, so every direction leads somewhere.
             closeButtonNode.Left(tutorialButtonNode).Right(sensorsButtonNode).Down(tutorialButtonNode).Up(exitButtonNode);

@@ -2,9 +2,11 @@ using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.LorvaVo;
 using Sydenor.Backend.User;
+using Sydenor.UI.Activity;
 using Sydenor.UI.Common.Screens;
 using Sydenor.UI.Dashboard;
 using Sydenor.UI.Device;
+using Sydenor.UI.Menu.Settings;
 using Sydenor.UI.Video;
 using Sydenor.Utils;
 
@@ -32,8 +34,7 @@ namespace Sydenor.UI.Menu
 
         public void ShowInrideSettings()
         {
-            // Waits for the in-ride settings screen (Sydenor.UI.Menu.Settings), joined by the
-            // settings issue.
+            ScreensController.Push(UIRect.Create<InRideSettingsScreen>());
         }
 
         public void ShowVideo()
@@ -43,7 +44,7 @@ namespace Sydenor.UI.Menu
 
         public void ShowLastActivities()
         {
-            // Waits for the last activities screen, joined by the activity detail issue.
+            ScreensController.Push(UIRect.Create<LastActivitiesScreen>());
         }
 
         public void ShowAbout()

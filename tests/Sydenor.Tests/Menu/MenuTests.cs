@@ -3,10 +3,14 @@ using System.Text.Json.Nodes;
 using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.Login;
+using Sydenor.Backend.Settings;
 using Sydenor.Backend.Updater;
+using Sydenor.Backend.User;
 using Sydenor.Tests.Start;
+using Sydenor.UI.Activity;
 using Sydenor.UI.Login;
 using Sydenor.UI.Menu;
+using Sydenor.UI.Menu.Settings;
 using Sydenor.UI.Update;
 using UnityEngine;
 using Xunit;
@@ -135,6 +139,46 @@ namespace Sydenor.Tests.Menu
             EngineLoop.Frame();
             Assert.False(EngineLoop.QuitRequested);
             Assert.Same(screen, StartScene.Top);
+        }
+
+        [Fact]
+        public void InRideSettingsAreAppliedAndKeptAfterARestart()
+        {
+            StartScene.Start();
+            Button(OpenMenu(), "inRideSettingsButtonView").OnClick.Invoke();
+            var settings = StartScene.WaitFor<InRideSettingsScreen>();
+            Button(settings, "Low").OnClick.Invoke();
+            Button(settings, "120 %").OnClick.Invoke();
+            Button(settings, "1080p").OnClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => Screen.width == 1280));
+            Assert.Equal(1.2f, IoC.Get<IUserManager>().GetSettings().UIScale);
+
+            StartScene.Restart();
+            StartScene.WaitFor<LoginScreenBase>();
+            Assert.Equal((1280, 1080), (Screen.width, IoC.Get<AppSettingsManager>().Load().VideoQuality));
+        }
+
+        [Fact]
+        public void LastActivitiesWithoutARideSaySo()
+        {
+            StartScene.Start();
+            Button(OpenMenu(), "lastActivitiesButtonView").OnClick.Invoke();
+            Assert.Contains("No activities yet. Ride a route to see it here.", Texts(StartScene.WaitFor<LastActivitiesScreen>()));
+        }
+
+        [Fact]
+        public void TheKeysMoveRoundTheBottomRowThatTheBuildMade()
+        {
+            // Opened over the first screen, which the Lorvavo build (-p:LorvavoApp=true) starts on too.
+            StartScene.Start();
+            Assert.True(EngineLoop.RunUntil(() => StartScene.Top != null));
+            var menu = UIRect.Create<MenuScreen>();
+            Object.FindObjectOfType<PeldaRia.UI.Controller.ScreensController>().Push(menu);
+            EngineLoop.Frame();
+            var bottomRow = menu.transform.Find("BottomRow").GetComponentsInChildren<UnityEngine.UI.Button>();
+            var button = bottomRow[0];
+            foreach (var next in bottomRow.Skip(1).Append(bottomRow[0]))
+                Assert.Same(next, button = (UnityEngine.UI.Button)button.navigation.selectOnRight);
         }
     }
 }

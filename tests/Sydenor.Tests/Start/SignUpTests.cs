@@ -1,5 +1,4 @@
 using Sydenor.UI.Common;
-using Sydenor.UI.Dashboard;
 using Sydenor.UI.Login;
 using Sydenor.UI.Login.SignUp;
 using UnityEngine;
@@ -10,7 +9,7 @@ namespace Sydenor.Tests.Start
     public class SignUpTests
     {
         [Fact]
-        public void TheFormTellsItsErrorsAndAGoodOneSignsUpToTheWelcomeOverTheDashboard()
+        public void TheFormTellsItsErrorsAndAGoodOneSignsUpToTheWelcomeAndTheAccountForm()
         {
             StartScene.Start();
             StartScene.WaitFor<LoginScreenBase>().SignUpButton.OnClick.Invoke();
@@ -35,7 +34,7 @@ namespace Sydenor.Tests.Start
             signUp.SignUpButton.OnClick.Invoke();
             Assert.False(email.HasError || confirm.HasError);
             StartScene.WaitFor<WelcomeScreenBase>().ContinueButton.OnClick.Invoke();
-            StartScene.WaitFor<DashboardScreenBase>();
+            StartScene.WaitFor<EditUserProfileScreenBase>();
             Assert.Contains(TestApp.Server.Array("users"), u => (string)u["Email"] == "carl@example.com");
         }
 

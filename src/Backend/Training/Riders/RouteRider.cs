@@ -126,12 +126,12 @@ namespace Sydenor.Backend.Training.Riders
         /// <summary>
         /// Metres climbed.
         /// </summary>
-        public double Climb { get; private set; }
+        public double Climb { get; internal set; }
 
         /// <summary>
         /// Joules.
         /// </summary>
-        public double Work { get; private set; }
+        public double Work { get; internal set; }
 
         /// <summary>
         /// The average power over the FTP; NaN without an FTP.

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Caliburn.Micro;
 using PeldaRia.UI;
 using PeldaRia.UI.ToggleBar;
+using PeldaRia.Utils.Units;
 using Sydenor.Backend.User;
 using Sydenor.UI.Common;
 using Sydenor.UI.Factories;
@@ -14,7 +16,7 @@ namespace Sydenor.UI.Login.SignUp
     /// <summary>
     /// The form that sets up a new account: username, gender, units, weight, date of birth and
     /// country (picked from a list that covers the form). Subclasses place the fields; Continue
-    /// saves the account as set up and closes the form.
+    /// checks and saves them with the account set up, and closes the form.
     /// </summary>
     public abstract class EditUserProfileScreenBase : BaseSignUpScreen
     {
@@ -58,6 +60,7 @@ namespace Sydenor.UI.Login.SignUp
 
             dateOfBirthPicker = UIRect.Create<UIDatePicker>(transform, "dateOfBirthPicker");
             dateOfBirthPicker.LabelText = I18n.Other.Get("profileDateOfBirth");
+            dateOfBirthPicker.ErrorMessageText = I18n.Other.Get("editProfileDateOfBirthError");
             dateOfBirthPicker.OnSelect = () => SelectedInputChanged(dateOfBirthPicker);
 
             countryInput = CreateInput<UIErrorHighlightedInputField>("countryInput", "editProfileCountry");
@@ -162,19 +165,35 @@ namespace Sydenor.UI.Login.SignUp
         }
 
         /// <summary>
-        /// A username is needed; the account is then set up.
+        /// Every field is needed: the weight within the profile's bounds in the chosen units (kept in
+        /// kilograms), a date that exists and a country. A field in error shows it and the form stays;
+        /// else the account is set up.
         /// </summary>
         private void Continue()
         {
             var userName = userNameInput.Text?.Trim();
             userNameInput.SetError(string.IsNullOrEmpty(userName), I18n.Other.Get("editProfileUsernameEmptyError"));
+            var unitSystem = (UnitSystem)unitsToggleBar.SelectedIndex;
+            var min = (int)UserData.MmdWeight.GetMin(unitSystem);
+            var max = (int)UserData.MmdWeight.GetMax(unitSystem);
+            var weightValid = double.TryParse(weightInput.Text, out var weight) && PeldaRia.Maths.VTMath.InBounds(weight, min, max);
+            weightInput.SetError(!weightValid, I18n.Other.Get("userProfileWeightErrorMessageFormat", min, max));
+            dateOfBirthPicker.ValidateAndShowError();
+            countryInput.SetError(string.IsNullOrEmpty(countryInput.Text), I18n.Other.Get("editProfileCountryEmptyError"));
             NeedsLayoutChildren = true;
-            if (userNameInput.HasError)
+            if (userNameInput.HasError || weightInput.HasError || countryInput.HasError || dateOfBirthPicker.Date == DateTime.MinValue)
                 return;
 
+            if (unitSystem == UnitSystem.English)
+                weight = UnitConverter.ConvertMass(weight, Unit.Pound, Unit.Kilogram);
             IoC.Get<IUserManager>()?.Save(user =>
             {
                 user.Username = userName;
+                user.Gender = (UserGender)genderToggleBar.SelectedIndex;
+                user.UnitSystem = unitSystem;
+                user.Weight = (float)weight;
+                user.BirthDate = dateOfBirthPicker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                user.Country = countryInput.Text;
                 user.AccountSet = true;
             });
             Close();
