@@ -36,9 +36,22 @@ namespace ApiServer
         /// The server's clock in ms since 1970: the machine's, moved by the state's
         /// "serverClockOffsetSeconds" when a test sets it.
         /// </summary>
-        private static long Now(ServerState state) =>
+        internal static long Now(ServerState state) =>
             DateTimeOffset.UtcNow.AddSeconds(double.Parse(state.Data["serverClockOffsetSeconds"]?.ToJsonString() ?? "0", CultureInfo.InvariantCulture))
                 .ToUnixTimeMilliseconds();
+
+        /// <summary>
+        /// The riders on the route now: those riding in its ride rooms ("route/sport/0"), which Watch shows,
+        /// and not silent for longer than a rider is kept; watchers send no state.
+        /// </summary>
+        public static int RidersCount(ServerState state, int routeId)
+        {
+            var now = Now(state);
+            return ((JsonObject)state.Data["multiplayerRooms"] ?? new JsonObject())
+                .Where(room => room.Key.StartsWith(routeId + "/") && room.Key.EndsWith("/0"))
+                .SelectMany(room => room.Value["riders"].AsObject())
+                .Count(rider => rider.Value["state"] != null && now - (long)rider.Value["seen"] <= DropAfterMs);
+        }
 
         /// <summary>
         /// A client ("platform//version") older than the state's "multiplayerMinClientVersion", when a test sets it.

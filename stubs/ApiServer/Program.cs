@@ -48,6 +48,7 @@ namespace ApiServer
             RouteVideoEndpoints.Map(app, state);
             MultiplayerEndpoints.Map(app, state);
             ActivityEndpoints.Map(app, state);
+            EventEndpoints.Map(app, state);
             return app;
         }
     }

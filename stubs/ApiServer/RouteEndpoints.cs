@@ -1,5 +1,6 @@
 // Stand-in for the app's API: route categories, the route list and recommendations, the user's
-// favourite routes and ratings, and the riders currently on a route (API and gateway).
+// favourite routes and ratings, and the riders currently on a route (API and gateway), counted in the
+// multiplayer server's rooms.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -91,7 +92,7 @@ namespace ApiServer
                 lock (state.Lock)
                 {
                     var route = FindRoute(state, request.Query["routeid"]);
-                    return route == null ? Results.NotFound() : UserEndpoints.Json(route["riders"].DeepClone());
+                    return route == null ? Results.NotFound() : UserEndpoints.Json(JsonValue.Create(MultiplayerEndpoints.RidersCount(state, (int)route["id"])));
                 }
             });
 
@@ -102,7 +103,7 @@ namespace ApiServer
                     var route = FindRoute(state, request.Query["routeId"]);
                     return route == null
                         ? Results.NotFound()
-                        : UserEndpoints.Json(new JsonObject { ["routeId"] = (int)route["id"], ["count"] = (int)route["riders"] });
+                        : UserEndpoints.Json(new JsonObject { ["routeId"] = (int)route["id"], ["count"] = MultiplayerEndpoints.RidersCount(state, (int)route["id"]) });
                 }
             });
         }

@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using PeldaRia;
 using PeldaRia.UI;
 using Sydenor.Backend.Activity;
+using Sydenor.Backend.Api;
 using Sydenor.Backend.Career;
 using Sydenor.Backend.Challenge;
 using Sydenor.Backend.Device.LorvaVo;
+using Sydenor.Backend.Event;
 using Sydenor.Backend.LorvaVo;
 using Sydenor.Backend.Network;
 using Sydenor.Backend.Route;
@@ -20,6 +23,7 @@ using Sydenor.Backend.Settings;
 using Sydenor.Backend.User;
 using Sydenor.Backend.User.Settings;
 using Sydenor.UI.Common.Screens;
+using Sydenor.UI.Dashboard.Event;
 using Sydenor.UI.Dashboard.RouteList;
 using Sydenor.UI.Dashboard.VirtualPartners;
 using Sydenor.UI.Device;
@@ -68,6 +72,8 @@ namespace Sydenor.UI.Dashboard
                 screen.CreateCurrentValuesView();
                 screen.SetSubscription(userManager.GetUser().Subscription, TgSubscriptionState);
                 ShowSportProfileRoutes();
+                if (screen.TrainingTypeToggleBar.SelectedIndex == (int)DashboardTrainingType.OnlineRace)
+                    screen.ShowEventDashboard();
             }
         }
 
@@ -206,6 +212,29 @@ namespace Sydenor.UI.Dashboard
             ShowTrainingScreen(userManager.GetSettings().GetSelectedRouteId(SelectedSportProfile), new TrainingScreenSettings { RaceMode = RaceMode });
 
         /// <summary>
+        /// The online races and group rides of the sport ahead; the server's clock, by which they
+        /// start, is fetched again.
+        /// </summary>
+        public async void ShowEvents(EventDashboardView view)
+        {
+            view.JoinAction = item => _ = JoinEvent(item, null);
+            IoC.Get<EventManager>().StartServerTimeSynchronization();
+            var sport = SelectedSportProfile;
+            try
+            {
+                var events = await new ApiOperationGetEvents(sport).SendAsync();
+                if (IsDestroyed || sport != SelectedSportProfile)
+                    return;
+                view.SetEvents(events);
+                screen.UpdateNavigation();
+            }
+            catch (Exception e)
+            {
+                log.Warn($"Events not loaded: {e.Message}");
+            }
+        }
+
+        /// <summary>
         /// Watches the riders on the selected route live.
         /// </summary>
         public async Task StartWatching()
@@ -328,6 +357,43 @@ namespace Sydenor.UI.Dashboard
             {
                 log.Warn($"Recommended routes not loaded: {e.Message}");
             }
+        }
+
+        /// <summary>
+        /// Joins the event on the server, which checks a protected one's password (asked for in the
+        /// password dialog, which stays open on a refusal), and rides it.
+        /// </summary>
+        private async Task JoinEvent(EventInfoData item, RacePasswordDialog dialog)
+        {
+            if (item.Protected && dialog == null)
+            {
+                dialog = screen.ShowRacePasswordDialog();
+                dialog.MainButtonClickAction = () => _ = JoinEvent(item, dialog);
+                return;
+            }
+
+            try
+            {
+                await new ApiOperationJoinEvent(item.Id, dialog?.Password).SendAsync(true);
+            }
+            catch (ApiWrongResponseException e) when (e.StatusCode == HttpStatusCode.Forbidden)
+            {
+                screen.ShowRacePasswordDialog().ShowWrongPassword();
+                return;
+            }
+            catch (Exception e)
+            {
+                log.Warn($"Event {item.Id} not joined: {e.Message}");
+                FlashMessageFactory.CreateError(I18n.General.Get("internetConnectionError")).Show();
+                return;
+            }
+
+            if (dialog != null)
+                dialog.Hide();
+            await ShowTrainingScreen(item.RouteId, new TrainingScreenSettings
+            {
+                EventData = item.IsGroupRide ? null : item.Event, GroupRide = item.Event as GroupRideData
+            });
         }
 
         private async Task ShowTrainingScreen(int routeId, TrainingScreenSettings settings)

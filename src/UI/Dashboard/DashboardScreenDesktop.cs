@@ -1,6 +1,7 @@
 using System.Linq;
 using PeldaRia.UI;
 using Sydenor.UI.Common.Navigation;
+using Sydenor.UI.Dashboard.Event;
 using Sydenor.UI.Dashboard.Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,6 +18,7 @@ namespace Sydenor.UI.Dashboard
         private const float ContentBottomMargin = 90;
 
         private RouteDashboardViewBase routeDashboard;
+        private EventDashboardView eventDashboard;
         private UINavigation navigation;
 
         protected override TutorialViewBase CreateTutorialView() => Create<TutorialViewDesktop>(transform);
@@ -37,6 +39,8 @@ namespace Sydenor.UI.Dashboard
                 ConnectRouteDashboardController(routeDashboard);
             }
 
+            if (eventDashboard != null)
+                eventDashboard.Active = false;
             routeDashboard.Active = true;
             CurrentView = routeDashboard.transform;
             NeedsLayoutChildren = true;
@@ -44,13 +48,18 @@ namespace Sydenor.UI.Dashboard
         }
 
         /// <summary>
-        /// The event tab's content (Sydenor.UI.Dashboard.Event) comes with the online races issue.
+        /// The events of the sport, loaded again each time.
         /// </summary>
         public override void ShowEventDashboard()
         {
             if (routeDashboard != null)
                 routeDashboard.Active = false;
-            CurrentView = null;
+            if (eventDashboard == null)
+                eventDashboard = Create<EventDashboardView>(Content.transform);
+            eventDashboard.Active = true;
+            CurrentView = eventDashboard.transform;
+            NeedsLayoutChildren = true;
+            Controller.ShowEvents(eventDashboard);
             UpdateNavigation();
         }
 
@@ -79,6 +88,8 @@ namespace Sydenor.UI.Dashboard
             Content.Size = new Vector2(Width, Height - ContentTop - ContentBottomMargin);
             if (routeDashboard != null)
                 routeDashboard.Size = Content.Size;
+            if (eventDashboard != null)
+                eventDashboard.Size = Content.Size;
         }
     }
 }

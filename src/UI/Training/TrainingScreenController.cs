@@ -511,7 +511,7 @@ namespace Sydenor.UI.Training
         /// Rank is 1 plus the number of riders further along the route. In online races, riders
         /// already at the finish are counted through the finish split results rather than by
         /// distance, so they are not counted twice. Example: 2 finished and 3 ahead on course give
-        /// rank 6.
+        /// rank 6. A rider at the finish ranks by its place among the finish results.
         /// </summary>
         public int GetRiderRank(int riderId, int userId, GenderFilter genderFilter)
         {
@@ -531,6 +531,12 @@ namespace Sydenor.UI.Training
 
             if (OnlineRaceMode)
             {
+                var place = splitsChecker?.FinishSplitResults?.OrderBy(r => r.Time).ToList().FindIndex(r => r.UserId == watcher.UserId) ?? -1;
+                if (watcher.IsAtFinish && place != -1)
+                {
+                    return place + 1;
+                }
+
                 return 1 + ridersToSearch.Count(r => !r.IsAtFinish && r.RouteDistance > watcher.RouteDistance) +
                        (splitsChecker?.FinishSplitResults?.Count ?? 0);
             }

@@ -25,7 +25,7 @@ namespace Sydenor.Tests.Dashboard
             Assert.Equal("4.3", DashboardScene.Label(detail, "ratingLabel"));
             Assert.Equal("Add to favourites", DashboardScene.Button(detail, "FavouriteButton").Text);
             var riders = Object.FindObjectOfType<VirtualPartnersViewCycling>();
-            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(riders, "liveRacersValueLabel") == "12"));
+            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(riders, "liveRacersValueLabel") == "0"));
 
             DashboardScene.Press(detail, "FavouriteButton");
             DashboardScene.Press(detail, "StarButton2");

@@ -1,0 +1,144 @@
+using System.Linq;
+using Caliburn.Micro;
+using MPCommon;
+using MPCommon.Messages;
+using PeldaRia.UI;
+using Sydenor.Backend.Event;
+using Sydenor.Tests.Start;
+using Sydenor.Tests.Training;
+using Sydenor.UI.Dashboard;
+using Sydenor.UI.Dashboard.Event;
+using Sydenor.UI.Training;
+using Sydenor.UI.Training.Dialog;
+using Sydenor.UI.Training.Dialog.Results;
+using Sydenor.UI.Training.NearbyRiders;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Sydenor.Tests.Dashboard
+{
+    /// <summary>
+    /// The Event tab of a new account's dashboard, with the simulated trainer paired: the seeded events
+    /// of the sport, and riding one with another rider posting through its own multiplayer client.
+    /// </summary>
+    public class EventTests
+    {
+        private static EventDashboardView OpenEvents(bool pair = true, System.Action setUp = null)
+        {
+            var dashboard = DashboardScene.Start();
+            if (pair)
+                TrainingScene.PairTrainer(dashboard);
+            setUp?.Invoke();
+            dashboard.TrainingTypeToggleBar.SelectedIndex = (int)DashboardTrainingType.OnlineRace;
+            var view = Object.FindObjectOfType<EventDashboardView>();
+            Assert.True(EngineLoop.RunUntil(() => view.GetComponentsInChildren<UIButton>().Any()));
+            return view;
+        }
+
+        private static TrainingScreenBase Join(EventDashboardView view, int eventId)
+        {
+            TrainingScene.Press(view.transform.Find("EventCard" + eventId), "JoinButton");
+            return StartScene.WaitFor<TrainingScreenBase>();
+        }
+
+        /// <summary>
+        /// The server's clock moved a period of the events ahead, past the joined one's start, as the
+        /// ride's synchronization finds it.
+        /// </summary>
+        private static void ClockPastTheStart()
+        {
+            lock (TestApp.Server.Lock)
+                TestApp.Server.Data["serverClockOffsetSeconds"] = 180;
+            IoC.Get<EventManager>().StartServerTimeSynchronization();
+        }
+
+        private static Client OtherRider(RoomType room, int routeId, double distance) =>
+            new Client(TestApp.ServerUrl + "/mp", "WindowsPlayer//1.0", new JoinMessage { RouteId = routeId, Sport = "Cycling", Room = room })
+            {
+                RiderState = new RiderStateMessage { UserId = 999, Name = "Bea", Distance = distance, Speed = 1, Power = 150 }
+            };
+
+        private static bool RunUntil(System.Func<bool> condition, Client other) =>
+            EngineLoop.RunUntil(() =>
+            {
+                other.Update();
+                return condition();
+            });
+
+        [Fact]
+        public void TheEventTabListsTheSportsEventsAndAProtectedRaceIsJoinedWithItsPassword()
+        {
+            var view = OpenEvents(false);
+
+            Assert.Contains("GET /api/event/list?sport=cycling", TestApp.Server.Requests);
+            var cards = view.GetComponentsInChildren<UIView>().Where(c => c.name.StartsWith("EventCard")).ToList();
+            Assert.Equal(5, cards.Count);
+            var protectedRace = view.transform.Find("EventCard405");
+            Assert.Equal(("Online race", "The Ride of Monuments"),
+                (DashboardScene.Label(protectedRace, "kindLabel"), DashboardScene.Label(protectedRace, "routeLabel")));
+            Assert.Equal("Group ride", DashboardScene.Label(view.transform.Find("EventCard403"), "kindLabel"));
+            Assert.StartsWith("Starts at ", DashboardScene.Label(protectedRace, "startLabel"));
+
+            TrainingScene.Press(protectedRace, "JoinButton");
+            var dialog = TrainingScene.Dialog<RacePasswordDialog>(StartScene.Top);
+            dialog.PasswordInput.Text = "monument";
+            dialog.MainButton.OnClick.Invoke();
+            Assert.True(EngineLoop.RunUntil(() => dialog.PasswordInput.HasError));
+            Assert.Equal("Wrong password", dialog.PasswordInput.ErrorLabel.Text);
+            Assert.IsAssignableFrom<DashboardScreenBase>(StartScene.Top);
+
+            dialog.PasswordInput.Text = "monuments";
+            dialog.MainButton.OnClick.Invoke();
+            var ride = StartScene.WaitFor<TrainingScreenBase>();
+            Assert.True(ride.Controller.OnlineRaceMode);
+            Assert.Contains("POST /api/event/join", TestApp.Server.Requests);
+            TrainingScene.Dialog<EventStartCountdownDialog>(ride);
+        }
+
+        [Fact]
+        public void TwoRidersRaceAnEventStartingByTheServersClockAndTheFirstFinisherRanksFirst()
+        {
+            var ride = Join(OpenEvents(), 401);
+            var training = TrainingScene.Training(ride);
+            var other = OtherRider(RoomType.Race, 86540, 100);
+            TrainingScene.Dialog<EventStartCountdownDialog>(ride);
+            Assert.False(training.IsRunning);
+
+            ClockPastTheStart();
+            Assert.True(RunUntil(() => training.IsRunning && training.NetRiders.Any(), other));
+            Assert.Equal("Bea", training.NetRiders.Single().Name);
+
+            training.MainRider.RouteDistance = training.Route.Length - 5;
+            Assert.True(RunUntil(() => TrainingScene.Shows<ResultsDialog>(ride) &&
+                                       ride.GetComponentsInChildren<UILabel>().Any(l => l.name == "ResultRow0" && l.Text.StartsWith("  1. rider")), other));
+            // Bea finishes later (the finish follows the three quarter splits); the list ranks the user first.
+            other.SendSplitResult(new SplitResultMessage { SplitIndex = 3, UserId = 999, TimeMs = 3600000 });
+            Assert.True(RunUntil(() => ride.GetComponentsInChildren<UILabel>().Any(l => l.name == "ResultRow1" && l.Text.StartsWith("  2. Bea")), other));
+            var ownRow = ride.NearbyRidersView.GetComponentsInChildren<RiderView>()
+                .Single(r => DashboardScene.Label(r, "riderNameLabel") == "rider");
+            TrainingScene.Frames(60);
+            Assert.Equal("1.", ownRow.RiderRankLabel.Text);
+        }
+
+        [Fact]
+        public void AMagnetGroupRideFollowsItsLeaderAndEndsWhenTheLeaderFinishes()
+        {
+            var view = OpenEvents(setUp: () =>
+            {
+                lock (TestApp.Server.Lock)
+                    TestApp.Server.Array("events").Single(e => (int)e["id"] == 403)["leaderid"] = 999;
+            });
+            var ride = Join(view, 403);
+            var leader = OtherRider(RoomType.GroupRide, 63541, 500);
+
+            ClockPastTheStart();
+            Assert.True(RunUntil(() => ride.MagnetView.Active && DashboardScene.Label(ride.MagnetView, "magnetLabel") == "Magnet 100%", leader));
+
+            leader.RiderState.Status = RiderStatus.Finished;
+            RunUntil(() => TrainingScene.Training(ride).NetRiders.Single().Status == RiderStatus.Finished, leader);
+            leader.Disconnect();
+            Assert.True(EngineLoop.RunUntil(() => TrainingScene.Shows<EndGroupRideDialog>(ride)));
+        }
+    }
+}
