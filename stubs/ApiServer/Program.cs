@@ -49,6 +49,7 @@ namespace ApiServer
             MultiplayerEndpoints.Map(app, state);
             ActivityEndpoints.Map(app, state);
             WorkoutEndpoints.Map(app, state);
+            EventEndpoints.Map(app, state);
             return app;
         }
     }
