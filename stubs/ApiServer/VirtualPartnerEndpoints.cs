@@ -1,4 +1,4 @@
-// Stand-in for the app's API: the virtual partners of a route (earlier rides of it), searched by user
+// Stand-in for the app's API: the virtual partners of a route (the activities of it), searched by user
 // name, sorted by name or duration and paged, and the ride of each.
 using System;
 using System.Linq;
@@ -21,31 +21,42 @@ namespace ApiServer
                 string name = q["username"];
                 lock (state.Lock)
                 {
-                    var partners = state.Array("virtualPartners").Where(p => (int)p["routeid"] == routeId
-                        && (string.IsNullOrEmpty(name) || ((string)p["username"]).Contains(name, StringComparison.OrdinalIgnoreCase)));
+                    var partners = state.Array("activities").Where(a => (int)a["RouteId"] == routeId
+                        && (string.IsNullOrEmpty(name) || ((string)a["UserName"]).Contains(name, StringComparison.OrdinalIgnoreCase)))
+                        .Select(a => (JsonNode)new JsonObject
+                        {
+                            ["activityid"] = (int)a["Id"],
+                            ["username"] = (string)a["UserName"],
+                            ["duration"] = ActivityEndpoints.Number(a["MovingTime"]),
+                            ["averagepowerperkg"] = ActivityEndpoints.Number(a["AveragePower"]) / Weight(a),
+                        });
                     partners = Sort(Sort(partners, q["sortduration"], p => (double)p["duration"]), q["sortusername"], p => (string)p["username"]);
-                    return UserEndpoints.Json(new JsonArray(partners.Skip(offset).Take(limit).Select(p => p.DeepClone()).ToArray()));
+                    return UserEndpoints.Json(new JsonArray(partners.Skip(offset).Take(limit).ToArray()));
                 }
             });
 
-            // The partner rode the route at an even pace in its time, at 70 kg.
+            // The partner rides where the activity was at each second.
             app.MapGet("/api/route/virtualpartner/activity", (HttpRequest request) =>
             {
                 if (!int.TryParse(request.Query["activityid"], out var activityId)) return Results.BadRequest("activityid missing");
                 lock (state.Lock)
                 {
-                    var partner = state.Array("virtualPartners").FirstOrDefault(p => (int)p["activityid"] == activityId);
-                    var route = partner == null ? null : state.Array("routes").FirstOrDefault(r => (int)r["id"] == (int)partner["routeid"]);
-                    if (route == null) return Results.NotFound();
-                    var length = (double)route["length"];
-                    var duration = (int)(double)partner["duration"];
+                    var activity = state.Array("activities").FirstOrDefault(a => (int)a["Id"] == activityId);
+                    if (activity == null) return Results.NotFound();
                     return UserEndpoints.Json(new JsonObject
                     {
-                        ["userweight"] = 70,
-                        ["distances"] = new JsonArray(Enumerable.Range(0, duration + 1).Select(i => (JsonNode)(length * i / duration)).ToArray())
+                        ["userweight"] = Weight(activity),
+                        ["distances"] = new JsonArray(ActivityEndpoints.Distances(activity).Select(d => (JsonNode)d).ToArray())
                     });
                 }
             });
+        }
+
+        /// <summary>The rider's weight; 75 kg, as the app's riders, when the user gave none.</summary>
+        private static double Weight(JsonNode activity)
+        {
+            var weight = ActivityEndpoints.Number(activity["UserWeight"]);
+            return weight > 0 ? weight : 75;
         }
 
         private static System.Collections.Generic.IEnumerable<JsonNode> Sort<T>(System.Collections.Generic.IEnumerable<JsonNode> items, string order, Func<JsonNode, T> key) =>

@@ -37,7 +37,8 @@ namespace Sydenor.UI.Dashboard
     /// route of the sport (kept in the user's settings) with its detail, the recommended routes and the
     /// challenges, the store's subscription, and the screens the dashboard opens.
     /// </summary>
-    public class DashboardScreenController : BaseScreenController, IHandle<UserRefreshedMessage>, IStoreListener
+    public class DashboardScreenController : BaseScreenController, IHandle<UserRefreshedMessage>, IStoreListener,
+        IHandle<ChallengesRefreshedMessage>, IHandle<CareerInfoRefreshedMessage>, IHandle<CareerLevelChangedMessage>
     {
         private const string SubscriptionProductId = "com.sydenor.subscription.monthly";
 
@@ -90,10 +91,7 @@ namespace Sydenor.UI.Dashboard
             base.Start();
 
             ShowUser(userManager.GetUser());
-            var careerManager = IoC.Get<CareerManager>();
-            var levelIndex = -1;
-            var mainLevel = careerManager?.GetCurrentLevel(out levelIndex) != null ? careerManager.GetCurrentMainLevel() : null;
-            screen.SetCareerData(mainLevel, levelIndex + 1);
+            ShowCareer();
             if (screen.SportProfileToggleBar != null)
                 screen.SportProfileToggleBar.SelectedIndex = (int)SelectedSportProfile;
             screen.ShowRouteDashboard(true);
@@ -102,6 +100,20 @@ namespace Sydenor.UI.Dashboard
         }
 
         public void Handle(UserRefreshedMessage message) => ShowUser(message.User);
+
+        public void Handle(ChallengesRefreshedMessage message) => RouteDashboardController.SetChallenges(message.Challenges);
+
+        /// <summary>
+        /// Without the career levels (their fetch failed) the card keeps what it shows: asking for the
+        /// level would fetch them once more.
+        /// </summary>
+        public void Handle(CareerInfoRefreshedMessage message)
+        {
+            if (IoC.Get<CareerManager>()?.GetMainLevels() != null)
+                ShowCareer();
+        }
+
+        public void Handle(CareerLevelChangedMessage message) => ShowCareer();
 
         public float GetUIScale() => userManager.GetSettings().UIScale;
 
@@ -308,6 +320,17 @@ namespace Sydenor.UI.Dashboard
         }
 
         /// <summary>
+        /// The user card's career level; hidden while the career is not known.
+        /// </summary>
+        private void ShowCareer()
+        {
+            var careerManager = IoC.Get<CareerManager>();
+            var levelIndex = -1;
+            var mainLevel = careerManager?.GetCurrentLevel(out levelIndex) != null ? careerManager.GetCurrentMainLevel() : null;
+            screen.SetCareerData(mainLevel, levelIndex + 1);
+        }
+
+        /// <summary>
         /// The sport's riders tile, its selected route and the recommended routes of the sport.
         /// </summary>
         private async void ShowSportProfileRoutes()
@@ -343,8 +366,9 @@ namespace Sydenor.UI.Dashboard
         /// <summary>
         /// Fetches what a ride needs under the waiting indicator, which cancels it: the route's detail
         /// (the stored one without a connection) and, but for the tutorial, the multiplayer server and,
-        /// with partners, the rides of the route's chosen virtual partners (cycling); a part not
-        /// loaded is left out. False when cancelled or without the route.
+        /// with partners, the rides of the route's chosen virtual partners (cycling), in a race the
+        /// route's best split times; a part not loaded is left out. False when cancelled or without
+        /// the route.
         /// </summary>
         private async Task<bool> FetchRide(int routeId, TrainingScreenSettings settings, bool partners)
         {
@@ -359,6 +383,8 @@ namespace Sydenor.UI.Dashboard
                 foreach (var partner in routeManager.LoadChosenVirtualPartners(routeId))
                     settings.VirtualPartners[partner] = await Fetch(() => RouteManager.GetVirtualPartnerActivity(partner.ActivityId));
             }
+            if (settings.RaceMode)
+                settings.SplitResults = await Fetch(() => new ApiOperationGetRouteSplitResults(routeId).SendAsync());
 
             if (IsDestroyed || cancellation.IsCancellationRequested)
                 return false;

@@ -9,6 +9,7 @@ using Sydenor.Backend.Route.Detail;
 using Sydenor.Backend.Route.Info;
 using Sydenor.Backend.Route.Recommendation;
 using Sydenor.Backend.User.Settings;
+using Sydenor.UI.Factories;
 
 namespace Sydenor.UI.Dashboard
 {
@@ -36,6 +37,7 @@ namespace Sydenor.UI.Dashboard
         {
             view.RouteDetailView.FavouriteChanged = SetFavourite;
             view.RouteDetailView.RatingChanged = rating => Send(routeManager.RateRoute(route.Id, rating));
+            ((Challenge.ChallengesView)view.ChallengesView).JoinAction = JoinChallenge;
         }
 
         public void SetSportProfile(SportProfile sportProfile)
@@ -88,6 +90,28 @@ namespace Sydenor.UI.Dashboard
 
             if (tile != null)
                 tile.SetRidersCount(riders, partners);
+        }
+
+        /// <summary>
+        /// Signs the user up; the list fetched again after it (ChallengesRefreshedMessage) shows the
+        /// sign-up and the riders. A refused sign-up (a challenge that is over) shows an error.
+        /// </summary>
+        private async void JoinChallenge(ChallengeData challenge)
+        {
+            var challenges = IoC.Get<IChallengeManager>();
+            try
+            {
+                await challenges.Register(challenge.Id);
+            }
+            catch (Exception e)
+            {
+                log.Warn($"Challenge {challenge.Id} not joined: {e.Message}");
+                FlashMessageFactory.CreateError(I18n.Dashboard.Get("challengeJoinFailed")).Show();
+                return;
+            }
+
+            // The registration expired the stored list: reading it fetches it again.
+            challenges.GetChallenges();
         }
 
         private void SetFavourite(bool favourite)

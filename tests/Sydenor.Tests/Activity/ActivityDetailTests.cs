@@ -70,7 +70,7 @@ namespace Sydenor.Tests.Activity
             var userId = IoC.Get<ILoginManager>().LoggedUserId;
             lock (TestApp.Server.Lock)
             {
-                var stored = TestApp.Server.Array("activities").Single();
+                var stored = TestApp.Server.Array("activities").Single(a => (int)a["UserId"] == userId);
                 Assert.Equal(6001, (int)stored["Id"]);
                 Assert.Equal(userId, (int)stored["UserId"]);
                 Assert.Equal(ActivityScene.RouteId, (int)stored["RouteId"]);
@@ -107,7 +107,7 @@ namespace Sydenor.Tests.Activity
             card.ActionButton.OnClick.Invoke();
             ActivityScene.WaitForLabel(card, "infoTextLabel", "The activity was uploaded.");
             lock (TestApp.Server.Lock)
-                Assert.Single(TestApp.Server.Array("activities"));
+                Assert.Single(TestApp.Server.Array("activities"), a => (int)a["Id"] > 6000);
         }
     }
 }

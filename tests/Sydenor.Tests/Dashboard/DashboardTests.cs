@@ -31,6 +31,9 @@ namespace Sydenor.Tests.Dashboard
             screen.GetComponentInChildren<VirtualPartnersFilterView>().SearchInput.Text = "car";
             DashboardScene.Press(screen, "SearchButton");
             Assert.True(EngineLoop.RunUntil(() => Names(available).SequenceEqual(new[] { "carla" })));
+            DashboardScene.Press(screen, "DescendingButton");
+            Assert.True(EngineLoop.RunUntil(() => TestApp.Server.Requests.Contains("GET /api/route/virtualpartners?routeid=78174&limit=100&offset=0&username=car&sortusername=desc")));
+            Assert.True(EngineLoop.RunUntil(() => Names(available).SequenceEqual(new[] { "carla" })));
             DashboardScene.Press(available, "VirtualPartnerCard0");
             Assert.True(EngineLoop.RunUntil(() => Names(screen.transform.Find("selectedPartnersList")).SequenceEqual(new[] { "carla" })));
 

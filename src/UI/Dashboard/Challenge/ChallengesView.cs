@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRia.UI;
@@ -9,13 +10,16 @@ using UnityEngine;
 namespace Sydenor.UI.Dashboard.Challenge
 {
     /// <summary>
-    /// The challenges that are not over, a card each with the logo, the title and the riders in it.
+    /// The challenges that are not over, a card each with the logo, the title and the riders in it,
+    /// and either the user's sign-up or a button to join.
     /// </summary>
     public class ChallengesView : UIView
     {
         protected const float CardHeight = 64;
 
         protected readonly List<UIView> cards = new List<UIView>();
+
+        public Action<ChallengeData> JoinAction { private get; set; }
 
         public void SetChallenges(IEnumerable<ChallengeData> challenges)
         {
@@ -39,6 +43,22 @@ namespace Sydenor.UI.Dashboard.Challenge
                 riders.Color = Colors.LightGray;
                 riders.TrimSize();
                 riders.Layout(0, 1, 0, 1, 64, 0, 0, 10);
+                if (challenge.IsSigned)
+                {
+                    var joined = LabelFactory.Create(card.transform, I18n.Dashboard.Get("challengeJoinedLabel"), 14);
+                    joined.name = "joinedLabel";
+                    joined.Color = Colors.Green;
+                    joined.TrimSize();
+                    joined.Layout(1, 1, 1, 1, 0, 0, 12, 10);
+                }
+                else
+                {
+                    var join = ButtonFactory.CreateYellow(card.transform, I18n.Dashboard.Get("challengeJoinButton"), null, ButtonSize.Small);
+                    join.name = "JoinButton";
+                    join.SetPreferredWidth();
+                    join.Layout(1, 1, 1, 1, 0, 0, 12, 6);
+                    join.OnClick.AddListener(() => JoinAction?.Invoke(challenge));
+                }
                 cards.Add(card);
             }
             NeedsLayoutChildren = true;

@@ -22,6 +22,7 @@ namespace Sydenor.UI.Dashboard.VirtualPartners
 
         VirtualPartnerOrderType orderType = VirtualPartnerOrderType.Time;
         VirtualPartnerOrder order;
+        string searchedUserName;
 
         RouteManager routeManager;
 
@@ -105,6 +106,7 @@ namespace Sydenor.UI.Dashboard.VirtualPartners
         
         public void Search(string userName)
         {
+            searchedUserName = userName;
             LoadVirtualPartners(0, true, userName);
         }
 
@@ -142,14 +144,14 @@ namespace Sydenor.UI.Dashboard.VirtualPartners
 
         /// <summary>
         /// Pages hold 100 items; page 2 asks for offset 200. newSearch replaces the list instead of
-        /// appending.
+        /// appending. Without a user name the last search's is kept (a new order keeps the search).
         /// </summary>
         async void LoadVirtualPartners(int page, bool newSearch, string userName = null)
         {
             view.SetWaitingIndicator(true);
 
             var data = await RouteManager.GetVirtualPartners(SelectedRouteId, new VirtualPartnerFilter {
-                UserName = userName,
+                UserName = userName ?? searchedUserName,
                 SortUserName = GetNameOrder(),
                 SortDuration = GetTimeOrder()
             }, 100, page * 100);
