@@ -102,6 +102,6 @@ namespace ApiServer
         }
 
         /// <summary>0 for a missing value and for one that is no number (a sample without a value is sent as "NaN").</summary>
-        public static double Number(JsonNode value) => value?.GetValueKind() == JsonValueKind.Number ? (double)value : 0;
+        public static double Number(JsonNode value) => value?.GetValueKind() == JsonValueKind.Number ? value.Deserialize<double>() : 0;
     }
 }

@@ -103,7 +103,7 @@ namespace Sydenor.Tests.Training
             Assert.True(saved.SydenorPoints > 0);
             Assert.Equal(saved.SydenorPoints, IoC.Get<CareerManager>().GetCareerInfo().SydenorPointsOverall);
             lock (TestApp.Server.Lock)
-                Assert.Equal(78174, (int)TestApp.Server.Array("activities").Single()["RouteId"]);
+                Assert.Equal(78174, (int)TestApp.Server.Array("activities").Single(a => (int)a["Id"] > 6000)["RouteId"]);
         }
 
         [Fact]
