@@ -74,6 +74,7 @@ namespace Sydenor.Backend.Route
                 Rating = JsonConvertor.GetDouble(json, "rating", default(double)),
                 IsFavourite = JsonConvertor.GetBool(json, "isfavourite", default(bool)),
                 HasVideo = JsonConvertor.GetBool(json, "hasvideo", default(bool)),
+                SupportsAr = JsonConvertor.GetBool(json, "supportsar", default(bool)),
                 SuitableForCycling = JsonConvertor.GetBool(json, "suitableforcycling", default(bool)),
                 SuitableForRunning = JsonConvertor.GetBool(json, "suitableforrunning", default(bool)),
                 Videos = json.TryGetValue("videos", out var videos) && videos is IList<object> list

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Sydenor.Scenes.Training
 {
     /// <summary>
-    /// The route's downloaded video behind the training screen: the FFmpeg player, kept by
+    /// The route's video, downloaded or streamed, behind the training screen: the FFmpeg player, kept by
     /// VideoPlayerControl a few metres behind the followed rider, and the camera that draws the
     /// video's layer (9), off until the screen shows the video.
     /// </summary>
@@ -25,10 +25,7 @@ namespace Sydenor.Scenes.Training
 
         public VideoPlayerControl VideoPlayerControl { get; private set; }
 
-        /// <summary>
-        /// Only downloaded videos are played.
-        /// </summary>
-        public VideoSource VideoSource => VideoSource.Downloaded;
+        public VideoSource VideoSource { get; private set; }
 
         /// <summary>
         /// The first picture is decoded.
@@ -49,11 +46,12 @@ namespace Sydenor.Scenes.Training
         private double RiderDistance => rider?.RouteDistance ?? 0;
 
         /// <summary>
-        /// A controller on a new object playing the video file, in step with the rider by the sync.
+        /// A controller on a new object playing the video file or address, in step with the rider by the sync.
         /// </summary>
-        public static TrainingVideoController Create(string file, IVideoSync sync)
+        public static TrainingVideoController Create(string file, IVideoSync sync, VideoSource source)
         {
             var video = new GameObject("TrainingVideo").AddComponent<TrainingVideoController>();
+            video.VideoSource = source;
             video.player = video.gameObject.AddComponent<FFmpegPlayer>();
             video.VideoPlayerControl = new VideoPlayerControl
             {

@@ -15,6 +15,7 @@ using Sydenor.Backend.Network;
 using Sydenor.Backend.Route;
 using Sydenor.Backend.Route.Detail;
 using Sydenor.Backend.Route.Info;
+using Sydenor.Backend.Route.Video;
 using Sydenor.Backend.Route.VirtualPartner;
 using Sydenor.Backend.Settings;
 using Sydenor.Backend.User;
@@ -342,7 +343,7 @@ namespace Sydenor.UI.Dashboard
 
         /// <summary>
         /// Fetches what a ride needs under the waiting indicator, which cancels it: the route's detail
-        /// (the stored one without a connection) and, but for the tutorial, the multiplayer server and,
+        /// (the stored one without a connection), an AR route's AR data and, but for the tutorial, the multiplayer server and,
         /// with partners, the rides of the route's chosen virtual partners (cycling); a part not
         /// loaded is left out. False when cancelled or without the route.
         /// </summary>
@@ -353,6 +354,8 @@ namespace Sydenor.UI.Dashboard
             settings.Route = await Fetch(() => routeManager.GetFreshRouteDetailAsync(routeId, cancellation.Token)) ?? routeManager.GetRouteDetail(routeId);
             if (!settings.TutorialMode)
                 settings.MultiplayerServerInfo = await Fetch(() => new ApiOperationMultiplayerServerInfo(routeId).SendAsync());
+            if (settings.Route?.SupportsAr == true)
+                settings.ArData = await Fetch(() => IoC.Get<RouteVideoManager>().GetARDataAsync(routeId));
             if (partners && !settings.TutorialMode && SelectedSportProfile == SportProfile.Cycling)
             {
                 settings.VirtualPartners = new Dictionary<VirtualPartnerData, ActivityApiData>();

@@ -16,13 +16,14 @@ using Sydenor.Backend.User;
 using Sydenor.Backend.User.Settings;
 using Sydenor.Scenes.Training;
 using Sydenor.UI.Common.Screens;
+using Sydenor.UI.Video;
 using UnityEngine;
 
 namespace Sydenor.UI.Training
 {
     /// <summary>
     /// The life of a ride on a training screen. Initialize makes the training (InitTraining), its
-    /// moving checker, the route video when downloaded and the AR over it. Start, Pause, Resume and
+    /// moving checker, the route video (downloaded, else streamed) and the AR over it. Start, Pause, Resume and
     /// Finish change the training's state, each once, and run their Do*. The moving checker starts
     /// the ride (TryAutoStartTraining), pauses it when the rider stops (CheckAndPerformAutoPause,
     /// once a stop) and resumes an automatic pause when the rider moves again (OnMovingChanged).
@@ -68,10 +69,9 @@ namespace Sydenor.UI.Training
         protected RouteDetailData RouteData => settings.Route;
 
         /// <summary>
-        /// The route's AR riders' data; null for none, as for every route while nothing in this cut of
-        /// the app downloads the routes' AR data.
+        /// The route's AR riders' data, fetched with the ride; null for none.
         /// </summary>
-        protected ARData ArData { get; private set; }
+        protected ARData ArData => settings.ArData;
 
         /// <summary>
         /// The user's sport, known from Awake on.
@@ -149,18 +149,21 @@ namespace Sydenor.UI.Training
         protected abstract void InitMovingChekcer();
 
         /// <summary>
-        /// The route's video when it is downloaded and the route has its video points.
+        /// The route's video when the route has its video points: the downloaded file, else streamed
+        /// from the CDN.
         /// </summary>
         protected virtual void InitVideo()
         {
             var videos = IoC.Get<RouteVideoManager>();
             var info = videos.GetVideoInfo(RouteData.Id);
-            if (info == null || videos.GetVideoDownloadStatus(RouteData.Id) != RouteVideoDownloadStatus.Done || RouteData.VideoPoints.Count < 2)
+            if (RouteData.VideoPoints.Count < 2)
                 return;
 
-            var file = videos.GetFile(info);
+            var file = info == null || videos.GetVideoDownloadStatus(RouteData.Id) != RouteVideoDownloadStatus.Done ? null : videos.GetFile(info);
             if (File.Exists(file))
-                video = TrainingVideoController.Create(file, new VideoPointsSync(RouteData.VideoPoints));
+                video = TrainingVideoController.Create(file, new VideoPointsSync(RouteData.VideoPoints), VideoSource.Downloaded);
+            else if (videos.GetStreamUrl(RouteData) is string url)
+                video = TrainingVideoController.Create(url, new VideoPointsSync(RouteData.VideoPoints), VideoSource.Stream);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PeldaRia.AR;
 using Sydenor.Backend.Activity;
 using Sydenor.Backend.Event;
 using Sydenor.Backend.Network;
@@ -41,5 +42,10 @@ namespace Sydenor.UI.Training
         /// Null without a multiplayer server.
         /// </summary>
         public MultiplayerServerInfo MultiplayerServerInfo;
+
+        /// <summary>
+        /// The AR route's AR data; null for none.
+        /// </summary>
+        public ARData ArData;
     }
 }

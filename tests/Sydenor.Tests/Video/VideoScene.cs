@@ -77,7 +77,7 @@ namespace Sydenor.Tests.Video
         /// The number the picture shows: four stripes of base-8 digits, luma 16 + 28 x digit (RGB 255/219 x 28 x digit).
         /// </summary>
         public static int Shown(FFmpegPlayer player) =>
-            Enumerable.Range(0, 4).Aggregate(0, (n, i) => n * 8 + (int)Math.Round(Picture(player).GetPixel(8 + 16 * i, 16).r * 219 / 28));
+            Enumerable.Range(0, 4).Aggregate(0, (n, i) => n * 8 + (int)Math.Round(Picture(player).GetPixel((2 * i + 1) * Picture(player).width / 8, 16).r * 219 / 28));
 
         /// <summary>
         /// Runs frames until the picture shows the frame.

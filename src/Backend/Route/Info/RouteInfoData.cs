@@ -58,6 +58,11 @@ namespace Sydenor.Backend.Route.Info
 
         public bool HasVideo;
 
+        /// <summary>
+        /// The route has AR data: riders and objects over its video.
+        /// </summary>
+        public bool SupportsAr;
+
         public bool SuitableForCycling;
         public bool SuitableForRunning;
 

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using Caliburn.Micro;
 using JetBrains.Annotations;
+using PeldaRia.AR;
 using PeldaRia.Utils;
 using Sydenor.Backend.Http;
 using Sydenor.Backend.Http.RequestManager;
@@ -22,6 +25,7 @@ namespace Sydenor.Backend.Route.Video
     /// Route videos kept for offline riding, one a route: downloaded from the CDN into the large-data
     /// folder (videos/&lt;route id&gt;/), paused with the downloaded part kept, resumed, cancelled and
     /// deleted. The list of videos is stored, so a paused download can be resumed after a restart.
+    /// An AR route's AR data is downloaded with its video and kept beside it.
     /// </summary>
     [UsedImplicitly]
     public class RouteVideoManager
@@ -163,18 +167,54 @@ namespace Sydenor.Backend.Route.Video
         public string GetFile(RouteVideoInfo info) =>
             System.IO.Path.Combine(AppConfig.LargeDataDir, VideosKey, info.RouteId.ToString(), System.IO.Path.GetFileName(info.Path));
 
+        /// <summary>
+        /// The address to stream the route's video from, in the quality the user prefers (the best one
+        /// not above it, else the lowest); null for a route without a video.
+        /// </summary>
+        public string GetStreamUrl(RouteInfoData route)
+        {
+            var preferred = IoC.Get<AppSettingsManager>().Load()?.VideoQuality ?? AppSettingsData.DefaultVideoQuality;
+            var videos = route.Videos.OrderBy(v => v.Quality).ToList();
+            var video = videos.LastOrDefault(v => v.Quality <= preferred) ?? videos.FirstOrDefault();
+            return video == null ? null : CdnUrl(video.Path);
+        }
+
+        /// <summary>
+        /// The route's AR data: the file beside its downloaded video, else fetched from the CDN; null
+        /// when the CDN has none.
+        /// </summary>
+        public async Task<ARData> GetARDataAsync(int routeId)
+        {
+            if (File.Exists(GetARDataFile(routeId)))
+                return ARData.LoadFromFile(GetARDataFile(routeId));
+
+            var request = new HttpRequestOperation(new HttpRequestMessage(HttpMethod.Get, CdnUrl(ARDataPath(routeId))));
+            using var response = await IoC.Get<HttpRequestManager>().AddOperation(request, QueueId.Main);
+            return response.IsSuccessStatusCode ? ARData.LoadFromByteData(await response.Content.ReadAsByteArrayAsync()) : null;
+        }
+
+        private static string CdnUrl(string path) => AppConfig.CdnUrl.TrimEnd('/') + "/" + path;
+
+        private static string ARDataPath(int routeId) => $"routes/{routeId}/ar/ardata.json.gz";
+
+        private static string GetARDataFile(int routeId) =>
+            System.IO.Path.Combine(AppConfig.LargeDataDir, VideosKey, routeId.ToString(), System.IO.Path.GetFileName(ARDataPath(routeId)));
+
         private List<RouteVideoInfo> Videos => videos ??= storage.LoadJson<List<RouteVideoInfo>>(VideosKey) ?? new List<RouteVideoInfo>();
 
         private async Task DownloadAsync(RouteVideoInfo info, bool resume)
         {
             var download = new Download();
-            download.Downloader = new DownloaderToFile(AppConfig.CdnUrl.TrimEnd('/') + "/" + info.Path, GetFile(info))
+            download.Downloader = new DownloaderToFile(CdnUrl(info.Path), GetFile(info))
             {
                 Resume = resume,
                 CancellationToken = download.Cancellation.Token,
             };
             downloads[info.RouteId] = download;
             var result = await download.Downloader.DownloadAsync(QueueId.ServiceRequests);
+            if (result.Status == DownloaderResultStatus.Downloaded && download.Status == RouteVideoDownloadStatus.Running
+                && IoC.Get<RouteManager>().GetRouteDetail(info.RouteId)?.SupportsAr == true)
+                await new DownloaderToFile(CdnUrl(ARDataPath(info.RouteId)), GetARDataFile(info.RouteId)).DownloadAsync(QueueId.ServiceRequests);
             downloads.Remove(info.RouteId);
 
             if (download.Status == RouteVideoDownloadStatus.Cancelling)
@@ -197,6 +237,7 @@ namespace Sydenor.Backend.Route.Video
 
             FileUtils.DeleteFile(GetFile(info));
             FileUtils.DeleteFile(GetFile(info) + ".part");
+            FileUtils.DeleteFile(GetARDataFile(routeId));
             Videos.Remove(info);
             Save();
         }

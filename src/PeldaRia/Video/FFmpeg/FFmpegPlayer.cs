@@ -228,7 +228,9 @@ namespace PeldaRia.Video.FFmpeg
 			while (stopped)
 				Thread.Sleep(1);
 
-			if (string.IsNullOrEmpty(videoUrlToDecode))
+			// StopVideo clears the field on the main thread, also while a stream is still opening.
+			var url = videoUrlToDecode;
+			if (string.IsNullOrEmpty(url))
 				return;
 
 			hwdeviceLoaded = GetHWDevice();
@@ -236,7 +238,7 @@ namespace PeldaRia.Video.FFmpeg
 			try
 			{
 				log.Info($"loading hwdecoder:{hwdeviceLoaded}...");
-				vsd = new VideoStreamDecoder(videoUrlToDecode, hwdeviceLoaded);
+				vsd = new VideoStreamDecoder(url, hwdeviceLoaded);
 				log.Info($"loaded hwdecoder:{hwdeviceLoaded} video size w:{vsd.FrameSize.x} h:{vsd.FrameSize.y}");
 			}
 			catch (Exception ex)
@@ -253,7 +255,7 @@ namespace PeldaRia.Video.FFmpeg
 				{
 					hwdeviceLoaded = AVHWDeviceType.AV_HWDEVICE_TYPE_NONE;
 					log.Info($"loading hwdecoder without hw acceleration...");
-					vsd = new VideoStreamDecoder(videoUrlToDecode, hwdeviceLoaded);
+					vsd = new VideoStreamDecoder(url, hwdeviceLoaded);
 					log.Info($"loaded hwdecoder:{hwdeviceLoaded} video size w:{vsd.FrameSize.x} h:{vsd.FrameSize.y}");
 				}
 				catch (Exception ex)
@@ -277,7 +279,8 @@ namespace PeldaRia.Video.FFmpeg
 				Decode();
 
 			vsd.Dispose();
-			vfc.Dispose();
+			// No converter when no frame was ever decoded (a file cut short).
+			vfc?.Dispose();
 			vsd = null;
 			vfc = null;
 			// Clearing stopped is what lets a waiting new decoding thread go ahead.
