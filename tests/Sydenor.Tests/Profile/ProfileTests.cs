@@ -134,7 +134,7 @@ namespace Sydenor.Tests.Profile
         [Fact]
         public void TheAppearanceSlidersRecolourTheModelAndOnlySaveChangesTheUsersLook()
         {
-            var profile = Open((user, id) => user["JerseyColor"] = "#0000FF");
+            var profile = Open((user, id) => user["JerseyColor"] = "#FFFFFF");
             var card = profile.GetComponentInChildren<RenderedRiderModelView>();
 
             foreach (var save in new[] { false, true })
@@ -143,17 +143,19 @@ namespace Sydenor.Tests.Profile
                 var screen = StartScene.WaitFor<ModelSetupScreenBase>();
                 EngineLoop.Frame();
                 var model = screen.GetComponentInChildren<RenderedRiderModelView>();
-                Assert.Equal("#0000FF", ColorUtils.ToHex(model.JerseyColor));
+                Assert.Equal("#FFFFFF", ColorUtils.ToHex(model.JerseyColor));
                 Find<UIColorSlider>(screen, "skinColorSlider").Value = 1f;
-                Find<UIColorSlider>(screen, "jerseyColorSlider").Value = 0f;
-                Assert.Equal(("#5C3D2B", "#FF0000"), (ColorUtils.ToHex(model.SkinColor), ColorUtils.ToHex(model.JerseyColor)));
+                // The jersey's white is on no slider position: saved untouched, it stays.
+                if (!save)
+                    Find<UIColorSlider>(screen, "jerseyColorSlider").Value = 0f;
+                Assert.Equal(("#5C3D2B", save ? "#FFFFFF" : "#FF0000"), (ColorUtils.ToHex(model.SkinColor), ColorUtils.ToHex(model.JerseyColor)));
                 Press(screen, save ? "SaveButton" : "BackButton");
                 EngineLoop.Frame();
                 Assert.Same(profile, StartScene.Top);
-                Assert.Equal(save ? ("#5C3D2B", "#FF0000") : ("#FFFFFF", "#0000FF"), (ColorUtils.ToHex(card.SkinColor), ColorUtils.ToHex(card.JerseyColor)));
+                Assert.Equal((save ? "#5C3D2B" : "#FFFFFF", "#FFFFFF"), (ColorUtils.ToHex(card.SkinColor), ColorUtils.ToHex(card.JerseyColor)));
             }
 
-            Assert.True(EngineLoop.RunUntil(() => (string)ServerUser()["SkinColor"] == "#5C3D2B" && (string)ServerUser()["JerseyColor"] == "#FF0000"));
+            Assert.True(EngineLoop.RunUntil(() => (string)ServerUser()["SkinColor"] == "#5C3D2B" && (string)ServerUser()["JerseyColor"] == "#FFFFFF"));
         }
 
         [Fact]

@@ -25,6 +25,9 @@ namespace Sydenor.UI.UserProfile.New
         private UIColorSlider skinColorSlider;
         private UIColorSlider jerseyColorSlider;
         private UIButton saveButton;
+        // What Save stores: the user's own colours until a slider moves.
+        private string skinColor;
+        private string jerseyColor;
 
         public override string DisplayName => I18n.Other.Get("profileAppearanceSettings");
 
@@ -47,9 +50,17 @@ namespace Sydenor.UI.UserProfile.New
             avatarView = Create<AvatarView>(transform);
             avatarView.AppearanceSettingsButton.Hidden = true;
 
-            skinColorSlider = CreateColorSlider("skinColorSlider", avatarView.SetModelSkinColor);
+            skinColorSlider = CreateColorSlider("skinColorSlider", color =>
+            {
+                avatarView.SetModelSkinColor(color);
+                skinColor = ColorUtils.ToHex(color);
+            });
             skinColorSlider.SetGradient(Colors.SkinColors, Colors.SkinColors.Select((color, i) => (float)i / (Colors.SkinColors.Length - 1)).ToArray());
-            jerseyColorSlider = CreateColorSlider("jerseyColorSlider", avatarView.SetModelJerseyColor);
+            jerseyColorSlider = CreateColorSlider("jerseyColorSlider", color =>
+            {
+                avatarView.SetModelJerseyColor(color);
+                jerseyColor = ColorUtils.ToHex(color);
+            });
 
             saveButton = ButtonFactory.Workouts.CreateJonquil(transform, I18n.Other.Get("save"), null, ButtonSize.Plain, ButtonFactory.Workouts.ButtonStyle.Plain);
             saveButton.name = "SaveButton";
@@ -63,6 +74,11 @@ namespace Sydenor.UI.UserProfile.New
             var user = IoC.Get<IUserManager>().GetUser();
             SetColor(skinColorSlider, user.SkinColor);
             SetColor(jerseyColorSlider, user.JerseyColor);
+            // A slider stops on its gradient's colours only: the model keeps the user's own.
+            skinColor = user.SkinColor;
+            jerseyColor = user.JerseyColor;
+            avatarView.SetModelSkinColor(ColorUtils.FromHex(skinColor));
+            avatarView.SetModelJerseyColor(ColorUtils.FromHex(jerseyColor));
         }
 
         private UIColorSlider CreateColorSlider(string name, Action<Color> colorChanged)
@@ -86,8 +102,8 @@ namespace Sydenor.UI.UserProfile.New
         {
             IoC.Get<IUserManager>().Save(user =>
             {
-                user.SkinColor = ColorUtils.ToHex(skinColorSlider.ColorValue);
-                user.JerseyColor = ColorUtils.ToHex(jerseyColorSlider.ColorValue);
+                user.SkinColor = skinColor;
+                user.JerseyColor = jerseyColor;
             });
             Close();
         }
