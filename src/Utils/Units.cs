@@ -32,14 +32,10 @@ namespace Sydenor.Utils
         /// The value and the unit apart: metres or feet below a kilometre or 1000 feet, otherwise
         /// kilometres or miles with one decimal, e.g. ["850", "m"] or ["12.6", "km"].
         /// </summary>
-        public static string[] FormatDistanceParts(double meters, UnitSystem unitSystem)
-        {
-            var english = unitSystem == UnitSystem.English;
-            var small = english ? meters / MetersPerFoot : meters;
-            if (System.Math.Abs(small) < 1000)
-                return new[] { small.ToString("0", CultureInfo.InvariantCulture), english ? "ft" : "m" };
-            return new[] { (english ? meters / MetersPerMile : meters / 1000).ToString("0.0", CultureInfo.InvariantCulture), english ? "mi" : "km" };
-        }
+        public static string[] FormatDistanceParts(double meters, UnitSystem unitSystem) =>
+            (System.Math.Abs(unitSystem == UnitSystem.English ? meters / MetersPerFoot : meters) < 1000
+                ? FormatClimb(meters, unitSystem)
+                : FormatDistance(meters, unitSystem)).Split(' ');
 
         /// <summary>
         /// FormatClimb's value and unit apart, e.g. ["213", "m"].

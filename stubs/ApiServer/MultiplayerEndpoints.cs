@@ -2,7 +2,6 @@
 // clock. A room is a route, a sport and a kind of ride; its riders poll a few times a second with their
 // state and get the others' states and the split results back. A rider silent for 5 s is dropped.
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -37,8 +36,7 @@ namespace ApiServer
         /// "serverClockOffsetSeconds" when a test sets it.
         /// </summary>
         internal static long Now(ServerState state) =>
-            DateTimeOffset.UtcNow.AddSeconds(double.Parse(state.Data["serverClockOffsetSeconds"]?.ToJsonString() ?? "0", CultureInfo.InvariantCulture))
-                .ToUnixTimeMilliseconds();
+            DateTimeOffset.UtcNow.AddSeconds(ActivityEndpoints.Number(state.Data["serverClockOffsetSeconds"])).ToUnixTimeMilliseconds();
 
         /// <summary>
         /// The riders on the route now: those riding in its ride rooms ("route/sport/0"), which Watch shows,

@@ -34,9 +34,6 @@ namespace Sydenor.Backend.Activity
                 Climb = rider.Climb,
                 Work = rider.Work,
                 AveragePower = rider.SamplesBuffers[SydenorAttribute.Power].Average,
-                AverageHeartRate = rider.SamplesBuffers[SydenorAttribute.HeartRate].Average,
-                AverageCadence = rider.SamplesBuffers[SydenorAttribute.Cadence].Average,
-                AverageSpeed = rider.SamplesBuffers[SydenorAttribute.Speed].Average,
                 SydenorPoints = sydenorPoints,
                 Samples = rider.SamplesBuffers.ToDictionary(pair => pair.Key, pair => pair.Value.Samples.ToArray()),
             };

@@ -52,9 +52,6 @@ namespace Sydenor.Backend.Activity
         /// Of the ride's samples; NaN without any.
         /// </summary>
         public double AveragePower;
-        public double AverageHeartRate;
-        public double AverageCadence;
-        public double AverageSpeed;
 
         public int SydenorPoints;
 

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using AiUnity.NLog.Core;
 using Caliburn.Micro;
 using fastJSON;
 using JetBrains.Annotations;
+using PeldaRia.Logging;
 using Sydenor.Backend.Activity;
 using Sydenor.Backend.Category;
 using Sydenor.Backend.Login;
@@ -26,6 +29,7 @@ namespace Sydenor.Backend.Route
   public class RouteManager
   {
     private const string RoutesKey = "routes";
+    private static readonly NLogger log = SydenorLogger.GetLogger();
 
     private readonly IStorageManager storage;
     private readonly ILoginManager loginManager;
@@ -61,6 +65,22 @@ namespace Sydenor.Backend.Route
       var routeDetail = GetRouteDetail(routeId);
       IoC.Get<IEventAggregator>()?.PublishOnUIThread(new RouteDetailRefreshedMessage(routeId, routeDetail));
       return routeDetail;
+    }
+
+    /// <summary>
+    /// The fresh detail, else (without a connection) the stored one.
+    /// </summary>
+    public async Task<RouteDetailData> GetRouteDetailAsync(int routeId)
+    {
+      try
+      {
+        return await GetFreshRouteDetailAsync(routeId, CancellationToken.None);
+      }
+      catch (Exception e)
+      {
+        log.Warn($"Detail of route {routeId} not loaded: {e.Message}");
+        return GetRouteDetail(routeId);
+      }
     }
 
     public Task AddToFavourites(int routeId) => new ApiOperationFavourite(routeId, OperationFavouriteType.Add).SendAsync();

@@ -1,3 +1,4 @@
+using System.Linq;
 using Caliburn.Micro;
 using PeldaRia.UI;
 using PeldaRia.UI.Controller;
@@ -39,10 +40,11 @@ namespace Sydenor.UI.Activity
             var user = IoC.Get<IUserManager>().GetUser();
             var routeManager = IoC.Get<RouteManager>();
             var activities = IoC.Get<IActivityManager>().GetActivities();
+            var routes = activities.Select(a => a.RouteId).Distinct().ToDictionary(id => id, routeManager.GetRouteDetail);
             for (var i = 0; i < activities.Count; i++)
             {
                 var activity = activities[i];
-                var route = routeManager.GetRouteDetail(activity.RouteId);
+                var route = routes[activity.RouteId];
                 var row = ButtonFactory.CreateTransparent(list.Content.transform,
                     $"{activity.StartTimeUtc.ToLocalTime():g}   {route?.RouteInfo.Name ?? activity.Name}   {Units.FormatDistance(activity.Distance, user.UnitSystem)}");
                 row.name = "ActivityRow" + i;

@@ -151,17 +151,7 @@ namespace Sydenor.UI.Dashboard
             RouteDashboardController.SetRoute(route, unitSystem);
             AltitudeChartController?.SetRoute(route);
 
-            RouteDetailData detail;
-            try
-            {
-                detail = await routeManager.GetFreshRouteDetailAsync(route.Id, CancellationToken.None);
-            }
-            catch (Exception e)
-            {
-                log.Warn($"Detail of route {route.Id} not loaded: {e.Message}");
-                detail = routeManager.GetRouteDetail(route.Id);
-            }
-
+            var detail = await routeManager.GetRouteDetailAsync(route.Id);
             if (!IsDestroyed && IsSelected(sport, routeId))
                 RouteDashboardController.SetRouteDetail(detail, unitSystem);
         }

@@ -31,13 +31,13 @@ namespace Sydenor.UI.Login
         }
 
         /// <summary>
-        /// On to the form that sets the account up; only phones have a variant of their own.
+        /// On to the form that sets the account up, the same form on every platform.
         /// </summary>
         protected virtual void Continue()
         {
             var screens = GetComponentInParent<ScreensController>();
             Close();
-            screens.Push(UIScreen.CreateScreen<EditUserProfileScreenBase, EditUserProfileScreenMobile, EditUserProfileScreenMobile, EditUserProfileScreenMobile>());
+            screens.Push(UIRect.Create<EditUserProfileScreenMobile>());
         }
 
         /// <summary>

@@ -6,14 +6,12 @@ namespace Sydenor.UI.Map
 {
     /// <summary>
     /// The map of the ridden route, drawn on its own layer (8) by its camera beside the UI; rides find
-    /// it in the scene and give it their riders, the rider it follows (or the whole route in zoom-out
+    /// it in the scene and give it the rider it follows (or the whole route in zoom-out
     /// mode) and how far it has turned towards the video's view (ZoomToVideoState, 0 map to 1 video).
     /// The route's map data to draw is not part of this cut of the app.
     /// </summary>
     public class RouteMapController : MonoBehaviour
     {
-        private RidersUpdateResolver riders;
-
         /// <summary>
         /// The map of the selected route is drawn (the dashboard then fades its background out).
         /// </summary>
@@ -40,12 +38,10 @@ namespace Sydenor.UI.Map
 
         public void Initialize(RidersUpdateResolver riders, BaseTrainingScreen screen)
         {
-            this.riders = riders;
         }
 
         public void DeInitialize()
         {
-            riders = null;
             FollowedRider = null;
         }
     }

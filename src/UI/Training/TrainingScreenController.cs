@@ -531,10 +531,13 @@ namespace Sydenor.UI.Training
 
             if (OnlineRaceMode)
             {
-                var place = splitsChecker?.FinishSplitResults?.OrderBy(r => r.Time).ToList().FindIndex(r => r.UserId == watcher.UserId) ?? -1;
-                if (watcher.IsAtFinish && place != -1)
+                if (watcher.IsAtFinish)
                 {
-                    return place + 1;
+                    var place = splitsChecker?.FinishSplitResults?.OrderBy(r => r.Time).ToList().FindIndex(r => r.UserId == watcher.UserId) ?? -1;
+                    if (place != -1)
+                    {
+                        return place + 1;
+                    }
                 }
 
                 return 1 + ridersToSearch.Count(r => !r.IsAtFinish && r.RouteDistance > watcher.RouteDistance) +

@@ -50,17 +50,9 @@ namespace Sydenor.UI.UserProfile.New
             avatarView = Create<AvatarView>(transform);
             avatarView.AppearanceSettingsButton.Hidden = true;
 
-            skinColorSlider = CreateColorSlider("skinColorSlider", color =>
-            {
-                avatarView.SetModelSkinColor(color);
-                skinColor = ColorUtils.ToHex(color);
-            });
+            skinColorSlider = CreateColorSlider("skinColorSlider");
             skinColorSlider.SetGradient(Colors.SkinColors, Colors.SkinColors.Select((color, i) => (float)i / (Colors.SkinColors.Length - 1)).ToArray());
-            jerseyColorSlider = CreateColorSlider("jerseyColorSlider", color =>
-            {
-                avatarView.SetModelJerseyColor(color);
-                jerseyColor = ColorUtils.ToHex(color);
-            });
+            jerseyColorSlider = CreateColorSlider("jerseyColorSlider");
 
             saveButton = ButtonFactory.Workouts.CreateJonquil(transform, I18n.Other.Get("save"), null, ButtonSize.Plain, ButtonFactory.Workouts.ButtonStyle.Plain);
             saveButton.name = "SaveButton";
@@ -72,30 +64,39 @@ namespace Sydenor.UI.UserProfile.New
             base.Start();
 
             var user = IoC.Get<IUserManager>().GetUser();
-            SetColor(skinColorSlider, user.SkinColor);
-            SetColor(jerseyColorSlider, user.JerseyColor);
-            // A slider stops on its gradient's colours only: the model keeps the user's own.
             skinColor = user.SkinColor;
             jerseyColor = user.JerseyColor;
-            avatarView.SetModelSkinColor(ColorUtils.FromHex(skinColor));
-            avatarView.SetModelJerseyColor(ColorUtils.FromHex(jerseyColor));
+            SetColor(skinColorSlider, skinColor, color =>
+            {
+                avatarView.SetModelSkinColor(color);
+                skinColor = ColorUtils.ToHex(color);
+            });
+            SetColor(jerseyColorSlider, jerseyColor, color =>
+            {
+                avatarView.SetModelJerseyColor(color);
+                jerseyColor = ColorUtils.ToHex(color);
+            });
         }
 
-        private UIColorSlider CreateColorSlider(string name, Action<Color> colorChanged)
+        private UIColorSlider CreateColorSlider(string name)
         {
             var slider = Create<UIColorSlider>(transform, name);
             slider.Size = new Vector2(640f, 40f);
             slider.HandleSize = 40f;
             slider.BackgroundThickness = 16f;
-            slider.ColorChanged = colorChanged;
             return slider;
         }
 
-        private static void SetColor(UIColorSlider slider, string hex)
+        /// <summary>
+        /// A slider stops on its gradient's colours only: it follows the colour as it can, and the
+        /// model and Save keep the user's own until the slider moves.
+        /// </summary>
+        private static void SetColor(UIColorSlider slider, string hex, Action<Color> colorChanged)
         {
             // The slider has its gradient, and so can take a colour, after its first layout.
             slider.LayoutChildrenIfNeeded();
             slider.ColorValue = ColorUtils.FromHex(hex);
+            slider.ColorChanged = colorChanged;
         }
 
         private void Save()

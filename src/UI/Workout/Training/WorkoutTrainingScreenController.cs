@@ -168,7 +168,7 @@ namespace Sydenor.UI.Workout.Training
 
         private void UpdateSydenorPoints()
         {
-            var points = CareerHelper.RoundSydenorPoints(training.CareerSession?.SydenorPoints ?? 0);
+            var points = RoundedSydenorPoints;
             if (points == lastSydenorPoints)
                 return;
 

@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -44,8 +43,8 @@ namespace Sydenor.UI.Workout.WorkoutDetail
             base.Start();
             screen.SetWorkout(Workout);
             screen.ShowLoadingIndicator();
-            selectedRoute = await LoadRoute(userManager.GetSettings().GetSelectedRouteId(SportProfile.Cycling));
-            recommendedRoute = await LoadRoute(Workout.RouteId);
+            selectedRoute = await routeManager.GetRouteDetailAsync(userManager.GetSettings().GetSelectedRouteId(SportProfile.Cycling));
+            recommendedRoute = await routeManager.GetRouteDetailAsync(Workout.RouteId);
             if (IsDestroyed)
                 return;
 
@@ -73,19 +72,6 @@ namespace Sydenor.UI.Workout.WorkoutDetail
             var training = UIRect.Create<WorkoutTrainingScreen>();
             training.Controller.Initialize(Workout, new TrainingScreenSettings { Route = chosenRoute });
             ScreensController.Push(training);
-        }
-
-        private async Task<RouteDetailData> LoadRoute(int routeId)
-        {
-            try
-            {
-                return await routeManager.GetFreshRouteDetailAsync(routeId, CancellationToken.None);
-            }
-            catch (Exception e)
-            {
-                log.Warn($"Detail of route {routeId} not loaded: {e.Message}");
-                return routeManager.GetRouteDetail(routeId);
-            }
         }
     }
 }
