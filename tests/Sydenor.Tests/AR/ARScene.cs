@@ -46,17 +46,8 @@ namespace Sydenor.Tests.AR
         public static TrainingARController Controller(ARData data, VideoPlayer player, RouteTraining training = null)
         {
             var controller = new GameObject("AR").AddComponent<TrainingARController>();
-            if (training == null)
-                controller.Initialize(data, Sync(), player);
-            else
-                controller.Initialize(data, Sync(), player, training);
+            controller.Initialize(data, Sync(), player, training);
             return controller;
-        }
-
-        public static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++)
-                EngineLoop.Frame();
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using PeldaRia.AR;
 using PeldaRia.AR.Objects;
 using Sydenor.Backend.Training.Riders;
 using Sydenor.Tests.Profile;
+using Sydenor.Tests.Training;
 using Sydenor.UI.Common.Models;
 using UnityEngine;
 using Xunit;
@@ -67,7 +68,7 @@ namespace Sydenor.Tests.AR
             var riders = training.AllRiders.ToList();
             riders.ForEach(r => r.RouteDistance = 300);
             var controller = Controller(new ARData { Route = Route() }, new VideoPlayer { CurrentFrame = 290 }, training);
-            Frames(3);
+            TrainingScene.Frames(3);
 
             // The camera 10 m behind: the riders 3 m and 2.3 m right of its line, on the ground.
             var models = riders.Select(r => Rider(controller, r)).ToList();
@@ -79,12 +80,12 @@ namespace Sydenor.Tests.AR
             var ahead = models.Single(m => m.Lane == 1);
             var behind = models.Single(m => m.Lane == 0);
             riders[models.IndexOf(ahead)].RouteDistance = 320;
-            Frames(10);
+            TrainingScene.Frames(10);
             Assert.InRange(ahead.Lane, 0.5f, 0.99f);
             Assert.Equal(-1, ahead.DeltaLane, 3);
             Assert.NotEqual(Quaternion.identity, ahead.transform.rotation);
             Assert.Equal(Quaternion.identity, behind.transform.rotation);
-            Frames(60);
+            TrainingScene.Frames(60);
             Assert.Equal(0, ahead.Lane);
         }
 
@@ -97,18 +98,18 @@ namespace Sydenor.Tests.AR
             var controller = Controller(new ARData { Route = Route(), Objects = new[] { new ARObjectData { Type = ARObjectType.Model, Model = "Models/Signs/Banner", Distance = 200, Scale = Vector3.one } } }, player);
             var banner = controller.GetComponentInChildren<SimpleRendererObject>().GetComponent<MeshRenderer>();
 
-            Frames(2);
+            TrainingScene.Frames(2);
             Assert.False(banner.enabled);
             player.CurrentFrame = 65;
-            Frames(1);
+            TrainingScene.Frames(1);
             Assert.True(banner.enabled);
             Assert.Equal(0.5f, banner.material.color.a, 3);
             Assert.Equal(new Vector3(0, 0, 200), banner.transform.position);
             player.CurrentFrame = 100;
-            Frames(1);
+            TrainingScene.Frames(1);
             Assert.Equal(1, banner.material.color.a);
             player.CurrentFrame = 211;
-            Frames(1);
+            TrainingScene.Frames(1);
             Assert.False(banner.enabled);
         }
 
@@ -119,18 +120,18 @@ namespace Sydenor.Tests.AR
             var training = RideWith();
             var controller = Controller(new ARData { Route = Route() }, new VideoPlayer(), training);
             training.MainRider.Speed = 2;
-            Frames(1);
+            TrainingScene.Frames(1);
             var rider = (RiderRenderer)Rider(controller, training.MainRider);
             var wheels = rider.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Wheel")).ToList();
             Assert.Equal(2, wheels.Count);
 
             // 2 m/s: 720 degrees a second of wheel, at most 6.5 degrees of the 1689.4 a step, 2.77 degrees a frame.
-            Frames(10);
+            TrainingScene.Frames(10);
             Assert.All(wheels, w => Assert.Equal("Sydenor_Wheel_def(Clone)", Assert.Single(w.Cast<Transform>()).name));
             Assert.Equal(27.7, Angle(wheels[0]), 1);
             Assert.Equal(Angle(wheels[0]), Angle(wheels[1]), 3);
             controller.Pause();
-            Frames(10);
+            TrainingScene.Frames(10);
             Assert.Equal(27.7, Angle(wheels[0]), 1);
         }
 
