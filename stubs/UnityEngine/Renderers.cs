@@ -69,15 +69,5 @@ namespace UnityEngine
         public void SetInteger(int id, int value) { }
         public void SetTrigger(int id) { }
         public void Play(string stateName) { state = stateName; }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
-    }
-
-    public readonly struct AnimatorStateInfo
-    {
-        readonly string name;
-
-        internal AnimatorStateInfo(string name) { this.name = name; }
-
-        public bool IsName(string name) => name == this.name;
     }
 }

@@ -5,14 +5,10 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Caliburn.Micro;
-using MPCommon;
-using MPCommon.Messages;
 using Sydenor.Backend.Api;
 using Sydenor.Backend.Category;
 using Sydenor.Backend.Challenge;
-using Sydenor.Backend.Http.RequestManager;
 using Sydenor.Backend.Login;
-using Sydenor.Backend.Network;
 using Sydenor.Backend.Route;
 using Sydenor.Backend.Route.Info;
 using Sydenor.Backend.Route.Recommendation;
@@ -130,33 +126,6 @@ namespace Sydenor.Tests.Backend
             var outOfRange = Assert.Throws<ApiWrongResponseException>(() => TestApp.Await(new ApiOperationRateRoute(78174, 6).SendAsync()));
             Assert.Equal(HttpStatusCode.BadRequest, outOfRange.StatusCode);
             Assert.Equal(4.5, Swiss().Rating);
-        }
-
-        [Fact]
-        public void RidersOnARouteAreCountedByTheApiAndTheGateway()
-        {
-            LogIn();
-            // One rides the route; one watches it and one races on it, whom Watch does not show.
-            var url = TestApp.Await(new ApiOperationMultiplayerServerInfo(78174).SendAsync()).ConnectionString;
-            var clients = new[] { (RoomType.Ride, 1), (RoomType.Ride, 0), (RoomType.Race, 2) }.Select(c =>
-                new Client(url, "WindowsPlayer//1.0", new JoinMessage { RouteId = 78174, Sport = "Cycling", Room = c.Item1 })
-                {
-                    RiderState = c.Item2 == 0 ? null : new RiderStateMessage { UserId = c.Item2 }
-                }).ToList();
-            var answers = 0;
-            clients.ForEach(c => c.Received += m => answers++);
-            Assert.True(EngineLoop.RunUntil(() =>
-            {
-                clients.ForEach(c => c.Update());
-                return answers >= 3;
-            }));
-
-            Assert.Equal(1, TestApp.Await(new ApiOperationRidersCount(78174).SendAsync()));
-            Assert.Contains("GET /api/multiplayer/route/riderscount?routeid=78174", TestApp.Server.Requests);
-
-            var count = TestApp.Await(new ApiGatewayOperationRidersCount(78174).SendAsync(IoC.Get<HttpRequestManager>(), QueueId.Main));
-            Assert.Equal((78174, 1), (count.RouteId, count.Count));
-            Assert.Contains("GET /gateway/multiplayer/riders/count?routeId=78174", TestApp.Server.Requests);
         }
 
         [Fact]

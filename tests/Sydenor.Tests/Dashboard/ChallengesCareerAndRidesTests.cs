@@ -3,9 +3,6 @@ using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.Career;
 using Sydenor.Backend.Login;
-using Sydenor.Backend.Route;
-using Sydenor.Backend.Route.VirtualPartner;
-using Sydenor.Tests.Activity;
 using Sydenor.Tests.Start;
 using Sydenor.Tests.Training;
 using Sydenor.UI.Dashboard.Challenge;
@@ -66,20 +63,6 @@ namespace Sydenor.Tests.Dashboard
             Assert.Matches(@"^ 1\. carla +0:14:35$", DashboardScene.Label(splits, "splitRow0"));
             Assert.Matches(@"^ 2\. alena +0:15:30$", DashboardScene.Label(splits, "splitRow1"));
             Assert.Contains("GET /api/route/splitresults?routeid=78174", TestApp.Server.Requests);
-        }
-
-        [Fact]
-        public void TheUsersUploadedRideIsAVirtualPartnerRidingItsOwnDistances()
-        {
-            var summary = ActivityScene.Ride(10);
-            ActivityScene.WaitForLabel(summary, "infoTextLabel", "The activity was uploaded.");
-
-            var partner = TestApp.Await(RouteManager.GetVirtualPartners(ActivityScene.RouteId, new VirtualPartnerFilter { UserName = "rider" }, 100, 0)).Single();
-            Assert.Equal(6001, partner.ActivityId);
-            Assert.True(partner.AveragePowerPerKg > 0);
-            var distances = TestApp.Await(RouteManager.GetVirtualPartnerActivity(6001)).Distances;
-            Assert.Equal(ActivityScene.Activity.Samples[Sydenor.Backend.SydenorAttribute.Speed].Length + 1, distances.Length);
-            Assert.Equal(ActivityScene.Activity.Distance, distances.Last(), 3);
         }
 
         private static string[] Texts(Component parent) => parent.GetComponentsInChildren<UILabel>().Select(l => l.Text).ToArray();

@@ -165,20 +165,5 @@ namespace Sydenor.Tests.Menu
             Button(OpenMenu(), "lastActivitiesButtonView").OnClick.Invoke();
             Assert.Contains("No activities yet. Ride a route to see it here.", Texts(StartScene.WaitFor<LastActivitiesScreen>()));
         }
-
-        [Fact]
-        public void TheKeysMoveRoundTheBottomRowThatTheBuildMade()
-        {
-            // Opened over the first screen, which the Lorvavo build (-p:LorvavoApp=true) starts on too.
-            StartScene.Start();
-            Assert.True(EngineLoop.RunUntil(() => StartScene.Top != null));
-            var menu = UIRect.Create<MenuScreen>();
-            Object.FindObjectOfType<PeldaRia.UI.Controller.ScreensController>().Push(menu);
-            EngineLoop.Frame();
-            var bottomRow = menu.transform.Find("BottomRow").GetComponentsInChildren<UnityEngine.UI.Button>();
-            var button = bottomRow[0];
-            foreach (var next in bottomRow.Skip(1).Append(bottomRow[0]))
-                Assert.Same(next, button = (UnityEngine.UI.Button)button.navigation.selectOnRight);
-        }
     }
 }

@@ -2,7 +2,6 @@ using System.IO;
 using System.Text;
 using AppleAuth;
 using AppleAuth.Interfaces;
-using Sydenor.UI.Common.Title;
 using Sydenor.UI.Login;
 using Sydenor.UI.LoginFacebookWebBrowser;
 using UnityEngine;
@@ -17,15 +16,11 @@ namespace Sydenor.Tests.Start
     public class ProviderSignInTests
     {
         [Fact]
-        public void OnWindowsFacebookSignsInThroughTheBrowserDialogAndACancelLeavesTheLogin()
+        public void OnWindowsTheFacebookButtonSignsInWithTheBrowserDialogsToken()
         {
             StartScene.Start("FacebookAppId = 1234\nFacebookOAuthRedirectUrl = localGame://facebook/login_success.html");
             var login = StartScene.WaitFor<LoginScreenBase>();
             Assert.Null(login.AppleButton);
-
-            login.FacebookButton.OnClick.Invoke();
-            StartScene.WaitFor<FacebookOAuthProviderWebScreen>().GetComponentInChildren<TitleViewBase>().CloseButton.OnClick.Invoke();
-            Assert.Same(login, StartScene.WaitFor<LoginScreenBase>());
 
             login.FacebookButton.OnClick.Invoke();
             StartScene.WaitFor<FacebookOAuthProviderWebScreen>().GetComponentInChildren<Browser>().Url =

@@ -153,8 +153,10 @@ namespace Sydenor.Tests.Training
             var animator = Object.FindObjectOfType<AnimatedModelComponent>().GetComponent<Animator>();
             IoC.Get<CareerManager>().Save(career => career.SydenorPointsOverall = 99);
             TrainingScene.StartRide(screen);
-            Assert.False(animator.GetCurrentAnimatorStateInfo(0).IsName("LevelUp1"));
-            Assert.True(EngineLoop.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("LevelUp1"), 1200));
+            // The state that the app's Play call gives the engine's animator.
+            var state = typeof(Animator).GetField("state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.Null(state.GetValue(animator));
+            Assert.True(EngineLoop.RunUntil(() => (string)state.GetValue(animator) == "LevelUp1", 1200));
         }
 
         [Fact]

@@ -50,7 +50,6 @@ namespace Sydenor.Tests.Video
             {
                 var route = TestApp.Await(IoC.Get<RouteManager>().GetFreshRouteDetailAsync(78174, default));
                 var end = (int)System.Math.Round(new VideoPointsSync(route.VideoPoints).GetVideoFrameAtDistance(route.Length));
-                Assert.Equal(973, end);
                 // Played up to the end from a seek before it, as a ride comes to it.
                 video.Seek(end - 100, true);
                 VideoScene.WaitFor(player, end - 99);

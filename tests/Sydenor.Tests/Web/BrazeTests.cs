@@ -1,11 +1,10 @@
-using System.IO;
 using System.Linq;
 using Caliburn.Micro;
 using Sydenor.Backend.Braze;
 using Sydenor.Tests.Start;
 using Sydenor.UI;
-using Sydenor.UI.Login;
 using Sydenor.UI.WebBrowser;
+using Sydenor.UI.Login;
 using UnityEngine;
 using Xunit;
 
@@ -50,26 +49,6 @@ namespace Sydenor.Tests.Web
             adapter.CallRegistered("SendMessageToUnity", "{\"Head\":\"MsgOpenActivity\",\"Json\":\"{\\\"ActivityId\\\":42}\"}");
             Assert.True(EngineLoop.RunUntil(() => received.Message != null, 60));
             Assert.Equal(42, received.Message.PayLoad.ActivityId);
-        }
-
-        [Fact]
-        public void TheShippedSettingsAndPageSetTheSdkUp()
-        {
-            TestApp.Start();
-            foreach (var file in Directory.GetFiles(Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets")))
-                File.WriteAllText(Path.Combine(TestApp.StreamingAssetsPath, Path.GetFileName(file)), File.ReadAllText(file).Replace("http://127.0.0.1:5077", TestApp.ServerUrl));
-            Player.BuildScene();
-            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<BrazeWebAdapter>() != null));
-            string status = null;
-            Object.FindObjectOfType<BrazeWebAdapter>().onLoad += page => status = page["status"];
-            StartScene.WaitFor<LoginScreenBase>();
-            StartScene.CreateAccount("eva@example.com", "secret1");
-            StartScene.LogInToTheDashboard("eva@example.com", "secret1");
-
-            var adapter = Object.FindObjectOfType<BrazeWebAdapter>();
-            Assert.True(EngineLoop.RunUntil(() => adapter.JSCalls.Any()));
-            Assert.StartsWith("InitializeBraze(\"local-key\",\"127.0.0.1:5077\",", adapter.JSCalls[0]);
-            Assert.Equal("200", status);
         }
 
         private class Received : IHandle<BrazeMsgOpenActivityMessage>

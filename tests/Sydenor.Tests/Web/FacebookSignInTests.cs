@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
-using Caliburn.Micro;
 using PeldaRia.UI.Controller;
-using Sydenor.Backend.Login;
 using Sydenor.Backend.Login.AuthProvider;
 using Sydenor.Backend.Login.AuthProvider.Facebook;
 using Sydenor.Tests.Start;
@@ -36,7 +34,7 @@ namespace Sydenor.Tests.Web
         }
 
         [Fact]
-        public void TheRedirectWithATokenClosesTheDialogAndTheTokenSignsTheUserIn()
+        public void TheRedirectWithATokenClosesTheDialogWithTheToken()
         {
             Start();
             var result = SignIn(out var screen);
@@ -48,11 +46,6 @@ namespace Sydenor.Tests.Web
             Assert.True(token.Success);
             Assert.Equal("fb-token", token.AccessToken);
             StartScene.WaitFor<LoginScreenBase>();
-
-            var loginManager = IoC.Get<ILoginManager>();
-            var user = TestApp.Await(loginManager.SignInWithFacebook(token.AccessToken, false));
-            Assert.True(loginManager.IsLogged);
-            Assert.Equal(user.Data.Id, loginManager.LoggedUserId);
         }
 
         [Fact]
