@@ -1,5 +1,5 @@
 // Stand-in for the app's API: route categories, the route list and recommendations, the user's
-// favourite routes and ratings, and the riders currently on a route (API and gateway), counted in the
+// favourite routes and ratings, and the riders currently on a route, counted in the
 // multiplayer server's rooms.
 using System;
 using System.Linq;
@@ -93,17 +93,6 @@ namespace ApiServer
                 {
                     var route = FindRoute(state, request.Query["routeid"]);
                     return route == null ? Results.NotFound() : UserEndpoints.Json(JsonValue.Create(MultiplayerEndpoints.RidersCount(state, (int)route["id"])));
-                }
-            });
-
-            app.MapGet("/gateway/multiplayer/riders/count", (HttpRequest request) =>
-            {
-                lock (state.Lock)
-                {
-                    var route = FindRoute(state, request.Query["routeId"]);
-                    return route == null
-                        ? Results.NotFound()
-                        : UserEndpoints.Json(new JsonObject { ["routeId"] = (int)route["id"], ["count"] = MultiplayerEndpoints.RidersCount(state, (int)route["id"]) });
                 }
             });
         }
