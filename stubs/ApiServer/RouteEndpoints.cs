@@ -12,7 +12,7 @@ namespace ApiServer
     public static class RouteEndpoints
     {
         // Kept in the state only, never sent.
-        private static readonly string[] InternalFields = { "categories", "ratings", "favouriteof", "riders" };
+        private static readonly string[] InternalFields = { "categories", "ratings", "favouriteof" };
 
         public static void Map(WebApplication app, ServerState state)
         {
@@ -58,8 +58,8 @@ namespace ApiServer
                         .Where(ch => ChallengeEndpoints.Status(ch) != "finished")
                         .Select(ch => ("challenge", routes.FirstOrDefault(r => (int)r["id"] == (int)ch["routeid"])))
                         .Where(x => x.Item2 != null);
-                    var online = routes.Where(r => (int)r["riders"] > 0).OrderByDescending(r => (int)r["riders"])
-                        .Select(r => ("online", r));
+                    var online = routes.Select(r => (r, riders: MultiplayerEndpoints.RidersCount(state, (int)r["id"])))
+                        .Where(x => x.riders > 0).OrderByDescending(x => x.riders).Select(x => ("online", x.r));
                     return UserEndpoints.Json(new JsonArray(byChallenge.Concat(online).DistinctBy(x => x.Item2)
                         .Select(x => (JsonNode)new JsonObject { ["type"] = x.Item1, ["route"] = RouteJson(x.Item2, user, request) }).ToArray()));
                 }

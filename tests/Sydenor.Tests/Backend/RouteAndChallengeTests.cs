@@ -87,17 +87,13 @@ namespace Sydenor.Tests.Backend
         }
 
         [Fact]
-        public void RecommendedRoutesAreThoseOfOpenChallengesThenThoseWithRiders()
+        public void RecommendedRoutesAreThoseOfOpenChallengesWhileNobodyRides()
         {
             LogIn();
 
             var recommended = TestApp.Await(new ApiOperationGetRecommendedList().SendAsync());
 
-            Assert.Equal(new[]
-            {
-                (RecommendationType.Challenge, 78174), (RecommendationType.Challenge, 86624),
-                (RecommendationType.Online, 55362), (RecommendationType.Online, 80727), (RecommendationType.Online, 90415)
-            }, recommended.Select(r => (r.Type, r.Route.Id)));
+            Assert.Equal(new[] { (RecommendationType.Challenge, 78174), (RecommendationType.Challenge, 86624) }, recommended.Select(r => (r.Type, r.Route.Id)));
             Assert.Equal("Swiss countryside", recommended[0].Route.Name);
         }
 

@@ -1,10 +1,13 @@
 using System.Linq;
 using Caliburn.Micro;
+using MPCommon;
+using MPCommon.Messages;
 using Sydenor.Backend.User;
 using Sydenor.Backend.User.Settings;
 using Sydenor.Tests.Start;
 using Sydenor.UI.Dashboard.RecommendedRoutes;
 using Sydenor.UI.Dashboard.RouteList;
+using Sydenor.UI.Dashboard.VirtualPartners;
 using UnityEngine;
 using Xunit;
 
@@ -56,14 +59,28 @@ namespace Sydenor.Tests.Dashboard
         [Fact]
         public void RecommendedRoutesOfTheSportShowWhyAndSelectTheirRoute()
         {
-            DashboardScene.Start();
-            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectsOfType<RecommendedRouteViewBase>().Length == 2));
-            var cards = Object.FindObjectsOfType<RecommendedRouteViewBase>();
-            Assert.Equal(new[] { ("Routes", "Challenge", "Swiss countryside"), ("Recommended", "Riders online", "Causeways of L.A.") },
+            var dashboard = DashboardScene.Start();
+            RecommendedRouteViewBase[] Cards() => Object.FindObjectsOfType<RecommendedRouteViewBase>();
+            Assert.True(EngineLoop.RunUntil(() => Cards().Length == 1));   // nobody rides: no riders online card
+
+            var rider = new Client(TestApp.ServerUrl + "/mp", "WindowsPlayer//1.0", new JoinMessage { RouteId = 86540, Sport = "Cycling", Room = RoomType.Ride })
+            {
+                RiderState = new RiderStateMessage { UserId = 77 }
+            };
+            bool Riding(System.Func<bool> condition) => EngineLoop.RunUntil(() => { rider.Update(); return condition(); });
+            Assert.True(Riding(() => rider.State == ClientState.Connected));
+            dashboard.SportProfileToggleBar.SelectedIndex = 1;
+            Assert.True(Riding(() => Cards().Length == 0));
+            dashboard.SportProfileToggleBar.SelectedIndex = 0;
+            Assert.True(Riding(() => Cards().Length == 2));
+            var cards = Cards();
+            Assert.Equal(new[] { ("Routes", "Challenge", "Swiss countryside"), ("Recommended", "Riders online", "Cycles of Nice") },
                 cards.Select(c => (DashboardScene.Label(c, "titleLabel"), DashboardScene.Label(c, "recommendationReasonLabel"), DashboardScene.Label(c, "routeNameLabel"))));
 
             cards[1].RouteButton.onClick.Invoke();
-            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(DashboardScene.RouteDetail, "nameLabel") == "Causeways of L.A."));
+            Assert.True(Riding(() => DashboardScene.Label(DashboardScene.RouteDetail, "nameLabel") == "Cycles of Nice"
+                && DashboardScene.Label(Object.FindObjectOfType<VirtualPartnersViewBase>(), "liveRacersValueLabel") == "1"));
+            rider.Disconnect();
         }
 
         private static string[] Names(RouteListScreen routeList) =>
