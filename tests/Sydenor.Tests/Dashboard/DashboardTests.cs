@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Caliburn.Micro;
 using PeldaRia.UI.FlashMessage;
 using Sydenor.Backend.Route;
@@ -9,6 +10,7 @@ using Sydenor.UI.Dashboard.VirtualPartners;
 using Sydenor.UI.Menu;
 using Sydenor.UI.Subscription;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Sydenor.Tests.Dashboard
@@ -41,6 +43,24 @@ namespace Sydenor.Tests.Dashboard
             StartScene.WaitFor<DashboardScreenBase>();
             Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(tile, "virtualPartnersValueLabel") == "1" && tile.EditButton.Text == "Change"));
             Assert.Equal(5003, IoC.Get<RouteManager>().LoadChosenVirtualPartners(78174).Single().ActivityId);
+        }
+
+        [Fact]
+        public void TheNextPageOfASearchKeepsTheSearch()
+        {
+            DashboardScene.Start();
+            lock (TestApp.Server.Lock)
+                for (var i = 0; i < 100; i++)
+                    TestApp.Server.Array("activities").Add(new JsonObject { ["Id"] = 9000 + i, ["RouteId"] = 78174, ["UserName"] = "carl", ["MovingTime"] = 600, ["AveragePower"] = 200 });
+            Object.FindObjectOfType<VirtualPartnersViewCycling>().EditButton.OnClick.Invoke();
+            var screen = StartScene.WaitFor<VirtualPartnersScreenBase>();
+            screen.GetComponentInChildren<VirtualPartnersFilterView>().SearchInput.Text = "car";
+            DashboardScene.Press(screen, "SearchButton");
+            var list = screen.transform.Find("availablePartnersList").GetComponent<VirtualPartnersListViewController>();
+            Assert.True(EngineLoop.RunUntil(() => list.Data.Count == 100 && list.Data.All(p => p.UserName.Contains("car"))));
+            list.GetComponent<ScrollRect>().verticalNormalizedPosition = 0;
+            Assert.True(EngineLoop.RunUntil(() => list.Data.Count > 100));
+            Assert.All(list.Data, p => Assert.Contains("car", p.UserName));
         }
 
         [Fact]

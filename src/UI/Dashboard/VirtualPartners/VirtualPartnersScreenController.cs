@@ -135,11 +135,11 @@ namespace Sydenor.UI.Dashboard.VirtualPartners
 
         /// <summary>
         /// Paging callback from the list view: continues the current results rather than starting a
-        /// new search, with an empty name filter.
+        /// new search, with the search's name filter.
         /// </summary>
         void LoadVirtualPartners(int page)
         {
-            LoadVirtualPartners(page, false, string.Empty);
+            LoadVirtualPartners(page, false);
         }
 
         /// <summary>
