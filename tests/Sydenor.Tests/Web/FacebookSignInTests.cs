@@ -1,3 +1,4 @@
+using System.IO;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using PeldaRia.UI.Controller;
@@ -53,6 +54,22 @@ namespace Sydenor.Tests.Web
             var user = TestApp.Await(loginManager.SignInWithFacebook(token.AccessToken, false));
             Assert.True(loginManager.IsLogged);
             Assert.Equal(user.Data.Id, loginManager.LoggedUserId);
+        }
+
+        [Fact]
+        public void WithTheShippedSettingsTheFacebookButtonsDialogEndsAtItsRedirectAndSignsIn()
+        {
+            TestApp.Start();
+            File.WriteAllText(Path.Combine(TestApp.StreamingAssetsPath, "sydenor.ini"),
+                File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets", "sydenor.ini")).Replace("http://127.0.0.1:5077", TestApp.ServerUrl));
+            Player.BuildScene();
+            StartScene.WaitFor<LoginScreenBase>().FacebookButton.OnClick.Invoke();
+            var screen = StartScene.WaitFor<FacebookOAuthProviderWebScreen>();
+
+            // The person signs in on Facebook's page, which sends the browser to the dialog's redirect with a token.
+            var redirect = System.Uri.UnescapeDataString(screen.ScreenController.DialogUrl.Split("redirect_uri=")[1].Split('&')[0]);
+            screen.GetComponentInChildren<Browser>().Url = redirect + "#access_token=fb-token";
+            StartScene.WaitFor<WelcomeScreenBase>();
         }
 
         [Fact]
