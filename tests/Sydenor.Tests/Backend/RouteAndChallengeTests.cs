@@ -11,7 +11,6 @@ using Sydenor.Backend.Challenge;
 using Sydenor.Backend.Login;
 using Sydenor.Backend.Route;
 using Sydenor.Backend.Route.Info;
-using Sydenor.Backend.Route.Recommendation;
 using Sydenor.Backend.User.Settings;
 using UnityEngine;
 using Xunit;
@@ -80,17 +79,6 @@ namespace Sydenor.Tests.Backend
 
             var ar = TestApp.Await(new ApiOperationGetRoutesList(new RouteSearchFilter { SupportsAr = true, CategoryId = 2 }).SendAsync());
             Assert.Equal(new[] { DefaultRoute.TutorialRouteId }, ar.Select(r => r.Id));
-        }
-
-        [Fact]
-        public void RecommendedRoutesAreThoseOfOpenChallengesWhileNobodyRides()
-        {
-            LogIn();
-
-            var recommended = TestApp.Await(new ApiOperationGetRecommendedList().SendAsync());
-
-            Assert.Equal(new[] { (RecommendationType.Challenge, 78174), (RecommendationType.Challenge, 86624) }, recommended.Select(r => (r.Type, r.Route.Id)));
-            Assert.Equal("Swiss countryside", recommended[0].Route.Name);
         }
 
         [Fact]

@@ -3,31 +3,16 @@ using System.Text;
 using AppleAuth;
 using AppleAuth.Interfaces;
 using Sydenor.UI.Login;
-using Sydenor.UI.LoginFacebookWebBrowser;
 using UnityEngine;
 using Xunit;
-using ZenFulcrum.EmbeddedBrowser;
 
 namespace Sydenor.Tests.Start
 {
     /// <summary>
-    /// The login screen's Facebook and Apple buttons; the sign-in services' answers are played by the test.
+    /// The login screen's Apple button; the sign-in service's answers are played by the test (Facebook: Web/FacebookSignInTests).
     /// </summary>
     public class ProviderSignInTests
     {
-        [Fact]
-        public void OnWindowsTheFacebookButtonSignsInWithTheBrowserDialogsToken()
-        {
-            StartScene.Start("FacebookAppId = 1234\nFacebookOAuthRedirectUrl = localGame://facebook/login_success.html");
-            var login = StartScene.WaitFor<LoginScreenBase>();
-            Assert.Null(login.AppleButton);
-
-            login.FacebookButton.OnClick.Invoke();
-            StartScene.WaitFor<FacebookOAuthProviderWebScreen>().GetComponentInChildren<Browser>().Url =
-                "localGame://facebook/login_success.html#access_token=fb-token&expires_in=5183999";
-            StartScene.WaitFor<WelcomeScreenBase>();
-        }
-
         [Fact]
         public void OnIPhoneAFailedAppleSignInIsToldAndAGoodOneSignsIn()
         {

@@ -63,6 +63,7 @@ namespace Sydenor.Tests.Web
             var redirect = System.Uri.UnescapeDataString(screen.ScreenController.DialogUrl.Split("redirect_uri=")[1].Split('&')[0]);
             screen.GetComponentInChildren<Browser>().Url = redirect + "#access_token=fb-token";
             StartScene.WaitFor<WelcomeScreenBase>();
+            Assert.Contains("GET /facebook/login_success.html", TestApp.Server.Requests);
         }
 
         [Fact]
