@@ -68,13 +68,13 @@ namespace Sydenor.Backend.Route
     }
 
     /// <summary>
-    /// The fresh detail, else (without a connection) the stored one.
+    /// The fresh detail, else (without a connection, or cancelled) the stored one.
     /// </summary>
-    public async Task<RouteDetailData> GetRouteDetailAsync(int routeId)
+    public async Task<RouteDetailData> GetRouteDetailAsync(int routeId, CancellationToken cancellationToken = default)
     {
       try
       {
-        return await GetFreshRouteDetailAsync(routeId, CancellationToken.None);
+        return await GetFreshRouteDetailAsync(routeId, cancellationToken);
       }
       catch (Exception e)
       {

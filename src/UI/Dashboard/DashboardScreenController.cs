@@ -436,7 +436,7 @@ namespace Sydenor.UI.Dashboard
         {
             var cancellation = startCancellation = new CancellationTokenSource();
             screen.ShowWaitingIndicator(CancelStart);
-            settings.Route = await Fetch(() => routeManager.GetFreshRouteDetailAsync(routeId, cancellation.Token)) ?? routeManager.GetRouteDetail(routeId);
+            settings.Route = await routeManager.GetRouteDetailAsync(routeId, cancellation.Token);
             if (!settings.TutorialMode)
                 settings.MultiplayerServerInfo = await Fetch(() => new ApiOperationMultiplayerServerInfo(routeId).SendAsync());
             if (settings.Route?.SupportsAr == true)

@@ -40,6 +40,15 @@ namespace Sydenor.Tests.Training
         }
 
         [Fact]
+        public void ACancelledStartStaysOnTheDashboard()
+        {
+            var dashboard = DashboardScene.Start();
+            TrainingScene.Press(dashboard, "StartButton");
+            TrainingScene.Press(dashboard, "Cancel");
+            Assert.False(EngineLoop.RunUntil(() => Object.FindObjectOfType<TrainingScreenBase>() != null, 600));
+        }
+
+        [Fact]
         public void TheStartedRideMovesTheRiderWithTheTrainersPowerAndRunsTheClock()
         {
             var screen = TrainingScene.Open();
