@@ -439,8 +439,7 @@ namespace Sydenor.UI.Dashboard
             settings.Route = await routeManager.GetRouteDetailAsync(routeId, cancellation.Token);
             if (!settings.TutorialMode)
                 settings.MultiplayerServerInfo = await Fetch(() => new ApiOperationMultiplayerServerInfo(routeId).SendAsync());
-            if (settings.Route?.SupportsAr == true)
-                settings.ArData = await Fetch(() => IoC.Get<RouteVideoManager>().GetARDataAsync(routeId));
+            settings.ArData = await IoC.Get<RouteVideoManager>().GetARDataAsync(settings.Route);
             if (partners && !settings.TutorialMode && SelectedSportProfile == SportProfile.Cycling)
             {
                 settings.VirtualPartners = new Dictionary<VirtualPartnerData, ActivityApiData>();

@@ -7,9 +7,11 @@ using Sydenor.Backend.Device;
 using Sydenor.Backend.Login;
 using Sydenor.Backend.Storage;
 using Sydenor.Backend.User;
+using Sydenor.Scenes.Training;
 using Sydenor.Tests.Activity;
 using Sydenor.Tests.Dashboard;
 using Sydenor.Tests.Start;
+using Sydenor.Tests.Video;
 using Sydenor.UI;
 using Sydenor.UI.Activity;
 using Sydenor.UI.Dashboard;
@@ -117,6 +119,15 @@ namespace Sydenor.Tests.Training
             Assert.Equal(time, DashboardScene.Label(ride, "timeLeftLabel"));
             TrainingScene.Press(TrainingScene.Dialog<TrainingPausedDialog>(ride), "RightButton");
             StartScene.WaitFor<ActivityDetailScreenBase>();
+        }
+
+        [Fact]
+        public void AWorkoutOnTheDownloadedARRouteRidesWithItsARData()
+        {
+            VideoScene.DownloadRouteVideo();
+            DashboardScene.Press(OpenWorkout(StartScene.WaitFor<DashboardScreenBase>(), "Workout1"), "StartButton");
+            StartScene.WaitFor<WorkoutTrainingScreen>();
+            Assert.NotNull(Object.FindObjectOfType<TrainingARController>());
         }
 
         [Fact]

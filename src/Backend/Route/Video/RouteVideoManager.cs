@@ -5,12 +5,15 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using AiUnity.NLog.Core;
 using Caliburn.Micro;
 using JetBrains.Annotations;
 using PeldaRia.AR;
+using PeldaRia.Logging;
 using PeldaRia.Utils;
 using Sydenor.Backend.Http;
 using Sydenor.Backend.Http.RequestManager;
+using Sydenor.Backend.Route.Detail;
 using Sydenor.Backend.Route.Info;
 using Sydenor.Backend.Settings;
 using Sydenor.Backend.Storage;
@@ -31,6 +34,7 @@ namespace Sydenor.Backend.Route.Video
     public class RouteVideoManager
     {
         private const string VideosKey = "videos";
+        private static readonly NLogger log = SydenorLogger.GetLogger();
 
         private readonly IStorageManager storage;
         private readonly Dictionary<int, Download> downloads = new Dictionary<int, Download>();
@@ -180,17 +184,28 @@ namespace Sydenor.Backend.Route.Video
         }
 
         /// <summary>
-        /// The route's AR data: the file beside its downloaded video, else fetched from the CDN; null
-        /// when the CDN has none.
+        /// The AR data of a route that supports AR, for its ride: the file beside its downloaded video,
+        /// else fetched from the CDN; null for another route and when not loaded.
         /// </summary>
-        public async Task<ARData> GetARDataAsync(int routeId)
+        public async Task<ARData> GetARDataAsync(RouteDetailData route)
         {
-            if (File.Exists(GetARDataFile(routeId)))
-                return ARData.LoadFromFile(GetARDataFile(routeId));
+            if (route?.SupportsAr != true)
+                return null;
 
-            var request = new HttpRequestOperation(new HttpRequestMessage(HttpMethod.Get, CdnUrl(ARDataPath(routeId))));
-            using var response = await IoC.Get<HttpRequestManager>().AddOperation(request, QueueId.Main);
-            return response.IsSuccessStatusCode ? ARData.LoadFromByteData(await response.Content.ReadAsByteArrayAsync()) : null;
+            try
+            {
+                if (File.Exists(GetARDataFile(route.Id)))
+                    return ARData.LoadFromFile(GetARDataFile(route.Id));
+
+                var request = new HttpRequestOperation(new HttpRequestMessage(HttpMethod.Get, CdnUrl(ARDataPath(route.Id))));
+                using var response = await IoC.Get<HttpRequestManager>().AddOperation(request, QueueId.Main);
+                return response.IsSuccessStatusCode ? ARData.LoadFromByteData(await response.Content.ReadAsByteArrayAsync()) : null;
+            }
+            catch (Exception e)
+            {
+                log.Warn($"AR data of route {route.Id} not loaded: {e.Message}");
+                return null;
+            }
         }
 
         private static string CdnUrl(string path) => AppConfig.CdnUrl.TrimEnd('/') + "/" + path;

@@ -4,6 +4,7 @@ using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.Route;
 using Sydenor.Backend.Route.Detail;
+using Sydenor.Backend.Route.Video;
 using Sydenor.Backend.User;
 using Sydenor.Backend.User.Settings;
 using Sydenor.Backend.Workout;
@@ -61,7 +62,10 @@ namespace Sydenor.UI.Workout.WorkoutDetail
             screen.SetChosenRoute(recommended);
         }
 
-        public void StartWorkout()
+        /// <summary>
+        /// Rides the workout on the chosen route, with its AR data on an AR route.
+        /// </summary>
+        public async void StartWorkout()
         {
             if (chosenRoute == null)
             {
@@ -69,8 +73,15 @@ namespace Sydenor.UI.Workout.WorkoutDetail
                 return;
             }
 
+            var route = chosenRoute;
+            screen.ShowLoadingIndicator();
+            var arData = await IoC.Get<RouteVideoManager>().GetARDataAsync(route);
+            if (IsDestroyed)
+                return;
+
+            screen.HideLoadingIndicator();
             var training = UIRect.Create<WorkoutTrainingScreen>();
-            training.Controller.Initialize(Workout, new TrainingScreenSettings { Route = chosenRoute });
+            training.Controller.Initialize(Workout, new TrainingScreenSettings { Route = route, ArData = arData });
             ScreensController.Push(training);
         }
     }
