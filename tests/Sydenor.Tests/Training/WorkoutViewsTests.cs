@@ -122,6 +122,17 @@ namespace Sydenor.Tests.Training
         }
 
         [Fact]
+        public void AWorkoutNotStartedWithoutATrainerEndsFromTheMenuWithoutAnActivity()
+        {
+            DashboardScene.Press(OpenWorkout(DashboardScene.Start(), "Workout1"), "StartButton");
+            var ride = StartScene.WaitFor<WorkoutTrainingScreen>();
+            TrainingScene.Press(ride, "menuButton");
+            TrainingScene.Press(TrainingScene.Dialog<TrainingPausedDialog>(ride), "RightButton");
+            StartScene.WaitFor<WorkoutDetailScreen>();
+            Assert.Null(Object.FindObjectOfType<ActivityDetailScreenBase>());
+        }
+
+        [Fact]
         public void AWorkoutOnTheDownloadedARRouteRidesWithItsARData()
         {
             VideoScene.DownloadRouteVideo();

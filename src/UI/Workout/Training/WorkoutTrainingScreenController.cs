@@ -56,9 +56,14 @@ namespace Sydenor.UI.Workout.Training
         public void ShowDeviceScreen() => ScreensController.Push(PairedDevicesScreenFactory.CreateScreen(SportProfile.Cycling, false));
 
         /// <summary>
-        /// Pauses the ride; the paused dialog offers Resume and End.
+        /// Pauses the ride; the paused dialog offers Resume and End, before the start too.
         /// </summary>
-        public override void ShowMenu() => PauseTraining();
+        public override void ShowMenu()
+        {
+            if (training.IsPrepared)
+                Screen.ShowTrainingPausedDialog();
+            PauseTraining();
+        }
 
         public void EndWorkout()
         {
