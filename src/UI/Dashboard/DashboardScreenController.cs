@@ -436,11 +436,10 @@ namespace Sydenor.UI.Dashboard
         {
             var cancellation = startCancellation = new CancellationTokenSource();
             screen.ShowWaitingIndicator(CancelStart);
-            settings.Route = await Fetch(() => routeManager.GetFreshRouteDetailAsync(routeId, cancellation.Token)) ?? routeManager.GetRouteDetail(routeId);
+            settings.Route = await routeManager.GetRouteDetailAsync(routeId, cancellation.Token);
             if (!settings.TutorialMode)
                 settings.MultiplayerServerInfo = await Fetch(() => new ApiOperationMultiplayerServerInfo(routeId).SendAsync());
-            if (settings.Route?.SupportsAr == true)
-                settings.ArData = await Fetch(() => IoC.Get<RouteVideoManager>().GetARDataAsync(routeId));
+            settings.ArData = await IoC.Get<RouteVideoManager>().GetARDataAsync(settings.Route);
             if (partners && !settings.TutorialMode && SelectedSportProfile == SportProfile.Cycling)
             {
                 settings.VirtualPartners = new Dictionary<VirtualPartnerData, ActivityApiData>();
