@@ -54,9 +54,10 @@ namespace Sydenor.Tests.Dashboard
                     TestApp.Server.Array("activities").Add(new JsonObject { ["Id"] = 9000 + i, ["RouteId"] = 78174, ["UserName"] = "carl", ["MovingTime"] = 600, ["AveragePower"] = 200 });
             Object.FindObjectOfType<VirtualPartnersViewCycling>().EditButton.OnClick.Invoke();
             var screen = StartScene.WaitFor<VirtualPartnersScreenBase>();
+            var list = screen.transform.Find("availablePartnersList").GetComponent<VirtualPartnersListViewController>();
+            Assert.True(EngineLoop.RunUntil(() => list.Data.Count == 100));
             screen.GetComponentInChildren<VirtualPartnersFilterView>().SearchInput.Text = "car";
             DashboardScene.Press(screen, "SearchButton");
-            var list = screen.transform.Find("availablePartnersList").GetComponent<VirtualPartnersListViewController>();
             Assert.True(EngineLoop.RunUntil(() => list.Data.Count == 100 && list.Data.All(p => p.UserName.Contains("car"))));
             list.GetComponent<ScrollRect>().verticalNormalizedPosition = 0;
             Assert.True(EngineLoop.RunUntil(() => list.Data.Count > 100));
