@@ -411,7 +411,7 @@ namespace Sydenor.UI.Dashboard
                 dialog.Hide();
             await ShowTrainingScreen(item.RouteId, new TrainingScreenSettings
             {
-                EventData = item.IsGroupRide ? null : item.Event, GroupRide = item.Event as GroupRideData
+                RaceMode = true, EventData = item.IsGroupRide ? null : item.Event, GroupRide = item.Event as GroupRideData
             });
         }
 
@@ -447,7 +447,7 @@ namespace Sydenor.UI.Dashboard
                 foreach (var partner in routeManager.LoadChosenVirtualPartners(routeId))
                     settings.VirtualPartners[partner] = await Fetch(() => RouteManager.GetVirtualPartnerActivity(partner.ActivityId));
             }
-            if (settings.RaceMode)
+            if (settings.RaceMode && settings.EventData == null && settings.GroupRide == null)
                 settings.SplitResults = await Fetch(() => new ApiOperationGetRouteSplitResults(routeId).SendAsync());
 
             if (IsDestroyed || cancellation.IsCancellationRequested)

@@ -108,6 +108,9 @@ namespace Sydenor.Tests.Dashboard
             ClockPastTheStart();
             Assert.True(RunUntil(() => training.IsRunning && training.NetRiders.Any(), other));
             Assert.Equal("Bea", training.NetRiders.Single().Name);
+            TrainingScene.Press(ride, "pauseButton");
+            TrainingScene.Press(TrainingScene.Dialog<EndRaceConfirmationDialog>(ride), "MainButton");
+            Assert.False(training.IsPaused);
 
             training.MainRider.RouteDistance = training.Route.Length - 5;
             Assert.True(RunUntil(() => TrainingScene.Shows<ResultsDialog>(ride) &&

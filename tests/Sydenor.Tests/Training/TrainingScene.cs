@@ -18,10 +18,11 @@ namespace Sydenor.Tests.Training
     /// </summary>
     internal static class TrainingScene
     {
-        public static TrainingScreenBase Open(RuntimePlatform platform = RuntimePlatform.WindowsPlayer, bool race = false)
+        public static TrainingScreenBase Open(RuntimePlatform platform = RuntimePlatform.WindowsPlayer, bool race = false, System.Action setUp = null)
         {
             var dashboard = DashboardScene.Start(platform);
             PairTrainer(dashboard);
+            setUp?.Invoke();
             if (race)
                 Object.FindObjectOfType<RouteDashboardViewBase>().TrainingModeToggleBar.SelectedIndex = 1;
             Press(dashboard, "StartButton");

@@ -4,6 +4,7 @@ using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.Career;
 using Sydenor.Backend.Device;
+using Sydenor.Backend.User;
 using Sydenor.Tests.Dashboard;
 using Sydenor.Tests.Start;
 using Sydenor.UI.Activity;
@@ -12,6 +13,7 @@ using Sydenor.UI.Common.CurrentValues;
 using Sydenor.UI.Device;
 using Sydenor.UI.Training;
 using Sydenor.UI.Training.Dialog;
+using Sydenor.UI.Training.Dialog.Results;
 using Sydenor.UI.Training.NearbyRiders;
 using Sydenor.UI.Training.Splits;
 using UnityEngine;
@@ -223,9 +225,13 @@ namespace Sydenor.Tests.Training
         }
 
         [Fact]
-        public void ARaceStartsAfterItsCountdownAndCannotBePaused()
+        public void ARaceStartsAfterItsCountdownCannotBePausedAndItsResultsShowThisRide()
         {
-            var screen = TrainingScene.Open(race: true);
+            var screen = TrainingScene.Open(race: true, setUp: () =>
+            {
+                lock (TestApp.Server.Lock)
+                    TestApp.Server.Array("activities").Add(new JsonObject { ["UserId"] = IoC.Get<IUserManager>().GetUser().Id, ["UserName"] = "rider", ["RouteId"] = 78174, ["MovingTime"] = 1, ["Distance"] = 25580 });
+            });
             TrainingScene.Press(TrainingScene.Dialog<StartTrainingDialog>(screen), "MainButton");
             TrainingScene.Frames(2);
             Assert.Equal("5", DashboardScene.Label(screen, "countDownLabel"));
@@ -237,7 +243,11 @@ namespace Sydenor.Tests.Training
 
             TrainingScene.Press(screen, "pauseButton");
             Assert.False(TrainingScene.Training(screen).IsPaused);
-            TrainingScene.Dialog<EndRaceConfirmationDialog>(screen);
+            TrainingScene.Press(TrainingScene.Dialog<EndRaceConfirmationDialog>(screen), "MainButton");
+
+            TrainingScene.Training(screen).MainRider.RouteDistance = 25575;
+            TrainingScene.Dialog<ResultsDialog>(screen);
+            Assert.StartsWith("  2. rider", screen.GetComponentsInChildren<UILabel>().Single(l => l.name.StartsWith("ResultRow") && l.Color == Sydenor.UI.Colors.Blue).Text);
         }
 
         [Fact]

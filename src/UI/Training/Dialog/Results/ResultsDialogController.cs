@@ -11,14 +11,15 @@ namespace Sydenor.UI.Training.Dialog.Results
         private const int ShownResults = 10;
 
         /// <summary>
-        /// The first results by time, each with its place; the user's own result is marked among
-        /// them, or follows them with its own position when it is not one of them.
+        /// The first results by time, each with its place; this ride's own result is marked among
+        /// them, or follows them with its own position when it is not one of them (a time trial's,
+        /// beside the user's earlier times).
         /// </summary>
         public void SetResults(List<UserSplitResultData> results, UserSplitResultData own)
         {
             var sorted = (results ?? new List<UserSplitResultData>()).OrderBy(r => r.Time).Take(ShownResults).ToList();
             var texts = sorted.Select((r, i) => Row(i + 1, r)).ToList();
-            var ownRow = own == null ? -1 : sorted.FindIndex(r => r.UserId == own.UserId);
+            var ownRow = own == null ? -1 : sorted.IndexOf(own);
             if (own != null && ownRow < 0)
             {
                 ownRow = texts.Count;
