@@ -429,7 +429,7 @@ namespace Sydenor.UI.Dashboard
         /// Fetches what a ride needs under the waiting indicator, which cancels it: the route's detail
         /// (the stored one without a connection), an AR route's AR data and, but for the tutorial, the
         /// multiplayer server and, with partners, the rides of the route's chosen virtual partners
-        /// (cycling), in a race the route's best split times; a part not loaded is left out. False
+        /// (cycling), in a time trial the route's best split times; a part not loaded is left out. False
         /// when cancelled or without the route.
         /// </summary>
         private async Task<bool> FetchRide(int routeId, TrainingScreenSettings settings, bool partners)
