@@ -16,7 +16,6 @@ using Sydenor.Backend.Event;
 using Sydenor.Backend.LorvaVo;
 using Sydenor.Backend.Network;
 using Sydenor.Backend.Route;
-using Sydenor.Backend.Route.Detail;
 using Sydenor.Backend.Route.Info;
 using Sydenor.Backend.Route.Video;
 using Sydenor.Backend.Route.VirtualPartner;

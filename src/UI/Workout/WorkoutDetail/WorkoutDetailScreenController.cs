@@ -1,5 +1,3 @@
-using System.Threading;
-using System.Threading.Tasks;
 using Caliburn.Micro;
 using PeldaRia.UI;
 using Sydenor.Backend.Route;
