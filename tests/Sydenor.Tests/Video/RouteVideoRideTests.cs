@@ -50,9 +50,7 @@ namespace Sydenor.Tests.Video
             {
                 var route = TestApp.Await(IoC.Get<RouteManager>().GetFreshRouteDetailAsync(78174, default));
                 var end = (int)System.Math.Round(new VideoPointsSync(route.VideoPoints).GetVideoFrameAtDistance(route.Length));
-                // Played up to the end from a seek before it, as a ride comes to it.
-                video.Seek(end - 100, true);
-                VideoScene.WaitFor(player, end - 99);
+                // A jump to the end, as the own pin dragged there.
                 video.Seek(end - 1, true);
                 VideoScene.WaitFor(player, end);
             }

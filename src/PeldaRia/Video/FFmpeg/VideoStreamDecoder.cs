@@ -23,6 +23,8 @@ namespace PeldaRia.Video.FFmpeg
 		private long startTime;
 		// Frames before the last seek's frame are decoded and dropped.
 		private int firstFrame;
+		// Frames given out since the last seek.
+		private int decodedSinceSeek;
 
 		public Vector2Int FrameSize { get; private set; }
 		public Vector2Int DecodedFrameSize { get; private set; }
@@ -89,12 +91,20 @@ namespace PeldaRia.Video.FFmpeg
 					continue;
 				}
 				if (error < 0)
-					return false;
+				{
+					// A seek near the end gives fewer frames than the player buffers before it shows
+					// one: the last frames are decoded again from before the seek.
+					if (decodedSinceSeek >= FFmpegPlayer.TextureBufferingCount || firstFrame == 0)
+						return false;
+					Seek(Math.Max(0, firstFrame - FFmpegPlayer.TextureBufferingCount));
+					continue;
+				}
 
 				var index = (int)Math.Round((frame->best_effort_timestamp - startTime) * framesPerTimeUnit);
 				if (index < firstFrame)
 					continue;
 				FrameIndex = index;
+				decodedSinceSeek++;
 				if (codecContext->hw_device_ctx != null)
 				{
 					if (ffmpeg.av_hwframe_transfer_data(receivedFrame, frame, 0) < 0)
@@ -135,6 +145,7 @@ namespace PeldaRia.Video.FFmpeg
 			ffmpeg.av_seek_frame(formatContext, stream->index, startTime + (long)(frame / framesPerTimeUnit), ffmpeg.AVSEEK_FLAG_BACKWARD);
 			ffmpeg.avcodec_flush_buffers(codecContext);
 			firstFrame = frame;
+			decodedSinceSeek = 0;
 		}
 
 		public IReadOnlyDictionary<string, string> GetContextInfo()
