@@ -21,7 +21,7 @@ namespace Sydenor.Backend.Training.GroupRide
 
         public GroupRideTraining(string name, Guid sessionId, RouteRider mainRider, CareerManager careerManager, RouteDetailData route,
             GroupRideData groupRide, EventManager eventManager)
-            : base(name, sessionId, mainRider, careerManager, route, false, groupRide, eventManager)
+            : base(name, sessionId, mainRider, careerManager, route, true, groupRide, eventManager)
         {
             GroupRide = groupRide;
         }
