@@ -124,10 +124,19 @@ namespace Sydenor.Tests.Training
         [Fact]
         public void AWorkoutNotStartedWithoutATrainerEndsFromTheMenuWithoutAnActivity()
         {
-            DashboardScene.Press(OpenWorkout(DashboardScene.Start(), "Workout1"), "StartButton");
+            var dashboard = DashboardScene.Start();
+            TrainingScene.PairTrainer(dashboard);
+            var devices = IoC.Get<DeviceManager>();
+            var trainer = devices.Devices.Single(d => d.State == DeviceConnectionState.Connected);
+            devices.Disconnect(trainer);
+            DashboardScene.Press(OpenWorkout(dashboard, "Workout1"), "StartButton");
             var ride = StartScene.WaitFor<WorkoutTrainingScreen>();
             TrainingScene.Press(ride, "menuButton");
-            TrainingScene.Press(TrainingScene.Dialog<TrainingPausedDialog>(ride), "RightButton");
+            var paused = TrainingScene.Dialog<TrainingPausedDialog>(ride);
+            // The trainer connects and the rider pedals behind the dialog: the workout waits.
+            devices.Connect(trainer);
+            TrainingScene.Frames(300);
+            TrainingScene.Press(paused, "RightButton");
             StartScene.WaitFor<WorkoutDetailScreen>();
             Assert.Null(Object.FindObjectOfType<ActivityDetailScreenBase>());
         }

@@ -76,6 +76,8 @@ namespace Sydenor.UI.Workout.Training
 
         public void HideTrainingPausedDialog() => dialogsView.HideDialog<TrainingPausedDialog>();
 
+        public bool TrainingPausedDialogDisplayed => dialogsView.IsDialogDisplayed<TrainingPausedDialog>();
+
         private UILabel CreateLabel(string name, int fontSize, Font font)
         {
             var label = LabelFactory.Create(transform, fontSize, font);

@@ -65,6 +65,15 @@ namespace Sydenor.UI.Workout.Training
             PauseTraining();
         }
 
+        /// <summary>
+        /// Not while the paused dialog, opened from the menu before the start, shows.
+        /// </summary>
+        protected override void TryAutoStartTraining()
+        {
+            if (!Screen.TrainingPausedDialogDisplayed)
+                base.TryAutoStartTraining();
+        }
+
         public void EndWorkout()
         {
             FinishTraining();
