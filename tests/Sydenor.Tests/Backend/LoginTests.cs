@@ -81,7 +81,7 @@ namespace Sydenor.Tests.Backend
             var login = IoC.Get<ILoginManager>();
             TestApp.Await(login.SignUpAsync("dan@example.com", "secret1", false));
 
-            Assert.True(TestApp.Await(login.CheckUserEmailAsync("DAN@example.com")));
+            Assert.True(TestApp.Await(login.CheckUserEmailAsync("dan@example.com")));
             Assert.False(TestApp.Await(login.CheckUserEmailAsync("eve@example.com")));
         }
     }

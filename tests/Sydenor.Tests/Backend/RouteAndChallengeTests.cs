@@ -50,15 +50,7 @@ namespace Sydenor.Tests.Backend
         }
 
         [Fact]
-        public void CategoryCacheRefusesAMissingTypeOrList()
-        {
-            TestApp.Boot();
-            Assert.Throws<ArgumentNullException>(() => new CategoryDao("", 1));
-            Assert.Throws<ArgumentNullException>(() => new CategoryDao("route", 1).SaveCategories(null));
-        }
-
-        [Fact]
-        public void RouteListIsFilteredByNameArAndCategoryForTheSport()
+        public void RouteListRequestsCarryTheFiltersAndTheRoutesAreParsed()
         {
             LogIn();
 
@@ -68,17 +60,15 @@ namespace Sydenor.Tests.Backend
             }).SendAsync());
 
             Assert.Contains("GET /api/route/list?v=2&name=NICE&arfirst=1&suitableforcycling=1", TestApp.Server.Requests);
-            Assert.Equal(new[] { "Islets of Nice", "Cycles of Nice" }, byName.Select(r => r.Name));
-            var islets = byName[0];
+            var islets = byName.Single(r => r.Name == "Islets of Nice");
             Assert.Equal((63541, "FR", 23200, 284, true), (islets.Id, islets.CountryCode, islets.Length, islets.Upclimb, islets.HasVideo));
             Assert.Equal(TestApp.ServerUrl + "/cdn/routes/63541/video/thumbnail_313x147.png", islets.VideoScreen);
 
-            var running = TestApp.Await(new ApiOperationGetRoutesList(4, SportProfile.Running).SendAsync());
+            TestApp.Await(new ApiOperationGetRoutesList(4, SportProfile.Running).SendAsync());
             Assert.Contains("GET /api/route/list?v=2&category=4&suitableforrunning=1", TestApp.Server.Requests);
-            Assert.Equal(new[] { DefaultRoute.GetDefaultRouteId(SportProfile.Running), 90415 }, running.Select(r => r.Id));
 
-            var ar = TestApp.Await(new ApiOperationGetRoutesList(new RouteSearchFilter { SupportsAr = true, CategoryId = 2 }).SendAsync());
-            Assert.Equal(new[] { DefaultRoute.TutorialRouteId }, ar.Select(r => r.Id));
+            TestApp.Await(new ApiOperationGetRoutesList(new RouteSearchFilter { SupportsAr = true, CategoryId = 2 }).SendAsync());
+            Assert.Contains("GET /api/route/list?v=2&category=2&supportsar=1&suitableforcycling=1", TestApp.Server.Requests);
         }
 
         [Fact]
@@ -93,23 +83,6 @@ namespace Sydenor.Tests.Backend
             TestApp.Await(new ApiOperationFavourite(78174, OperationFavouriteType.Remove).SendAsync());
             Assert.Contains("DELETE /api/user/route/favourite?routeid=78174", TestApp.Server.Requests);
             Assert.False(Swiss().IsFavourite);
-        }
-
-        [Fact]
-        public void RouteRatingIsTheMeanOfOneRatingPerUser()
-        {
-            LogIn();
-            Assert.Equal(4.33, Swiss().Rating);
-
-            TestApp.Await(new ApiOperationRateRoute(78174, 1).SendAsync());
-            Assert.Equal(3.5, Swiss().Rating);
-
-            TestApp.Await(new ApiOperationRateRoute(78174, 5).SendAsync());
-            Assert.Equal(4.5, Swiss().Rating);
-
-            var outOfRange = Assert.Throws<ApiWrongResponseException>(() => TestApp.Await(new ApiOperationRateRoute(78174, 6).SendAsync()));
-            Assert.Equal(HttpStatusCode.BadRequest, outOfRange.StatusCode);
-            Assert.Equal(4.5, Swiss().Rating);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using Caliburn.Micro;
 using MPCommon;
 using MPCommon.Messages;
 using PeldaRia.UI;
+using Sydenor.Backend.Device;
 using Sydenor.Backend.Event;
 using Sydenor.Tests.Start;
 using Sydenor.Tests.Training;
@@ -59,12 +60,12 @@ namespace Sydenor.Tests.Dashboard
                 RiderState = new RiderStateMessage { UserId = 999, Name = "Bea", Distance = distance, Speed = 1, Power = 150 }
             };
 
-        private static bool RunUntil(System.Func<bool> condition, Client other) =>
+        private static bool RunUntil(System.Func<bool> condition, Client other, int maxFrames = 6000) =>
             EngineLoop.RunUntil(() =>
             {
                 other.Update();
                 return condition();
-            });
+            }, maxFrames);
 
         [Fact]
         public void TheEventTabListsTheSportsEventsAndAProtectedRaceIsJoinedWithItsPassword()
@@ -137,11 +138,18 @@ namespace Sydenor.Tests.Dashboard
 
             ClockPastTheStart();
             Assert.True(RunUntil(() => ride.MagnetView.Active && DashboardScene.Label(ride.MagnetView, "magnetLabel") == "Magnet 100%", leader));
+            // A rider who stops is not paused: the group ride runs on the event's clock.
+            var devices = IoC.Get<DeviceManager>();
+            devices.Disconnect(devices.Devices.Single(d => d.State == DeviceConnectionState.Connected));
+            RunUntil(() => false, leader, 300);
+            Assert.False(TrainingScene.Training(ride).IsPaused);
 
             leader.RiderState.Status = RiderStatus.Finished;
             RunUntil(() => TrainingScene.Training(ride).NetRiders.Single().Status == RiderStatus.Finished, leader);
             leader.Disconnect();
             Assert.True(EngineLoop.RunUntil(() => TrainingScene.Shows<EndGroupRideDialog>(ride)));
+            // The end is allowed once the server confirmed this rider's finish.
+            Assert.True(EngineLoop.RunUntil(() => TrainingScene.Dialog<EndGroupRideDialog>(ride).MainButton.Interactable));
         }
     }
 }

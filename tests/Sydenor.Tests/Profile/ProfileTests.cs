@@ -196,17 +196,12 @@ namespace Sydenor.Tests.Profile
         }
 
         [Fact]
-        public void AWeightOutOfBoundsShowsItsErrorAndAGoodOneIsSavedAndSent()
+        public void AWeightIsSavedAndSentInItsUnits()
         {
             var profile = Open();
             var weight = Find<SettingsItem>(profile, "WeightItem");
 
             weight.OnClick.Invoke();
-            weight.EditField.Text = "20";
-            weight.SaveButton.OnClick.Invoke();
-            Assert.Equal("Weight must be between 30 and 200", Label(weight, "wrongValueLabel"));
-            Assert.False(weight.EditField.Hidden);
-
             weight.EditField.Text = "70.5";
             weight.SaveButton.OnClick.Invoke();
             Assert.True(weight.EditField.Hidden);

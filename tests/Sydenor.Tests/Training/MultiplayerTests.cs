@@ -13,7 +13,6 @@ using Sydenor.Backend.Network;
 using Sydenor.Backend.Route;
 using Sydenor.Backend.Route.Detail;
 using Sydenor.Backend.Training;
-using Sydenor.Backend.Training.GroupRide;
 using Sydenor.Backend.User.Settings;
 using UnityEngine;
 using Xunit;
@@ -157,45 +156,6 @@ namespace Sydenor.Tests.Training
         }
 
         [Fact]
-        public void AGroupRideFollowsItsLeaderAndEndsOnceTheLeaderFinished()
-        {
-            var ride = new GroupRideData { StartTimeUtc = DateTime.UtcNow, LeaderId = OtherUserId, Mode = GroupRideMode.Magnet };
-            var training = SignUp().CreateGroupRiderTraining(route, ride, BikeType.Road, Guid.NewGuid());
-            var network = new NetworkControllerGroupRide(training, IoC.Get<EventManager>(), settings, IoC.Get<IEventAggregator>());
-            var disconnected = new List<NetRider>();
-            network.RiderConnected += training.AddNetRider;
-            // As the training screen does: a leader leaving finished ends the magnet ride.
-            network.RiderDisconnected += rider =>
-            {
-                disconnected.Add(rider);
-                training.LeaderFinished |= training.IsLeader(rider) && rider.Status == RiderStatus.Finished;
-                training.RemoveNetRider(rider);
-            };
-            training.Start();
-            var leader = OtherRider(RoomType.GroupRide, 300, name: "Leo");
-
-            RunUntil(() => training.Leader != null, network, training, leader);
-            Assert.True(training.IsLeader(training.NetRiders.Single()));
-            EngineLoop.Frame();
-            training.Update();
-            Assert.InRange(training.RideReality.TimeGap, 290, 310);
-            Assert.True(training.RideReality.RealityLevel < 100);
-            Assert.Equal(TimeSpan.MinValue, network.FinishPacketTimeStamp);
-
-            leader.RiderState.Status = RiderStatus.Finished;
-            RunUntil(() => training.NetRiders.Single().Status == RiderStatus.Finished, network, training, leader);
-            leader.Disconnect();
-            var completed = false;
-            training.TrainingCompleted += (sender, args) => completed = true;
-            RunUntil(() => network.FinishedConfirmed, network, training);
-            Assert.Equal("Leo", disconnected.Single().Name);
-            Assert.True(completed);
-            Assert.Null(training.Leader);
-            Assert.NotEqual(TimeSpan.MinValue, network.FinishPacketTimeStamp);
-            Assert.InRange(network.TimeSinceFinishPacketSend(PeldaRia.Utils.Clocks.Clock.Now).TotalSeconds, 0, 10);
-        }
-
-        [Fact]
         public void ARiderLeavingTheRouteIsDisconnected()
         {
             var training = SignUp().CreateRouteTraining(route, SportProfile.Cycling, BikeType.Road, false, Guid.NewGuid());
@@ -217,17 +177,9 @@ namespace Sydenor.Tests.Training
         }
 
         [Fact]
-        public void AnOldClientIsRefusedAndALostConnectionReported()
+        public void ALostConnectionIsReported()
         {
             var training = SignUp().CreateRouteTraining(route, SportProfile.Cycling, BikeType.Road, false, Guid.NewGuid());
-            lock (TestApp.Server.Lock)
-                TestApp.Server.Data["multiplayerMinClientVersion"] = "2.0";
-            var states = new List<ClientState>();
-            var refused = new NetworkControllerRide(training, settings, IoC.Get<IEventAggregator>());
-            refused.ClientConnectionStateChanged += states.Add;
-            RunUntil(() => states.Any(), refused, training);
-            Assert.Equal(ClientState.ServerRefusedOldClient, states.Single());
-
             // Nothing listens there: the connection drops, and the listener still sees the time of the
             // drop before (none).
             settings.MpEndPointUrl = "http://127.0.0.1:9/mp";

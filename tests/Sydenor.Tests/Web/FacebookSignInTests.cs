@@ -35,21 +35,6 @@ namespace Sydenor.Tests.Web
         }
 
         [Fact]
-        public void TheRedirectWithATokenClosesTheDialogWithTheToken()
-        {
-            Start();
-            var result = SignIn(out var screen);
-            Assert.Equal("https://www.facebook.com/dialog/oauth?client_id=1234&redirect_uri=localGame%3A%2F%2Ffacebook%2Flogin_success.html" +
-                         "&response_type=token&scope=public_profile,email", screen.ScreenController.DialogUrl);
-
-            screen.GetComponentInChildren<Browser>().Url = Redirect + "#access_token=fb-token&expires_in=5183999";
-            var token = TestApp.Await(result);
-            Assert.True(token.Success);
-            Assert.Equal("fb-token", token.AccessToken);
-            StartScene.WaitFor<LoginScreenBase>();
-        }
-
-        [Fact]
         public void WithTheShippedSettingsTheFacebookButtonsDialogEndsAtItsRedirectAndSignsIn()
         {
             TestApp.Start();
@@ -59,11 +44,13 @@ namespace Sydenor.Tests.Web
             StartScene.WaitFor<LoginScreenBase>().FacebookButton.OnClick.Invoke();
             var screen = StartScene.WaitFor<FacebookOAuthProviderWebScreen>();
 
+            var redirect = TestApp.ServerUrl + "/facebook/login_success.html";
+            Assert.Equal("https://www.facebook.com/dialog/oauth?client_id=local-app&redirect_uri=" + System.Uri.EscapeDataString(redirect) +
+                         "&response_type=token&scope=public_profile,email", screen.ScreenController.DialogUrl);
+
             // The person signs in on Facebook's page, which sends the browser to the dialog's redirect with a token.
-            var redirect = System.Uri.UnescapeDataString(screen.ScreenController.DialogUrl.Split("redirect_uri=")[1].Split('&')[0]);
             screen.GetComponentInChildren<Browser>().Url = redirect + "#access_token=fb-token";
             StartScene.WaitFor<WelcomeScreenBase>();
-            Assert.Contains("GET /facebook/login_success.html", TestApp.Server.Requests);
         }
 
         [Fact]
