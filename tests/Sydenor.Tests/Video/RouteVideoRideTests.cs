@@ -50,7 +50,8 @@ namespace Sydenor.Tests.Video
             {
                 var route = TestApp.Await(IoC.Get<RouteManager>().GetFreshRouteDetailAsync(78174, default));
                 var end = (int)System.Math.Round(new VideoPointsSync(route.VideoPoints).GetVideoFrameAtDistance(route.Length));
-                // A jump to the end, as the own pin dragged there.
+                // A jump to the end of a paused ride, as the own pin dragged there.
+                video.Pause();
                 video.Seek(end - 1, true);
                 VideoScene.WaitFor(player, end);
             }

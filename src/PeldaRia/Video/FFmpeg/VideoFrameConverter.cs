@@ -60,6 +60,9 @@ namespace PeldaRia.Video.FFmpeg
 			lock (sync)
 			{
 				if (context == null) return;
+				// A frame before the last one: the decoder started again from before it (the video's last
+				// frames after a seek near its end), and the buffers fill again.
+				if (frameIndex < CurrentFrameIndex) filled = 0;
 				var slot = (CurrentBufferIndex + 1) % buffers.Length;
 				var stride = size.x * BytesPerPixel;
 				fixed (byte* buffer = buffers[slot])

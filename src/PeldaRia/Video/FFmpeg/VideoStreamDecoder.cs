@@ -96,7 +96,9 @@ namespace PeldaRia.Video.FFmpeg
 					// one: the last frames are decoded again from before the seek.
 					if (decodedSinceSeek >= FFmpegPlayer.TextureBufferingCount || firstFrame == 0)
 						return false;
-					Seek(Math.Max(0, firstFrame - FFmpegPlayer.TextureBufferingCount));
+					// Up to the last frame given out; each time from before the last seek's frame.
+					var end = decodedSinceSeek > 0 ? Math.Min(FrameIndex + 1, firstFrame + FFmpegPlayer.TextureBufferingCount - 1) : firstFrame;
+					Seek(Math.Max(0, end - FFmpegPlayer.TextureBufferingCount));
 					continue;
 				}
 
