@@ -84,7 +84,8 @@ namespace ApiServer
 
         /// <summary>
         /// Metres from the start at each second of the activity: the sum of its speed samples (one a
-        /// second); without samples, its distance at an even pace over its moving time.
+        /// whole second), and its distance at the next second where they fall short of it (the ride's
+        /// last part-second); without samples, its distance at an even pace over its moving time.
         /// </summary>
         public static double[] Distances(JsonNode activity)
         {
@@ -98,7 +99,7 @@ namespace ApiServer
             var distances = new double[speeds.Count + 1];
             for (var i = 0; i < speeds.Count; i++)
                 distances[i + 1] = distances[i] + Number(speeds[i]);
-            return distances;
+            return Number(activity["Distance"]) > distances[^1] ? distances.Append(Number(activity["Distance"])).ToArray() : distances;
         }
 
         /// <summary>0 for a missing value and for one that is no number (a sample without a value is sent as "NaN").</summary>

@@ -16,8 +16,8 @@ namespace Sydenor.Backend.Activity
     {
         /// <summary>
         /// startTimeUtc: when the ride started (the total time runs from it to now); sydenorPoints: the
-        /// points the ride earned, as shown to the user. The distance is the one ridden (its speed
-        /// samples), also when the rider was moved along the route or rode it again.
+        /// points the ride earned, as shown to the user. The distance is the one ridden, also when the
+        /// rider was moved along the route or rode it again.
         /// </summary>
         public static ActivityData Build(RouteTraining training, DateTime startTimeUtc, int sydenorPoints)
         {
@@ -30,7 +30,7 @@ namespace Sydenor.Backend.Activity
                 StartTimeUtc = startTimeUtc,
                 TotalTime = (DateTime.UtcNow - startTimeUtc).TotalSeconds,
                 MovingTime = training.Time,
-                Distance = rider.SamplesBuffers[SydenorAttribute.Speed].Samples.Sum(),
+                Distance = rider.RiddenDistance,
                 Climb = rider.Climb,
                 Work = rider.Work,
                 AveragePower = rider.SamplesBuffers[SydenorAttribute.Power].Average,

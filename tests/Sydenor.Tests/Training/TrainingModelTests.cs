@@ -121,12 +121,15 @@ namespace Sydenor.Tests.Training
             var training = StartRide();
             var crossed = new List<IRouteRider>();
             training.MainRider.FinishLineCrossed += crossed.Add;
+            training.MainRider.FinishLineCrossed += _ => training.Finish();
 
+            // Moved 30 m before the finish: the activity has the 30 m ridden, to the finish (a race's ride ends there).
             training.MainRider.RouteDistance = route.Length - 30;
             Ride(training, 20);
             Assert.Equal(new IRouteRider[] { training.MainRider }, crossed);
             Assert.True(training.MainRider.IsAtFinish);
             Assert.Equal(route.Length, training.MainRider.RouteDistance);
+            Assert.Equal(30, ActivityBuilder.Build(training, DateTime.UtcNow, 0).Distance, 6);
 
             training.MainRider.BackToStart();
             Assert.False(training.MainRider.IsAtFinish);

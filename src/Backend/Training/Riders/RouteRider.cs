@@ -139,6 +139,11 @@ namespace Sydenor.Backend.Training.Riders
         public double Work { get; internal set; }
 
         /// <summary>
+        /// Metres ridden along the route (a move of the rider adds none).
+        /// </summary>
+        public double RiddenDistance { get; private set; }
+
+        /// <summary>
         /// The average power over the FTP; NaN without an FTP.
         /// </summary>
         public double IntensityFactor => Ftp > 0 ? AveragePower / Ftp : double.NaN;
@@ -226,13 +231,15 @@ namespace Sydenor.Backend.Training.Riders
         }
 
         /// <summary>
-        /// Rides to the distance: adds the climb, and raises FinishLineCrossed on reaching the finish.
+        /// Rides to the distance: adds the distance ridden and the climb, and raises FinishLineCrossed on reaching the finish.
         /// </summary>
         protected void MoveTo(double distance)
         {
             var wasAtFinish = IsAtFinish;
             var altitude = Altitude;
+            var from = RouteDistance;
             RouteDistance = distance;
+            RiddenDistance += RouteDistance - from;
             Climb += Math.Max(0, Altitude - altitude);
             if (!wasAtFinish && IsAtFinish)
                 FinishLineCrossed?.Invoke(this);
