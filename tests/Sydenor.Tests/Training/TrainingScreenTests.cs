@@ -258,7 +258,10 @@ namespace Sydenor.Tests.Training
 
             TrainingScene.Training(screen).MainRider.RouteDistance = 25575;
             TrainingScene.Dialog<ResultsDialog>(screen);
-            Assert.StartsWith("  2. rider", screen.GetComponentsInChildren<UILabel>().Single(l => l.name.StartsWith("ResultRow") && l.Color == Sydenor.UI.Colors.Blue).Text);
+            // This ride takes its place among the route's times (the slower ones a place down), in the results and the split view.
+            foreach (var rows in new[] { "ResultRow", "splitRow" })
+                Assert.Equal(new[] { "1. rider", "2. rider*", "3. carla" }, screen.GetComponentsInChildren<UILabel>().Where(l => l.name.StartsWith(rows))
+                    .Select(l => l.Text.Trim()[..8] + (l.Color == Sydenor.UI.Colors.Blue ? "*" : "")).Take(3));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRia.Utils.Formatters;
@@ -13,19 +14,13 @@ namespace Sydenor.UI.Training.Splits
     {
         /// <summary>
         /// Before the split: the distance to it and the best times there. Passed: the rider's time
-        /// and place among the times, with the best ones.
+        /// at its place among the best ones, or after them when not among them.
         /// </summary>
         public void UpdateSplit(RouteDetailSplitData split, List<UserSplitResultData> results, RouteRider rider, double time, bool passed, bool onlineRace)
         {
             var unitSystem = Caliburn.Micro.IoC.Get<Backend.User.IUserManager>().GetUser().UnitSystem;
-            var best = (results ?? new List<UserSplitResultData>()).OrderBy(r => r.Time.TotalSeconds).ToList();
-            var texts = best.Take(SplitResultsView.MaxRows - (passed ? 1 : 0)).Select((r, i) => Row(i + 1, r.UserName, r.Time.TotalSeconds)).ToList();
-            var ownRow = -1;
-            if (passed)
-            {
-                ownRow = texts.Count;
-                texts.Add(Row(SplitsHelper.GetSplitRank(time, best, onlineRace), rider.Name, time));
-            }
+            var own = passed ? new UserSplitResultData { UserName = rider.Name, Time = TimeSpan.FromSeconds(time), Position = SplitsHelper.GetSplitRank(time, results, onlineRace) } : null;
+            var texts = SplitsHelper.Place(results, own, SplitResultsView.MaxRows - (passed ? 1 : 0), out var ownRow).Select(r => Row(r.Position, r.Result.UserName, r.Result.Time.TotalSeconds)).ToList();
 
             var title = passed
                 ? I18n.Training.Get("splitPassedTitle", Units.FormatDistance(split.Distance, unitSystem))

@@ -3,6 +3,7 @@ using System.Linq;
 using PeldaRia.UI.Controller;
 using PeldaRia.Utils.Formatters;
 using Sydenor.Backend.Route.Detail;
+using Sydenor.Backend.Training;
 
 namespace Sydenor.UI.Training.Dialog.Results
 {
@@ -11,21 +12,13 @@ namespace Sydenor.UI.Training.Dialog.Results
         private const int ShownResults = 10;
 
         /// <summary>
-        /// The first results by time, each with its place; this ride's own result is marked among
-        /// them, or follows them with its own position when it is not one of them (a time trial's,
-        /// beside the user's earlier times).
+        /// The first results by time, each with its place; this ride's own result is marked at its
+        /// place among them (a time trial's too, beside the user's earlier times), or follows them
+        /// with its own position when it is not among them.
         /// </summary>
         public void SetResults(List<UserSplitResultData> results, UserSplitResultData own)
         {
-            var sorted = (results ?? new List<UserSplitResultData>()).OrderBy(r => r.Time).Take(ShownResults).ToList();
-            var texts = sorted.Select((r, i) => Row(i + 1, r)).ToList();
-            var ownRow = own == null ? -1 : sorted.IndexOf(own);
-            if (own != null && ownRow < 0)
-            {
-                ownRow = texts.Count;
-                texts.Add(Row(own.Position, own));
-            }
-
+            var texts = SplitsHelper.Place(results, own, ShownResults, out var ownRow).Select(r => Row(r.Position, r.Result)).ToList();
             GetComponent<ResultsDialog>().SetRows(texts, ownRow);
         }
 
