@@ -61,6 +61,9 @@ namespace Sydenor.Tests.Backend
             Assert.Equal("button", (string)pressed["params"]["name"]);
             Assert.Equal("Start", (string)pressed["params"]["label"]);
             Assert.Equal("screen", (string)pressed["params"]["parent_screen"]);
+
+            Create().Add(EventType.ScreenDisplayed, ParameterType.Name, "profile").AddAction(EventType.ScreenDisplayed, "shown", () => "2").SendAll();
+            Assert.Equal("2", (string)WaitForEvent("screen_view_event")["params"]["shown"]);
         }
 
         [Fact]

@@ -180,8 +180,7 @@ namespace Sydenor.Backend.Analytics.GoogleAnalytic
             {
                 GaEventBuilder eventData = kv.Value;
                 AppendSharedParameters(eventData);
-                // Unlike Send, registered functions are not evaluated here, so their parameters
-                // are absent from events sent this way.
+                ProcessFunctions(kv.Key, eventData);
                 this.googleAnalytics.LogGaEvent(eventData.Build());
 
                 if (!this.doNotDeleteOnSend)
