@@ -21,11 +21,14 @@ namespace Sydenor.Tests.Backend
             manager.CancelAllOperations();
 
             Assert.True(operation.IsCancellationRequested);
-            Assert.True(user.IsCancellationRequested);
-            Assert.True(custom.IsCancellationRequested);
+            Assert.False(user.IsCancellationRequested);
+            Assert.False(custom.IsCancellationRequested);
             Assert.False(root.IsCancellationRequested);
             Assert.False(otherCustom.IsCancellationRequested);
             Assert.False(manager.GetOperationToken().IsCancellationRequested);
+
+            manager.CancelAllUserOperation();
+            Assert.True(custom.IsCancellationRequested);
             Assert.False(manager.GetCustomChildUserOperationToken("download").IsCancellationRequested);
 
             manager.Dispose();

@@ -8,8 +8,8 @@ using PeldaRia.Logging;
 namespace Sydenor.Backend.Common.Cancellation
 {
   /// <summary>
-  /// Hands out and cancels tokens from the hierarchy Root, then Operation, then UserOperation, plus
-  /// custom children by id under each of them.
+  /// Hands out and cancels tokens from the hierarchy Root, then Operation and UserOperation beside
+  /// each other under it, plus custom children by id under each of them.
   /// </summary>
   public class CancellationManager: ICancellationManager, IDisposable, ICancellationTokenProvider
   {
@@ -25,8 +25,8 @@ namespace Sydenor.Backend.Common.Cancellation
 
     public void CancelAllOperations()
     {
-      // This also cancels user operations and every custom child under either, because
-      // UserOperation's parent is Operation.
+      // This also cancels every custom child under Operation; user operations, whose parent is
+      // Root, go on.
       this.cancellationSourceProvider.Cancel(CancellationTokenSourceDefinitions.OperationTokenDefinition);
       CancellationManager.log.Info("All API operation was canceled");
     }

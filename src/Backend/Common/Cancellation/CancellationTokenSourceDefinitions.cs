@@ -34,7 +34,7 @@ namespace Sydenor.Backend.Common.Cancellation
     /// Canceling of this token cancels all provided child tokens.
     /// </summary>
     public static readonly TokenSourceDefinition UserOperationTokenDefinition =
-      new TokenSourceDefinition(AuthApiOperationTokenSourceId, parentId: ApiOperationTokenSourceId);
+      new TokenSourceDefinition(AuthApiOperationTokenSourceId, parentId: RootTokenSourceId);
     
     /// <summary>
     /// Definition of root token with children - operations and user operation definitions.
