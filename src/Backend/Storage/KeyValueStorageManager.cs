@@ -103,7 +103,7 @@ namespace Sydenor.Backend.Storage
             {
                 if (keyStorage.HasKey(key + "_items"))
                 {
-                    var array = keyStorage.GetString(key + "_items").Split(' ');
+                    var array = keyStorage.GetString(key + "_items").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     var list = new List<string>(array);
                     // With searchLeaves, descendant names are appended as bare segments, not full
                     // paths, e.g. ["b", "c"] for a/b/c.

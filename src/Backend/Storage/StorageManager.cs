@@ -152,6 +152,7 @@ namespace Sydenor.Backend.Storage
             // key => dirName
             var dirPath = GetDirName(key);
             FileUtils.DeleteDirectory(dirPath, true);
+            Delete(key);
         }
 
         public void MoveError(string key)

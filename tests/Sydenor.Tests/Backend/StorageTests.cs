@@ -24,6 +24,13 @@ namespace Sydenor.Tests.Backend
 
             storage.Delete(key);
             Assert.Null(storage.LoadString(key));
+
+            var routes = StorageManager.CreateUserKey(7, "routes");
+            storage.SaveString(routes, "[1]");
+            storage.SaveString(key, "{\"a\":1}");
+            storage.DeleteAll(routes);
+            Assert.Null(storage.LoadString(routes));
+            Assert.Null(storage.LoadString(key));
         }
 
         [Fact]
@@ -69,6 +76,8 @@ namespace Sydenor.Tests.Backend
             Assert.Null(reopened.LoadString("users/1/career/info"));
             Assert.Equal(new[] { "2" }, reopened.GetSubKeys("users", searchLeaves: false));
             Assert.Equal("s2", reopened.LoadString("users/2/settings"));
+            reopened.Delete("users/2/settings");
+            Assert.Empty(reopened.GetSubKeys("users/2"));
         }
 
         [Fact]
