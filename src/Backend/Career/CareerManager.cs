@@ -688,9 +688,9 @@ namespace Sydenor.Backend.Career
         /// <returns>Information about whether a level was reached ever</returns>
         private static CareerLevelCompletionData GetCareerLevelCompletionData(CareerInfoData info, string levelId)
         {
-            // A null History throws here. UpdateCareerHistory creates History only when a level is
-            // reached.
-            if (!info.History.TryGetValue(levelId, out DateTime reachedAt))
+            // History is null until a level is reached, since UpdateCareerHistory creates it only
+            // then.
+            if (info.History == null || !info.History.TryGetValue(levelId, out DateTime reachedAt))
             {
                 return null;
             }

@@ -55,6 +55,10 @@ namespace Sydenor.Tests.Backend
         {
             LogIn();
             var careers = IoC.Get<CareerManager>();
+            // No level reached yet: no history at all.
+            careers.Save(info => info.History = null);
+            Assert.Null(careers.GetLevelHistory("sublevel-1-2"));
+            Assert.Null(careers.GetLevelHistory("mainlevel-2"));
 
             careers.Save(info => info.SydenorPointsOverall = 650);
             Assert.Equal("sublevel-2-1", careers.GetCurrentLevel(out var mainIndex, out var subIndex).Id);
