@@ -91,7 +91,7 @@ namespace Sydenor.Backend.Updater
 
             simpleScheduler = SchedulePolicyFactory.ClockSchedulePolicyAsync((int) refreshRepeatInterval.TotalSeconds, CheckForUpdateAsync);
             
-            UpdateInfo = versionUpdateInfoDao?.Load();
+            UpdateInfo = this.versionUpdateInfoDao?.Load();
             if (UpdateInfo != null)
             {
                 (IsRequiredUpdate, IsNewVersionAvailable) = CheckVersions(UpdateInfo, AppConfig.Version);

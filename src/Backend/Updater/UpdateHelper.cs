@@ -293,6 +293,7 @@ namespace Sydenor.Backend.Updater
                     {
                         s.UIScale = newUserSettings.UIScale;
                         s.RealityLevel = newUserSettings.RealityLevel;
+                        s.SelectedSportProfile = newUserSettings.SelectedSportProfile;
                     });
                 }
             }
