@@ -40,12 +40,12 @@ namespace PeldaRia.AR
             // end, which still become degenerate triangles at index 0.
             var indices = new int[(segLength - 1) * 3 * 2];
             var vertices = new Vector3[segLength * 2];
-            // The first pair is stored without validity checks, and each later pair joins the last
-            // stored pair with two triangles.
+            // An invalid first pair is overwritten by the first valid one, and each later pair joins
+            // the last stored pair with two triangles.
             CreateVertices(from, route, lOffset, rOffset, out var v1, out var v2, margin);
             vertices[0] = v1;
             vertices[1] = v2;
-            var vertexCount = 2;
+            var vertexCount = IsValidVertex(v1) && IsValidVertex(v2) ? 2 : 0;
             var indexCount = 0;
             for (int i = from + 1; i <= to; i++)
             {
@@ -54,6 +54,10 @@ namespace PeldaRia.AR
                 {
                     vertices[vertexCount++] = v1;
                     vertices[vertexCount++] = v2;
+                    if (vertexCount == 2)
+                    {
+                        continue;
+                    }
                     indices[indexCount++] = vertexCount - 3;
                     indices[indexCount++] = vertexCount - 4;
                     indices[indexCount++] = vertexCount - 1;

@@ -58,6 +58,11 @@ namespace Sydenor.Tests.AR
             Assert.Equal(new Vector3(3.5f, 0, 99), mesh.vertices[99]);
             var narrow = ARMeshFactory.CreateTrajectory(route, 0, 2, 1, 0).GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal((new Vector3(-2, 0, 10), new Vector3(1, 0, 10)), (narrow.vertices[20], narrow.vertices[21]));
+            // A first frame of a segment without a position: the strip starts at the next frame.
+            var data = Route(100);
+            data.CameraPositions[50] = new Vector3(float.NaN, 1.5f, 50);
+            var cut = ARMeshFactory.CreateTrajectory(new ARRoute(data), 1, 0, 0).GetComponent<MeshFilter>().sharedMesh;
+            Assert.Equal((new Vector3(-3.5f, 0, 51), new Vector3(3.5f, 0, 51)), (cut.vertices[0], cut.vertices[1]));
         }
 
         [Fact]
@@ -125,14 +130,20 @@ namespace Sydenor.Tests.AR
             var wheels = rider.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Wheel")).ToList();
             Assert.Equal(2, wheels.Count);
 
-            // 2 m/s: 720 degrees a second of wheel, at most 6.5 degrees of the 1689.4 a step, 2.77 degrees a frame.
+            // 2 m/s on a wheel of 2.13 m: 337.9 degrees a second, at most 6.5 degrees of the 1689.4 a step, 1.3 degrees a frame.
             TrainingScene.Frames(10);
             Assert.All(wheels, w => Assert.Equal("Sydenor_Wheel_def(Clone)", Assert.Single(w.Cast<Transform>()).name));
-            Assert.Equal(27.7, Angle(wheels[0]), 1);
+            Assert.Equal(13.0, Angle(wheels[0]), 1);
             Assert.Equal(Angle(wheels[0]), Angle(wheels[1]), 3);
             controller.Pause();
             TrainingScene.Frames(10);
-            Assert.Equal(27.7, Angle(wheels[0]), 1);
+            Assert.Equal(13.0, Angle(wheels[0]), 1);
+            // From the 10 m/s limit on, the most a step: 6.5 degrees a frame.
+            training.MainRider.Speed = 12;
+            TrainingScene.Frames(1);
+            controller.Resume();
+            TrainingScene.Frames(10);
+            Assert.Equal(78.0, Angle(wheels[0]), 1);
         }
 
         [Fact]

@@ -131,9 +131,10 @@ namespace PeldaRia.AR.Objects
             double deltaAngle = 0;
             if (!Paused)
             {
-                // At or above the wheel-rotation speed limit a fixed value is used instead of
-                // Speed, so fast riders do not spin the wheels past what one frame can show.
-                double speedKph = SpeedLimitForWheelRotation > Speed ? Speed : 2.3463451135114624;
+                // Wheel turns a second, from the speed over the circumference; at or above the
+                // wheel-rotation speed limit the limit is used instead of Speed, so fast riders do
+                // not spin the wheels past what one frame can show.
+                double speedKph = (SpeedLimitForWheelRotation > Speed ? Speed : SpeedLimitForWheelRotation) / Circumference;
                 double speedDeg = 60 * 6 * speedKph;
                 // Maps 0..MaxAngularSpeed onto 0..MaxAnglePerFrame degrees and clamps, so one
                 // physics step never turns a wheel more than 6.5 degrees.
