@@ -76,6 +76,13 @@ namespace Sydenor.Tests.Video
             EngineLoop.Frame();
             System.Threading.Thread.Sleep(300);
             video.StopVideo();
+            // A file that is no video: no decoder loads, its thread ends before the stop.
+            var none = Path.Combine(Application.persistentDataPath, "none.mp4");
+            File.WriteAllText(none, "no video");
+            video.OpenVideo(none);
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(300);
+            video.StopVideo();
 
             video.OpenVideo(whole);
             Assert.True(EngineLoop.RunUntil(() => player.Initialized), "the next video did not open");

@@ -187,6 +187,7 @@ namespace PeldaRia.Video.FFmpeg
 					break;
 			}
 
+			textureResolution = vsd.DecodedFrameSize;
 			VideoRenderer.material.SetVector(ShaderID.textureResolution, new Vector2(vsd.DecodedFrameSize.x, vsd.DecodedFrameSize.y));
 			VideoRenderer.material.SetVector(ShaderID.videoResolution, new Vector2(videoResolution.x, videoResolution.y));
 			VideoRenderer.material.SetVector(ShaderID.screenResolution, new Vector2(Screen.width, Screen.height));
@@ -262,12 +263,17 @@ namespace PeldaRia.Video.FFmpeg
 				{
 					vsd = null;
 					log.Info(ex, $"Canot load decoder {hwdeviceLoaded}");
+					// A stop that came while the decoder was loading is done.
+					stopped = false;
 					return;
 				}
 			}
 
 			if (vsd == null)
+			{
+				stopped = false;
 				return;
+			}
 
 			log.Info("codec name: " + vsd.CodecName);
 
@@ -342,7 +348,7 @@ namespace PeldaRia.Video.FFmpeg
 		private void OpenVideoUrl(string videoUrl)
 		{
 			paused = false;
-			if (!stopped && vsd != null)
+			if (!stopped && decodingThread != null)
 			{
 				((IVideoPlayer)this).StopVideo();
 			}
@@ -540,10 +546,10 @@ namespace PeldaRia.Video.FFmpeg
 		void IVideoPlayer.StopVideo()
 		{
 			videoUrlToDecode = null;
-			if (decodingThread != null)
+			if (decodingThread != null && decodingThread.IsAlive)
 			{
 				// The thread is only told to stop, not joined. It disposes its own decoder, and
-				// the next OpenVideo waits on stopped.
+				// the next OpenVideo waits on stopped. A thread that has ended has nothing to stop.
 				stopped = true;
 				decodingThread = null;
 			}
