@@ -44,7 +44,7 @@ namespace PeldaRia.AR
             // files must match that converter's format.
             JsonSerializer serializer = new JsonSerializer();
             serializer.Converters.Add(new VectorDataConverter());
-            using (FileStream fileStream = File.Open(path, FileMode.Open))
+            using (FileStream fileStream = File.Open(path, FileMode.Open, FileAccess.Read))
             using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress))
             using (StreamReader streamReader = new StreamReader(gzipStream))
             using (JsonTextReader reader = new JsonTextReader(streamReader))

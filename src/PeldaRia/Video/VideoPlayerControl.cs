@@ -98,7 +98,7 @@ namespace PeldaRia.Video
 		private void SkipVideoToDistance(float distance)
 		{
 			var videoFrame = VideoSyncSource.GetVideoFrameAtDistance(distance);
-			SkipVideoToFrame((long)videoFrame);
+			SkipVideoToFrame((long)videoFrame + VideoFrameOffset);
 		}
 
 		private void SkipVideoToFrame(long frame)
