@@ -95,8 +95,10 @@ namespace Sydenor.Tests.Dashboard
             var routeList = StartScene.WaitFor<RouteListScreen>();
             Assert.True(EngineLoop.RunUntil(() => routeList.RouteList.VisibleItems.Length > 0));
             DashboardScene.Press(routeList, "RouteItem86540");
-            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(DashboardScene.RouteDetail, "nameLabel") == "Cycles of Nice"
-                                                  && DashboardScene.Button(DashboardScene.RouteDetail, "DownloadButton") != null));
+            // The Swiss route's video quality goes as Nice's name shows, before Nice's detail is in.
+            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Label(DashboardScene.RouteDetail, "nameLabel") == "Cycles of Nice"));
+            Assert.True(DashboardScene.RouteDetail.GetComponentsInChildren<PeldaRia.UI.UIImage>(true).Single(i => i.name == "videoQualityIcon").Hidden);
+            Assert.True(EngineLoop.RunUntil(() => DashboardScene.Button(DashboardScene.RouteDetail, "DownloadButton") != null));
 
             DashboardScene.Press(DashboardScene.RouteDetail, "DownloadButton");
             DashboardScene.Press(StartScene.WaitFor<VideoQualityScreen>(), "VideoQualityButton1");

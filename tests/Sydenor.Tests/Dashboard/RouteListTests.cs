@@ -80,6 +80,14 @@ namespace Sydenor.Tests.Dashboard
             cards[1].RouteButton.onClick.Invoke();
             Assert.True(Riding(() => DashboardScene.Label(DashboardScene.RouteDetail, "nameLabel") == "Cycles of Nice"
                 && DashboardScene.Label(Object.FindObjectOfType<VirtualPartnersViewBase>(), "liveRacersValueLabel") == "1"));
+            // A card set again reports only its new route; an unknown reason leaves its title empty.
+            var clicked = new System.Collections.Generic.List<int>();
+            cards[0].RouteClickedAction = clicked.Add;
+            cards[0].SetRoute(63541, null, null, "Islets of Nice", "FR", 23200, 100, PeldaRia.Utils.Units.UnitSystem.Metric);
+            cards[0].RouteButton.onClick.Invoke();
+            Assert.Equal(new[] { 63541 }, clicked);
+            cards[0].SetRecommendationReason(Sydenor.Backend.Route.Recommendation.RecommendationType.Unknown);
+            Assert.Equal("", DashboardScene.Label(cards[0], "titleLabel"));
             rider.Disconnect();
         }
 

@@ -120,8 +120,8 @@ namespace Sydenor.UI.Dashboard.RecommendedRoutes
         public void SetRoute(int routeId, string videoImageUrl, string altitudeProfileUrl, string routeName, 
             string countryCode, double length, double climb, UnitSystem unitSystem)
         {
-            // Each call adds another listener without removing earlier ones, so calling SetRoute
-            // again makes one click report every route id set so far.
+            // Earlier listeners are removed first, so a click reports only the route id set last.
+            RouteButton.onClick.RemoveAllListeners();
             RouteButton.onClick.AddListener(() => 
             {
                 RouteClickedAction?.Invoke(routeId);
@@ -169,9 +169,7 @@ namespace Sydenor.UI.Dashboard.RecommendedRoutes
                     return I18n.Dashboard.Get("recommendedRouteTitleRoutes");
                 case RecommendationType.Online:
                     return I18n.Dashboard.Get("recommendedRouteTitleRecommended");
-                // Unknown throws for the title, though the reason string returns empty for it.
                 case RecommendationType.Unknown:
-                    throw new ArgumentException(nameof(reason));
                 default:
                     return string.Empty;
             }

@@ -58,9 +58,9 @@ namespace Sydenor.UI.Dashboard.RouteDetail
             if (routeInfo == null)
                 return;
 
-            // For the same route id the view is first updated with null before the new data is
-            // shown.
-            if (routeInfo.Id == (this.routeInfo?.Id))
+            // For another route id the view is first updated with null before the new data is
+            // shown, so the previous route's detail does not stay.
+            if (routeInfo.Id != (this.routeInfo?.Id))
                 view.UpdateView(null, unitSystem);
 
             this.routeInfo = routeInfo;
