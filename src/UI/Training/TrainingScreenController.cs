@@ -750,12 +750,13 @@ namespace Sydenor.UI.Training
 
         /// <summary>
         /// Callers may run this many times. It returns with nothing changed until, in event mode,
-        /// network data has arrived and training.Start() succeeds. Only after that are the career
-        /// session, the listeners and the auto-start timer touched.
+        /// network data has arrived (when there is a network controller) and training.Start()
+        /// succeeds. Only after that are the career session, the listeners and the auto-start timer
+        /// touched.
         /// </summary>
         private void StartTrainingInternal()
         {
-            if (EventMode && !networkController.DataReceived)
+            if (EventMode && networkController?.DataReceived == false)
             {
                 return;
             }
@@ -1975,8 +1976,9 @@ namespace Sydenor.UI.Training
             }
 
             // For events the countdown is only drawn after the network controller has received
-            // data, which matches the guard in StartTrainingInternal.
-            if ((EventMode && networkController.DataReceived) || !EventMode)
+            // data (or when there is none, without a multiplayer server), which matches the guard
+            // in StartTrainingInternal.
+            if ((EventMode && networkController?.DataReceived != false) || !EventMode)
             {
                 Screen.ShowCountDown(countDown);
             }

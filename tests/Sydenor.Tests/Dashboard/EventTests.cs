@@ -126,6 +126,23 @@ namespace Sydenor.Tests.Dashboard
         }
 
         [Fact]
+        public void AnEventRideWithoutTheMultiplayerServerStartsAtItsTime()
+        {
+            OpenEvents();
+            var route = TestApp.Await(IoC.Get<Sydenor.Backend.Route.RouteManager>().GetRouteDetailAsync(86540));
+            // As the dashboard opens it when the multiplayer server is not got.
+            var ride = UIScreen.CreateScreen<TrainingScreenBase, TrainingScreenDesktop, TrainingScreenMobile, TrainingScreenDesktop>();
+            ride.Controller.Initialize(new TrainingScreenSettings
+            {
+                RaceMode = true, Route = route,
+                EventData = new EventData { StartTimeUtc = IoC.Get<EventManager>().ServerTimeUtc.AddSeconds(1) }
+            });
+            Object.FindObjectOfType<PeldaRia.UI.Controller.ScreensController>().Push(ride);
+            Assert.True(EngineLoop.RunUntil(() => TrainingScene.Training(ride).IsRunning, 20000));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void AMagnetGroupRideFollowsItsLeaderAndEndsWhenTheLeaderFinishes()
         {
             var view = OpenEvents(setUp: () =>

@@ -262,6 +262,16 @@ namespace Sydenor.Tests.Training
             foreach (var rows in new[] { "ResultRow", "splitRow" })
                 Assert.Equal(new[] { "1. rider", "2. rider*", "3. carla" }, screen.GetComponentsInChildren<UILabel>().Where(l => l.name.StartsWith(rows))
                     .Select(l => l.Text.Trim()[..8] + (l.Color == Sydenor.UI.Colors.Blue ? "*" : "")).Take(3));
+
+            // The chart set again with one split, then as no time trial, shows one split marker, then none.
+            var route = TrainingScene.Training(screen).Route;
+            route.Splits = route.Splits.Take(1).ToList();
+            screen.AltitudeChart.SetRoute(route, true);
+            TrainingScene.Frames(2);
+            Assert.Single(screen.AltitudeChart.GetComponentsInChildren<Sydenor.UI.Common.AltitudeChart.AltitudeChartSplitMarker>());
+            screen.AltitudeChart.SetRoute(route);
+            TrainingScene.Frames(2);
+            Assert.Empty(screen.AltitudeChart.GetComponentsInChildren<Sydenor.UI.Common.AltitudeChart.AltitudeChartSplitMarker>());
         }
 
         [Fact]

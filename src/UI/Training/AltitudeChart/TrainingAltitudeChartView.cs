@@ -121,6 +121,11 @@ namespace Sydenor.UI.Training.AltitudeChart
             {
                 StartCoroutine(ShowSplitMarkers(route.Splits));
             }
+            else
+            {
+                // No splits: the markers of a time trial set before are hidden.
+                StartCoroutine(ShowSplitMarkers(new List<RouteDetailSplitData>()));
+            }
         }
 
         private void SetLabels(RouteDetailData route)
@@ -415,14 +420,20 @@ namespace Sydenor.UI.Training.AltitudeChart
             {
                 var splitsRectTransform = splitsRect.transform;
                 // Existing marker children are reused by index and only missing ones are created.
-                // Surplus markers from a longer split list stay where they are.
+                // Surplus markers from a longer split list are hidden below.
                 var splitMarker = (i < splitsRectTransform.childCount ? 
                         splitsRectTransform.GetChild(i).GetComponent<AltitudeChartSplitMarker>() :
                         UIRect.Create<AltitudeChartSplitMarker>(splitsRectTransform))
                     .transform;
 
+                splitMarker.gameObject.SetActive(true);
                 splitMarker.localPosition = new Vector3((float)(routeSplits[i].Distance / routeLength * Width), 
                     (float)(Height * NormalizedAltitudeFast(routeSplits[i].Distance) - Height + 5), 0);
+            }
+
+            for (var i = routeSplits.Count; i < splitsRect.transform.childCount; i++)
+            {
+                splitsRect.transform.GetChild(i).gameObject.SetActive(false);
             }
         }
 
