@@ -53,7 +53,7 @@ namespace Sydenor.UI.Activity {
 
 			var route = routeManager.GetRouteDetail(activityData.RouteId);
 			if (route == null) {
-				throw new ArgumentNullException(nameof(rider), "Unable to get route from manager");
+				throw new ArgumentException("Unable to get route from manager", nameof(data));
 			}
 
 			// Compact views are used whenever multi-lap or group-ride results are present.

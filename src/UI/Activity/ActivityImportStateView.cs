@@ -46,9 +46,9 @@ namespace Sydenor.UI.Activity
             titleLabel.Size = new Vector2(263, 16);
             titleLabel.Alignment = TextAnchor.MiddleCenter;
 
-            // Best fit is enabled only when the translated title is wider than 263 units. Shorter
-            // titles keep their fixed font size of 16.
-            if (titleLabel.GetTrimmedSize().x > 263)
+            // Best fit is enabled only when the translated title is wider than the view, whose
+            // width the layout gives the label. Shorter titles keep their fixed font size of 16.
+            if (titleLabel.GetTrimmedSize().x > ViewWidth)
 			{
                 titleLabel.ResizeTextForBestFit = true;
                 titleLabel.VerticalOverflow = VerticalWrapMode.Truncate;

@@ -947,8 +947,9 @@ namespace Sydenor.UI.Training
 
         public void ShowLap(Lap last, Lap best, int currentLap, int totalLaps)
         {
-            // Each call creates a new view and overwrites the field; the 10 s hide only destroys
-            // the view the field holds at that moment.
+            // Each call replaces the view shown and restarts its 10 s hide.
+            HideLapView();
+            CancelInvoke(nameof(HideLapView));
             lapCreatedView = UIRect.Create<LapCreatedView>(transform);
             lapCreatedView.Set(last, best, currentLap, totalLaps);
 

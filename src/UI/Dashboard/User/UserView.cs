@@ -88,7 +88,7 @@ namespace Sydenor.UI.Dashboard.User
             UpdateCareerLevelImageColor();
             careerLogo.Size = new Vector2(CareerLogoSize, CareerLogoSize);
             // Overridden by UpdateCareerLevelImageColor the next time it runs.
-            careerLogo.Color = Colors.Gray;
+            careerLogo.Color = BackgroundColor;
 
             careerLevelLabel = Factories.LabelFactory.Create(transform, 19, Fonts.WorkSansBold);
             careerLevelLabel.name = "careerLevelLabel";

@@ -75,13 +75,19 @@ namespace Sydenor.UI.Training.NearbyRiders
             scaleFactor = canvases[canvases.Length - 1].scaleFactor;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            Destroy(linearGradientMaterial);
+        }
+
         protected override void Initialize()
         {
             base.Initialize();
             if (linearGradientMaterial == null)
             {
-                // Shared fade material that fades white to transparent horizontally in screen
-                // space, applied to names too long for the label.
+                // The row's fade material (destroyed with it) that fades white to transparent
+                // horizontally in screen space, applied to names too long for the label.
                 linearGradientMaterial = new Material(Resources.Load<Shader>("Shaders/UISpecial/ScreenBasedLinearGradient"))
                 {
                     color = new Color(1f, 1f, 1f, 1f)
