@@ -67,6 +67,12 @@ namespace Sydenor.UI.Common
 
         private void LoadUrlData(byte[] data)
         {
+            Sprite sprite = UIUtils.CreateSprite(data);
+            // When the data cannot be turned into a sprite, IsLoaded stays false, Loaded is not
+            // raised and the old sprite stays on screen.
+            if (sprite == null)
+                return;
+
             // A negative instance ID marks a texture created at runtime, so only those are
             // destroyed and project assets are left alone.
             if (Sprite != null && Sprite.texture != null)
@@ -74,12 +80,6 @@ namespace Sydenor.UI.Common
                 if (Sprite.texture.GetInstanceID() < 0)
                     Destroy(Sprite.texture);
             }
-
-            Sprite sprite = UIUtils.CreateSprite(data);
-            // When the data cannot be turned into a sprite, IsLoaded stays false and Loaded is not
-            // raised.
-            if (sprite == null)
-                return;
 
             Sprite = sprite;
             IsLoaded = true;

@@ -62,15 +62,15 @@ namespace Sydenor.UI.Common
 
         private void LoadUrlData(byte[] data)
         {
+            Texture2D tex = UIUtils.CreateTexture(data);
+            // Invalid data leaves IsLoaded false, raises no Loaded event and keeps the old texture.
+            if (tex == null)
+                return;
+
             // Only textures created at runtime have a negative instance ID, so shared assets are
             // never destroyed here.
             if (Texture != null && Texture.GetInstanceID() < 0)
                 Destroy(Texture);
-
-            Texture2D tex = UIUtils.CreateTexture(data);
-            // Invalid data leaves IsLoaded false and raises no Loaded event.
-            if (tex == null)
-                return;
 
             Texture = tex;
             IsLoaded = true;

@@ -51,5 +51,19 @@ namespace Sydenor.Tests.UI
             Assert.False(view.IsLoaded);
             Assert.Null(view.Texture);
         }
+
+        [Fact]
+        public void APictureStaysWhileTheNextUrlHasNoPicture()
+        {
+            TestApp.Boot();
+            var image = UIRect.Create<UICachedImageView>(WidgetCanvas.Create());
+            image.Url = TestApp.ServerUrl + Picture;
+            Assert.True(EngineLoop.RunUntil(() => image.IsLoaded));
+
+            image.Url = TestApp.ServerUrl + "/cdn/career/career.json";
+            EngineLoop.Frame();
+            Assert.False(image.IsLoaded);
+            Assert.True(image.Sprite.texture != null);
+        }
     }
 }
