@@ -207,6 +207,14 @@ namespace Sydenor.Tests.Profile
             Assert.True(weight.EditField.Hidden);
             Assert.Equal("70.5 kg", Row(profile, "WeightItem"));
             Assert.True(EngineLoop.RunUntil(() => (double?)ServerUser()["Weight"] == 70.5));
+
+            // On a device whose format has a decimal comma, the typed point is still the decimal sign.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            weight.OnClick.Invoke();
+            weight.EditField.Text = "71.5";
+            weight.SaveButton.OnClick.Invoke();
+            Assert.True(weight.EditField.Hidden);
+            Assert.True(EngineLoop.RunUntil(() => (double?)ServerUser()["Weight"] == 71.5));
         }
 
         [Fact]

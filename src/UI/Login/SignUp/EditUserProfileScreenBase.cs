@@ -176,7 +176,7 @@ namespace Sydenor.UI.Login.SignUp
             var unitSystem = (UnitSystem)unitsToggleBar.SelectedIndex;
             var min = (int)UserData.MmdWeight.GetMin(unitSystem);
             var max = (int)UserData.MmdWeight.GetMax(unitSystem);
-            var weightValid = double.TryParse(weightInput.Text, out var weight) && PeldaRia.Maths.VTMath.InBounds(weight, min, max);
+            var weightValid = double.TryParse(weightInput.Text?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var weight) && PeldaRia.Maths.VTMath.InBounds(weight, min, max);
             weightInput.SetError(!weightValid, I18n.Other.Get("userProfileWeightErrorMessageFormat", min, max));
             dateOfBirthPicker.ValidateAndShowError();
             countryInput.SetError(string.IsNullOrEmpty(countryInput.Text), I18n.Other.Get("editProfileCountryEmptyError"));

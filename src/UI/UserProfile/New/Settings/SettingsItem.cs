@@ -4,6 +4,7 @@ using Sydenor.Utils;
 using PeldaRia.UI;
 using PeldaRia.Utils.Units;
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -190,7 +191,7 @@ namespace Sydenor.UI.UserProfile.New.Settings
         /// </summary>
         public void SaveChanges()
         {
-            if (Double.TryParse(EditField.Text, out double value) && PeldaRia.Maths.VTMath.InBounds(value, (double)minimalValue, (double)maximalValue))
+            if (Double.TryParse(EditField.Text?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) && PeldaRia.Maths.VTMath.InBounds(value, (double)minimalValue, (double)maximalValue))
             {
                 changeValueAction.Invoke(value);
                 EndEdit();
