@@ -8,6 +8,7 @@ using Sydenor.UI.Login;
 using Sydenor.UI.Login.Segmentation;
 using Sydenor.UI.Login.SignUp;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Sydenor.Tests.Start
@@ -29,6 +30,14 @@ namespace Sydenor.Tests.Start
             var weight = Field(form, "weightInput");
             var country = Field(form, "countryInput");
             var date = form.GetComponentInChildren<UIDatePicker>();
+            // The username's hint pushes the fields below it down; an input without a hint closes the gap.
+            var top = weight.Top;
+            EventSystem.current.SetSelectedGameObject(Field(form, "userNameInput").gameObject);
+            EngineLoop.Frame();
+            Assert.True(weight.Top > top);
+            EventSystem.current.SetSelectedGameObject(weight.gameObject);
+            EngineLoop.Frame();
+            Assert.Equal(top, weight.Top);
 
             form.transform.Find("genderInputField").GetComponentInChildren<UIToggleBar>().Buttons[1].OnClick.Invoke();
             form.transform.Find("unitsInputField").GetComponentInChildren<UIToggleBar>().Buttons[1].OnClick.Invoke();

@@ -42,13 +42,14 @@ namespace Sydenor.UI.Login.SignUp
             {
                 hintLabel.Text = string.Empty;
                 selectedInputName = string.Empty;
+                NeedsLayoutChildren = true;
                 return;
             }
 
             hintLabel.Text = inputHints[selectedInput];
             selectedInputName = selectedInput.name;
-            // Layout is requested only when a hint exists, because LayoutHint needs to re-place
-            // the label and shift the fields below it.
+            // Layout is requested with a hint or without, because LayoutHint re-places the label
+            // and shifts the fields below it, or closes the gap of the old hint.
             NeedsLayoutChildren = true;
         }
 
