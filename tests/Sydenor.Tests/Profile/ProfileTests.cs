@@ -99,6 +99,7 @@ namespace Sydenor.Tests.Profile
             var achievements = profile.GetComponentInChildren<AchievementsView>();
             Assert.True(EngineLoop.RunUntil(() => achievements.GetComponentsInChildren<AchievementBadgeView>().Length == 2));
             Assert.Equal(2, achievements.GetComponentsInChildren<AchievementBadgeView>().Length);
+            Assert.All(achievements.GetComponentsInChildren<AchievementBadgeView>(), b => Assert.False(Find<UILabel>(b, "dateCompletedLabel").Hidden));
             Assert.True(achievements.GetComponentInChildren<NoDataView>(true).Hidden);
             Press(achievements, "ShowAllButton");
             StartScene.WaitFor<AchievementsScreenWithNavigation>();

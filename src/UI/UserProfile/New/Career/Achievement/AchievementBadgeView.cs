@@ -49,6 +49,7 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
             logoImage.Url = logoUrl;
             dateCompletedLabel.Text = CareerHelper.FormatDate(dateCompleted);
             dateCompletedLabel.TrimSize();
+            dateCompletedLabel.Hidden = false;
 
             NeedsLayoutChildren = true;
         }
