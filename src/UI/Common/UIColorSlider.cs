@@ -26,6 +26,8 @@ namespace Sydenor.UI.Common
 
         private Color[] gradient;
 
+        private Sprite backgroundSprite;
+
         #endregion
 
         #region Properties
@@ -206,7 +208,15 @@ namespace Sydenor.UI.Common
             texture2D.SetPixels(pixels);
             texture2D.Apply();
             
-            Background.BackgroundSprite = UIUtils.CreateSprite(texture2D);
+            // The previous pass's sprite and texture are this slider's own, so they are destroyed.
+            if (backgroundSprite != null)
+            {
+                Destroy(backgroundSprite.texture);
+                Destroy(backgroundSprite);
+            }
+
+            backgroundSprite = UIUtils.CreateSprite(texture2D);
+            Background.BackgroundSprite = backgroundSprite;
         }
 
         #endregion // Private methods

@@ -32,10 +32,11 @@ namespace Sydenor.UI.Common
             get => ToggleComponent.isOn;
             set 
             {
-                // Setting the value directly jumps the handle. The change listener resets animate
-                // to true afterwards.
+                // Setting the value directly jumps the handle. animate is back to true afterwards,
+                // also when the value was the same and no change was raised.
                 animate = false;
                 ToggleComponent.isOn = value; 
+                animate = true;
             }
         }
 
