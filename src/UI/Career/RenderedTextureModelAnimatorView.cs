@@ -25,6 +25,7 @@ namespace Sydenor.UI.Career {
 			// both are released here.
 			if (renderTexture) {
 				renderTexture.Release();
+				Destroy(renderTexture);
 			}
 
 			if (container) {

@@ -111,7 +111,7 @@ namespace Sydenor.UI.UserProfile.New.Settings
             view.SetUserName(user.Username);
 
             // If the birth date cannot be parsed, the date item keeps its previous text.
-            if (TryParseDateOfBirth(out var birthDate))
+            if (TryParseDateOfBirth(user, out var birthDate))
             {
                 view.SetDateOfBirth(birthDate);
             }
@@ -122,7 +122,7 @@ namespace Sydenor.UI.UserProfile.New.Settings
             view.SetFtp(user.Ftp);
         }
 
-        private bool TryParseDateOfBirth(out DateTime dateTime)
+        private bool TryParseDateOfBirth(UserData user, out DateTime dateTime)
         {
             try
             {

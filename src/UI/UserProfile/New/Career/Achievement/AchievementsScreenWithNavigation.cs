@@ -63,7 +63,7 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
             backButton.Down(firstItem);
 
             var columnCount = achievementsList.GetColumnCount();
-            var rowCount = achievementsList.VisibleItems.Length;
+            var rowCount = photoCollections.Count();
             for (var i = 0; i < items.Count; i++)
             {
                 // Despite the names, "column" here is the grid row index and "row" is the position
