@@ -173,9 +173,9 @@ namespace Sydenor.UI.Update
         private IEnumerator AdjustContainerSize()
         {
             yield return null;
-            // The width is fixed at 370, which is the background width 408 minus the 32 used for
-            // the label and scroll view.
-            changelogContainer.Content.Size = new Vector2(370, changelogLabel.Size.y);
+            // The width is the background width 408 minus the 32 used for the label and scroll
+            // view.
+            changelogContainer.Content.Size = new Vector2(background.Width - 32, changelogLabel.Size.y);
         }
 
         protected override void LayoutChildren()
