@@ -156,7 +156,7 @@ namespace Sydenor.UI.Login.SignUp
         }
 
         /// <summary>
-        /// Exception types not listed here are swallowed with no message shown.
+        /// Exception types not listed here get the generic login-error message.
         /// </summary>
         static void LorvavoLoginExceptionHandling(Exception e)
         {
@@ -173,9 +173,9 @@ namespace Sydenor.UI.Login.SignUp
             {
                 ShowErrorFlashMessage(I18n.General.Get("internetConnectionError") + " (" + networkException.Message + ")");
             }
-            else if (e is BackendException backendException)
+            else
             {
-                ShowErrorFlashMessage(I18n.Other.Get("loginError") + ": " + backendException.Message);
+                ShowErrorFlashMessage(I18n.Other.Get("loginError") + ": " + e.Message);
             }
         }
 
