@@ -24,7 +24,7 @@ namespace Sydenor.Backend.Device.Ant.BikePower.Ctf
     {
       if (this.CtfCalibrationMessageId != id)
       {
-        throw new System.ArgumentException(string.Format("Mismatching calibration page reader used, message id: {0}, should be: {1}", (object) this.CtfCalibrationMessageId, (object) id));
+        throw new System.ArgumentException(string.Format("Mismatching calibration page reader used, message id: {0}, should be: {1}", this.CtfCalibrationMessageId, id));
       }
     }
   }
