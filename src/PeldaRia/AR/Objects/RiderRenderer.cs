@@ -134,8 +134,8 @@ namespace PeldaRia.AR.Objects
                 // Wheel turns a second, from the speed over the circumference; at or above the
                 // wheel-rotation speed limit the limit is used instead of Speed, so fast riders do
                 // not spin the wheels past what one frame can show.
-                double speedKph = (SpeedLimitForWheelRotation > Speed ? Speed : SpeedLimitForWheelRotation) / Circumference;
-                double speedDeg = 60 * 6 * speedKph;
+                double wheelTurnsPerSecond = (SpeedLimitForWheelRotation > Speed ? Speed : SpeedLimitForWheelRotation) / Circumference;
+                double speedDeg = 60 * 6 * wheelTurnsPerSecond;
                 // Maps 0..MaxAngularSpeed onto 0..MaxAnglePerFrame degrees and clamps, so one
                 // physics step never turns a wheel more than 6.5 degrees.
                 deltaAngle = Maths.VTMath.Clamp(Maths.VTMath.Lerp(0, 0, MaxAngularSpeed, MaxAnglePerFrame, speedDeg), 0, MaxAnglePerFrame);
