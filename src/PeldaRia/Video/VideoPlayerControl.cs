@@ -149,8 +149,7 @@ namespace PeldaRia.Video
 			// on playback-rate control that this player does not apply.
 			if (VideoPlayer is FFmpeg.FFmpegPlayer x)
 			{
-				var targetDistance = VideoSyncSource.GetVideoFrameAtDistance(cameraDistanceProgress);
-				x.targetVideoFrame = targetDistance;
+				x.targetVideoFrame = VideoSyncSource.GetVideoFrameAtDistance(cameraDistanceProgress);
 				return;
 			}
 			
