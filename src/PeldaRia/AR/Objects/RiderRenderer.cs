@@ -190,7 +190,7 @@ namespace PeldaRia.AR.Objects
                     // Linear slowdown over five seconds, e.g. from 10 at the finish line to 5
                     // after 2.5 s and 0 at 5 s.
                     speed = Mathf.Lerp(finishPassSpeed, 0, afterFinishTime / AfterFinishRideInSec);
-                    afterFinishFrame += (float)(speed / speedAtFinish * Time.deltaTime * VideoPlayer.FrameRate);
+                    afterFinishFrame += speed / speedAtFinish * Time.deltaTime * VideoPlayer.FrameRate;
                     // Clamped to the last camera position so the route index cannot run past the
                     // end.
                     frame = Math.Min((float)(route.CameraPositions.Length - 1), videoSync.GetVideoFrameAtDistance(Distance) + afterFinishFrame);
@@ -198,7 +198,7 @@ namespace PeldaRia.AR.Objects
                     // Once the video has no frames left, remaining travel moves the model forward
                     // in Z instead.
                     if (frame == route.CameraPositions.Length - 1) {
-                        afterFinishOffsetZ += (float)(speed * Time.deltaTime);
+                        afterFinishOffsetZ += speed * Time.deltaTime;
                     }
                 }
                 else

@@ -432,7 +432,7 @@ namespace PeldaRia.Video.FFmpeg
 				// Playback fps comes from how fast the target frame moves; backward jumps and
 				// values of 500 or more are dropped, so seeks do not distort it.
 				float sample = (targetVideoFrame - lastUpdateFpsFrame) / (Time.time - lastUpdateFpsTime);
-				if (sample >= 0 && sample < 500) fps = (float)sample;
+				if (sample >= 0 && sample < 500) fps = sample;
 
 				lastUpdateFpsFrame = targetVideoFrame;
 				lastUpdateFpsTime = Time.time;
