@@ -134,8 +134,8 @@ namespace PeldaRia.AR.Objects
                 // Wheel turns a second, from the speed over the circumference; at or above the
                 // wheel-rotation speed limit the limit is used instead of Speed, so fast riders do
                 // not spin the wheels past what one frame can show.
-                double speedKph = (SpeedLimitForWheelRotation > Speed ? Speed : SpeedLimitForWheelRotation) / Circumference;
-                double speedDeg = 60 * 6 * speedKph;
+                double wheelTurnsPerSecond = (SpeedLimitForWheelRotation > Speed ? Speed : SpeedLimitForWheelRotation) / Circumference;
+                double speedDeg = 60 * 6 * wheelTurnsPerSecond;
                 // Maps 0..MaxAngularSpeed onto 0..MaxAnglePerFrame degrees and clamps, so one
                 // physics step never turns a wheel more than 6.5 degrees.
                 deltaAngle = Maths.VTMath.Clamp(Maths.VTMath.Lerp(0, 0, MaxAngularSpeed, MaxAnglePerFrame, speedDeg), 0, MaxAnglePerFrame);
@@ -190,7 +190,7 @@ namespace PeldaRia.AR.Objects
                     // Linear slowdown over five seconds, e.g. from 10 at the finish line to 5
                     // after 2.5 s and 0 at 5 s.
                     speed = Mathf.Lerp(finishPassSpeed, 0, afterFinishTime / AfterFinishRideInSec);
-                    afterFinishFrame += (float)(speed / speedAtFinish * Time.deltaTime * VideoPlayer.FrameRate);
+                    afterFinishFrame += speed / speedAtFinish * Time.deltaTime * VideoPlayer.FrameRate;
                     // Clamped to the last camera position so the route index cannot run past the
                     // end.
                     frame = Math.Min((float)(route.CameraPositions.Length - 1), videoSync.GetVideoFrameAtDistance(Distance) + afterFinishFrame);
@@ -198,7 +198,7 @@ namespace PeldaRia.AR.Objects
                     // Once the video has no frames left, remaining travel moves the model forward
                     // in Z instead.
                     if (frame == route.CameraPositions.Length - 1) {
-                        afterFinishOffsetZ += (float)(speed * Time.deltaTime);
+                        afterFinishOffsetZ += speed * Time.deltaTime;
                     }
                 }
                 else
