@@ -329,55 +329,55 @@ namespace Sydenor.UI.Device
 			// Gap between the four 80-wide value columns, sized so the last column ends at Width -
 			// SideMargin. For example, Width 600 and SideMargin 25 give (600 - 50 - 320) / 3 ≈
 			// 76.7, so the columns start at 25, 181.7, 338.3 and 495, and the last ends at 575.
-			float num = (Width - 2f * (float)SideMargin - 320f) / 3f;
+			float columnGap = (Width - 2f * (float)SideMargin - 320f) / 3f;
 			for (int i = 0; i < 4; i++)
 			{
-				valueLabels[i].Left = (float)SideMargin + (float)i * (num + 80f);
+				valueLabels[i].Left = (float)SideMargin + (float)i * (columnGap + 80f);
 				valueLabels[i].Top = signalImageView.Bottom + (float)VerticalSpace;
 				unitLabels[i].Left = valueLabels[i].Left;
 				// Unit text sits just under its value, centred 10 below the value label's bottom.
 				unitLabels[i].CenterY = valueLabels[i].Bottom + 10f;
 			}
-			float num2 = valueLabels[0].Bottom;
-			// num2 is a running row centre. Each optional row that is shown advances it, so hidden
-			// rows leave no gap.
-			num2 += (float)(2 * VerticalSpace) + 25f;
+			float rowCenterY = valueLabels[0].Bottom;
+			// rowCenterY is a running row centre. Each optional row that is shown advances it, so
+			// hidden rows leave no gap.
+			rowCenterY += (float)(2 * VerticalSpace) + 25f;
 			if (ShowCrank)
 			{
 				crankLabel.Left = SideMargin;
-				crankLabel.CenterY = num2;
+				crankLabel.CenterY = rowCenterY;
 				crankInputField.CenterX = Width * 0.5f;
-				crankInputField.CenterY = num2;
+				crankInputField.CenterY = rowCenterY;
 				crankButton.Right = Width - (float)SideMargin;
-				crankButton.CenterY = num2;
-				num2 += (float)VerticalSpace + 50f;
+				crankButton.CenterY = rowCenterY;
+				rowCenterY += (float)VerticalSpace + 50f;
 			}
 			if (ShowCalibration)
 			{
 				calibrationLabel.Left = SideMargin;
-				calibrationLabel.CenterY = num2;
+				calibrationLabel.CenterY = rowCenterY;
 				CalibrationButton.Right = Width - (float)SideMargin;
-				CalibrationButton.CenterY = num2;
-				num2 += (float)VerticalSpace + 50f;
+				CalibrationButton.CenterY = rowCenterY;
+				rowCenterY += (float)VerticalSpace + 50f;
 			}
 			if (ShowTrainer)
 			{
 				classicTrainerLabel.Left = SideMargin;
 				// The trainer label and the tire-size label are stacked so that the pair is
-				// centred on num2, level with ChangeTrainerButton.
-				classicTrainerLabel.CenterY = num2 - tireSizeLabel.Height / 2f;
+				// centred on rowCenterY, level with ChangeTrainerButton.
+				classicTrainerLabel.CenterY = rowCenterY - tireSizeLabel.Height / 2f;
 				tireSizeLabel.Left = 2 * SideMargin;
-				tireSizeLabel.CenterY = num2 + classicTrainerLabel.Height / 2f;
+				tireSizeLabel.CenterY = rowCenterY + classicTrainerLabel.Height / 2f;
 				ChangeTrainerButton.Right = Width - (float)SideMargin;
-				ChangeTrainerButton.CenterY = num2;
-				num2 += (float)VerticalSpace + tireSizeLabel.Height + classicTrainerLabel.Height;
+				ChangeTrainerButton.CenterY = rowCenterY;
+				rowCenterY += (float)VerticalSpace + tireSizeLabel.Height + classicTrainerLabel.Height;
 			}
 			debugSupportsGearingLabel.Hidden = !ShowDebugSupportsGearing;
 			if (ShowDebugSupportsGearing)
 			{
 				debugSupportsGearingLabel.Size = new UnityEngine.Vector2(225f, 50f);
 				debugSupportsGearingLabel.Left = SideMargin;
-				debugSupportsGearingLabel.CenterY = num2;
+				debugSupportsGearingLabel.CenterY = rowCenterY;
 			}
 			DisconnectButton.CenterX = Width * 0.5f;
 			DisconnectButton.Bottom = (float)Height - (float)BottomMargin;
@@ -397,9 +397,9 @@ namespace Sydenor.UI.Device
 			DisplayAllButton.CenterY = Height * 0.8f;
 			// Splits the space between the icon and DisplayAllButton into three equal gaps around
 			// the empty and filter labels.
-			float num3 = (DisplayAllButton.Top - iconImage.Bottom - emptyLabel.Height - filterLabel.Height) / 3f;
-			emptyLabel.Top = iconImage.Bottom + num3;
-			filterLabel.Top = emptyLabel.Bottom + num3;
+			float emptyStateGap = (DisplayAllButton.Top - iconImage.Bottom - emptyLabel.Height - filterLabel.Height) / 3f;
+			emptyLabel.Top = iconImage.Bottom + emptyStateGap;
+			filterLabel.Top = emptyLabel.Bottom + emptyStateGap;
 			// Pinned to the bottom-right corner, outside the margins.
 			DebugButton.Right = Width;
 			DebugButton.Bottom = Height;
