@@ -134,10 +134,8 @@ namespace Sydenor.UI.Activity
             favouriteButton?.Left(ratingBottomNode).Right(closeButton).Down(ratingViewAndActionButtonAndFavouriteButtonBottomNode).Up(closeButton);
             NavigationNodesFactory.CreateRatingViewNavigation(ratingViewNodes, ratingBottomNode, importButton, closeButton, ratingViewAndActionButtonTopNode);
 			importButton?.Left(ratingViewBottomNode).Right(closeButton).Down(closeButton).Up(favouriteButton);
-			var lastButton = closeButton;
-			// lastButton is always the close button, so Up from either arrow leads there.
-			rightButton?.Left(leftButton ?? importButton).Right(ratingViewBottomNode).Down(closeButton).Up(lastButton);
-			leftButton?.Left(importButton).Right(rightButton).Down(closeButton).Up(lastButton);
+			rightButton?.Left(leftButton ?? importButton).Right(ratingViewBottomNode).Down(closeButton).Up(closeButton);
+			leftButton?.Left(importButton).Right(rightButton).Down(closeButton).Up(closeButton);
 
 			// Focus starts on the close button, the only node that is always present.
 			navigation.Default = closeButton;

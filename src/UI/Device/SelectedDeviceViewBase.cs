@@ -437,15 +437,13 @@ namespace Sydenor.UI.Device
 			ShowCrankLengthViews(!showEmpty && ShowCrank);
 			ShowCalibrationViews(!showEmpty && ShowCalibration);
 			ShowClassicTrainerViews(!showEmpty && ShowTrainer);
-			PeldaRia.UI.UILabel[] array = valueLabels;
-			foreach (PeldaRia.UI.UILabel obj in array)
+			foreach (PeldaRia.UI.UILabel valueLabel in valueLabels)
 			{
-				obj.Hidden = showEmpty;
+				valueLabel.Hidden = showEmpty;
 			}
-			PeldaRia.UI.UILabel[] array2 = unitLabels;
-			foreach (PeldaRia.UI.UILabel obj2 in array2)
+			foreach (PeldaRia.UI.UILabel unitLabel in unitLabels)
 			{
-				obj2.Hidden = showEmpty;
+				unitLabel.Hidden = showEmpty;
 			}
 			emptyLabel.Hidden = !showEmpty;
 			// displayAllClicked is only ever set to true, so after one click the filter label and
