@@ -308,32 +308,32 @@ namespace Sydenor.UI.Device
 			iconImage.Left = SideMargin;
 			iconImage.Top = TopMargin + 5;
 			nameLabel.Left = 168f;
-			nameLabel.Width = Width - (float)SideMargin - 168f;
+			nameLabel.Width = Width - SideMargin - 168f;
 			nameLabel.Top = TopMargin;
 			typeLabel.Left = 170f;
-			typeLabel.Width = Width - (float)SideMargin - 170f;
+			typeLabel.Width = Width - SideMargin - 170f;
 			typeLabel.Top = nameLabel.Bottom;
 			signalImageView.Left = SideMargin;
 			connectionStatusLabel.TrimSize();
 			connectionStatusLabel.Left = signalImageView.Right + 15f;
-			connectionStatusLabel.Top = typeLabel.Bottom + (float)VerticalSpace;
+			connectionStatusLabel.Top = typeLabel.Bottom + VerticalSpace;
 			// Depends on batteryValueLabel.Left, which is assigned further down at line 280, so it
 			// uses the position left by the previous layout pass.
 			connectionStatusLabel.Width = batteryValueLabel.Left - connectionStatusLabel.Left;
 			signalImageView.CenterY = connectionStatusLabel.CenterY;
 			batteryLabel.TrimSize();
-			batteryLabel.Right = Width - (float)SideMargin;
+			batteryLabel.Right = Width - SideMargin;
 			batteryLabel.Top = connectionStatusLabel.Top;
 			batteryValueLabel.Right = batteryLabel.Left - 15f;
 			batteryValueLabel.Top = signalImageView.Top;
 			// Gap between the four 80-wide value columns, sized so the last column ends at Width -
 			// SideMargin. For example, Width 600 and SideMargin 25 give (600 - 50 - 320) / 3 ≈
 			// 76.7, so the columns start at 25, 181.7, 338.3 and 495, and the last ends at 575.
-			float columnGap = (Width - 2f * (float)SideMargin - 320f) / 3f;
+			float columnGap = (Width - 2f * SideMargin - 320f) / 3f;
 			for (int i = 0; i < 4; i++)
 			{
-				valueLabels[i].Left = (float)SideMargin + (float)i * (columnGap + 80f);
-				valueLabels[i].Top = signalImageView.Bottom + (float)VerticalSpace;
+				valueLabels[i].Left = SideMargin + i * (columnGap + 80f);
+				valueLabels[i].Top = signalImageView.Bottom + VerticalSpace;
 				unitLabels[i].Left = valueLabels[i].Left;
 				// Unit text sits just under its value, centred 10 below the value label's bottom.
 				unitLabels[i].CenterY = valueLabels[i].Bottom + 10f;
@@ -341,24 +341,24 @@ namespace Sydenor.UI.Device
 			float rowCenterY = valueLabels[0].Bottom;
 			// rowCenterY is a running row centre. Each optional row that is shown advances it, so
 			// hidden rows leave no gap.
-			rowCenterY += (float)(2 * VerticalSpace) + 25f;
+			rowCenterY += 2 * VerticalSpace + 25f;
 			if (ShowCrank)
 			{
 				crankLabel.Left = SideMargin;
 				crankLabel.CenterY = rowCenterY;
 				crankInputField.CenterX = Width * 0.5f;
 				crankInputField.CenterY = rowCenterY;
-				crankButton.Right = Width - (float)SideMargin;
+				crankButton.Right = Width - SideMargin;
 				crankButton.CenterY = rowCenterY;
-				rowCenterY += (float)VerticalSpace + 50f;
+				rowCenterY += VerticalSpace + 50f;
 			}
 			if (ShowCalibration)
 			{
 				calibrationLabel.Left = SideMargin;
 				calibrationLabel.CenterY = rowCenterY;
-				CalibrationButton.Right = Width - (float)SideMargin;
+				CalibrationButton.Right = Width - SideMargin;
 				CalibrationButton.CenterY = rowCenterY;
-				rowCenterY += (float)VerticalSpace + 50f;
+				rowCenterY += VerticalSpace + 50f;
 			}
 			if (ShowTrainer)
 			{
@@ -368,9 +368,9 @@ namespace Sydenor.UI.Device
 				classicTrainerLabel.CenterY = rowCenterY - tireSizeLabel.Height / 2f;
 				tireSizeLabel.Left = 2 * SideMargin;
 				tireSizeLabel.CenterY = rowCenterY + classicTrainerLabel.Height / 2f;
-				ChangeTrainerButton.Right = Width - (float)SideMargin;
+				ChangeTrainerButton.Right = Width - SideMargin;
 				ChangeTrainerButton.CenterY = rowCenterY;
-				rowCenterY += (float)VerticalSpace + tireSizeLabel.Height + classicTrainerLabel.Height;
+				rowCenterY += VerticalSpace + tireSizeLabel.Height + classicTrainerLabel.Height;
 			}
 			debugSupportsGearingLabel.Hidden = !ShowDebugSupportsGearing;
 			if (ShowDebugSupportsGearing)
@@ -380,16 +380,16 @@ namespace Sydenor.UI.Device
 				debugSupportsGearingLabel.CenterY = rowCenterY;
 			}
 			DisconnectButton.CenterX = Width * 0.5f;
-			DisconnectButton.Bottom = (float)Height - (float)BottomMargin;
+			DisconnectButton.Bottom = Height - BottomMargin;
 			// The info view is placed only while it is still a child of this view. If it has been
 			// reparented, its position belongs to the new parent.
 			if (InfoView.Parent == base.transform)
 			{
-				InfoView.Size = new UnityEngine.Vector2(Width - 2f * (float)SideMargin, 125f);
+				InfoView.Size = new UnityEngine.Vector2(Width - 2f * SideMargin, 125f);
 				InfoView.Left = SideMargin;
-				InfoView.Bottom = DisconnectButton.Top - 1.5f * (float)VerticalSpace;
+				InfoView.Bottom = DisconnectButton.Top - 1.5f * VerticalSpace;
 			}
-			emptyLabel.TrimSize(Width - 2f * (float)SideMargin);
+			emptyLabel.TrimSize(Width - 2f * SideMargin);
 			emptyLabel.CenterX = Width * 0.5f;
 			filterLabel.TrimSize(emptyLabel.Width);
 			filterLabel.CenterX = Width * 0.5f;

@@ -188,7 +188,7 @@ namespace Sydenor.UI.Training
             }
             else
             {
-                map.ZoomToVideoState = (float)changeViewModeAnimation.GetValue();
+                map.ZoomToVideoState = changeViewModeAnimation.GetValue();
             }
         }
 

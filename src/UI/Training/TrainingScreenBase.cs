@@ -241,7 +241,7 @@ namespace Sydenor.UI.Training
                     yield break;
                 }
 
-                LayoutCountDown((float)floatAnim.GetValue());
+                LayoutCountDown(floatAnim.GetValue());
                 yield return null;
             }
 

@@ -121,7 +121,7 @@ namespace Sydenor.UI.Training
 
         private GroupRideTraining GroupRideTraining => training as GroupRideTraining;
 
-        private EventData EventData => OnlineRace ?? (EventData) GroupRide;
+        private EventData EventData => OnlineRace ?? GroupRide;
 
         /// <summary>
         /// Applies when the race is not an event; for events it follows the online race's Drafting

@@ -50,7 +50,7 @@ namespace Sydenor.UI.Training
             chart.SpectatorMode = true;
             chart.AllowPinDrag = false;
             NearbyRidersView = (PlatformType)UIScreenUtil.Platform() == PlatformType.Mobile
-                ? (NearbyRidersViewBase)Create<NearbyRidersViewMobile>(transform, "NearbyRidersView")
+                ? Create<NearbyRidersViewMobile>(transform, "NearbyRidersView")
                 : Create<NearbyRidersViewDesktop>(transform, "NearbyRidersView");
             NearbyRidersView.Controller.SpectatorMode = true;
             noRidersLabel = LabelFactory.Create(transform, I18n.Training.Get("watchNoRidersLabel"), 20);
