@@ -12,16 +12,15 @@ namespace Sydenor.UI.Device
 		protected const int ValueLabelWidth = 80;
 
 		/// <summary>
-		/// Must match the length of valueLabels and unitLabels and the literal 4 used in the loops
-		/// and in the bounds check of SetValueUnits.
+		/// The length of valueLabels and unitLabels, which the loops and the bounds check of
+		/// SetValueUnits go by.
 		/// </summary>
 		public const int ValuesCount = 4;
 
 		/// <summary>
-		/// Same 80 width as ValueLabelWidth. LayoutChildren hardcodes 80 and 320 (4 × 80) when
-		/// spacing the value columns.
+		/// The size of each value and unit label.
 		/// </summary>
-		private static readonly UnityEngine.Vector2 valueLabelSize = new UnityEngine.Vector2(80f, 30f);
+		private static readonly UnityEngine.Vector2 valueLabelSize = new UnityEngine.Vector2(ValueLabelWidth, LabelHeight);
 
 		protected PeldaRia.UI.UIImageLabel batteryValueLabel;
 
@@ -92,9 +91,9 @@ namespace Sydenor.UI.Device
 		/// <summary>
 		/// Fixed at four slots. SetValueUnits ignores any index outside 0..3.
 		/// </summary>
-		protected PeldaRia.UI.UILabel[] valueLabels = new PeldaRia.UI.UILabel[4];
+		protected PeldaRia.UI.UILabel[] valueLabels = new PeldaRia.UI.UILabel[ValuesCount];
 
-		protected PeldaRia.UI.UILabel[] unitLabels = new PeldaRia.UI.UILabel[4];
+		protected PeldaRia.UI.UILabel[] unitLabels = new PeldaRia.UI.UILabel[ValuesCount];
 
 		public System.Action DisplayAllButtonVisibilityChanged { get; set; }
 
@@ -178,16 +177,16 @@ namespace Sydenor.UI.Device
 			base.Initialize();
 			SetCornerRadius(16f);
 			BackgroundColor = Sydenor.UI.Colors.Yellow;
-			nameLabel.Height = 30f;
+			nameLabel.Height = LabelHeight;
 			nameLabel.FontSize = 25;
 			nameLabel.ResizeTextForBestFit = true;
 			nameLabel.ResizeTextMaxSize = 25;
 			nameLabel.ResizeTextMinSize = 16;
 			nameLabel.VerticalOverflow = UnityEngine.VerticalWrapMode.Truncate;
 			nameLabel.HorizontalOverflow = UnityEngine.HorizontalWrapMode.Wrap;
-			typeLabel.Height = 30f;
+			typeLabel.Height = LabelHeight;
 			typeLabel.Alignment = UnityEngine.TextAnchor.UpperLeft;
-			connectionStatusLabel.Height = 30f;
+			connectionStatusLabel.Height = LabelHeight;
 			batteryLabel = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 19, FontTypeFace.Proportional);
 			batteryLabel.name = "batteryLabel";
 			batteryLabel.Color = Sydenor.UI.Colors.Black;
@@ -203,7 +202,7 @@ namespace Sydenor.UI.Device
 			// A square of BottomMargin per side, so 44 × 44 with the default margins.
 			batteryValueLabel.Label.Size = new UnityEngine.Vector2(BottomMargin, BottomMargin);
 			batteryValueLabel.Label.Alignment = UnityEngine.TextAnchor.MiddleCenter;
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < ValuesCount; i++)
 			{
 				valueLabels[i] = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 36, FontTypeFace.Monospaced);
 				valueLabels[i].name = $"{"valueLabels"}{i}";
@@ -329,10 +328,10 @@ namespace Sydenor.UI.Device
 			// Gap between the four 80-wide value columns, sized so the last column ends at Width -
 			// SideMargin. For example, Width 600 and SideMargin 25 give (600 - 50 - 320) / 3 ≈
 			// 76.7, so the columns start at 25, 181.7, 338.3 and 495, and the last ends at 575.
-			float columnGap = (Width - 2f * SideMargin - 320f) / 3f;
-			for (int i = 0; i < 4; i++)
+			float columnGap = (Width - 2f * SideMargin - ValuesCount * ValueLabelWidth) / 3f;
+			for (int i = 0; i < ValuesCount; i++)
 			{
-				valueLabels[i].Left = SideMargin + i * (columnGap + 80f);
+				valueLabels[i].Left = SideMargin + i * (columnGap + ValueLabelWidth);
 				valueLabels[i].Top = signalImageView.Bottom + VerticalSpace;
 				unitLabels[i].Left = valueLabels[i].Left;
 				// Unit text sits just under its value, centred 10 below the value label's bottom.
@@ -408,7 +407,7 @@ namespace Sydenor.UI.Device
 		public override void Clear()
 		{
 			base.Clear();
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < ValuesCount; i++)
 			{
 				SetValueUnits(i, null, null);
 			}
@@ -491,9 +490,9 @@ namespace Sydenor.UI.Device
 		public void SetValueUnits(int index, string value, string units)
 		{
 			// Out-of-range indices are logged and dropped instead of throwing.
-			if (index < 0 || index >= 4)
+			if (index < 0 || index >= ValuesCount)
 			{
-				log.Warn($"Index {index} out of bounds, should be <0;{4}), ignoring");
+				log.Warn($"Index {index} out of bounds, should be <0;{ValuesCount}), ignoring");
 				return;
 			}
 			// A null value or unit clears the label, which is how Clear blanks all four slots.

@@ -270,13 +270,12 @@ namespace Sydenor.UI.Training.NearbyRiders
             // 44 is the row height; e.g. limit 4 with 6 riders gives 176 pixels of rows.
             var activeItemsCount = Mathf.Min(displayLimit, activeItems.Count) * 44;
             
-            // 54 is header 36 plus footer 18.
-            Height = 54 + activeItemsCount;
+            Height = HeaderHeight + FooterHeight + activeItemsCount;
             
             headerLabel.Size = headerView.Size;
             headerLabel.Layout(0.5f, 0.5f, 0.5f, 0.5f, 0, 0, 0, 0);
 
-            var position = new Vector2(headerView.Position.x, headerView.Position.y + 36);
+            var position = new Vector2(headerView.Position.x, headerView.Position.y + HeaderHeight);
             foreach (var riderView in activeItems.Values)
             {
                 var order = riderView.Order;
