@@ -268,9 +268,9 @@ namespace Sydenor.UI.Training.NearbyRiders
             var displayLimit = Controller.DisplayLimit;
 
             // 44 is the row height; e.g. limit 4 with 6 riders gives 176 pixels of rows.
-            var activeItemsCount = Mathf.Min(displayLimit, activeItems.Count) * 44;
+            var activeItemsHeight = Mathf.Min(displayLimit, activeItems.Count) * 44;
             
-            Height = HeaderHeight + FooterHeight + activeItemsCount;
+            Height = HeaderHeight + FooterHeight + activeItemsHeight;
             
             headerLabel.Size = headerView.Size;
             headerLabel.Layout(0.5f, 0.5f, 0.5f, 0.5f, 0, 0, 0, 0);
@@ -314,7 +314,7 @@ namespace Sydenor.UI.Training.NearbyRiders
             }
 
             // Footer follows the visible row block, not the positions of rows still animating.
-            footerView.Position = new Vector2(0f, position.y + activeItemsCount);
+            footerView.Position = new Vector2(0f, position.y + activeItemsHeight);
         }
     }
 }
