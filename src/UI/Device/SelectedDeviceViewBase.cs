@@ -205,12 +205,12 @@ namespace Sydenor.UI.Device
 			for (int i = 0; i < ValuesCount; i++)
 			{
 				valueLabels[i] = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 36, FontTypeFace.Monospaced);
-				valueLabels[i].name = $"{"valueLabels"}{i}";
+				valueLabels[i].name = $"valueLabels{i}";
 				valueLabels[i].Color = Sydenor.UI.Colors.Black;
 				valueLabels[i].Alignment = UnityEngine.TextAnchor.MiddleRight;
 				valueLabels[i].Size = valueLabelSize;
 				unitLabels[i] = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 16, FontTypeFace.Proportional);
-				unitLabels[i].name = $"{"unitLabels"}{i}";
+				unitLabels[i].name = $"unitLabels{i}";
 				unitLabels[i].Color = Sydenor.UI.Colors.Black;
 				unitLabels[i].Alignment = UnityEngine.TextAnchor.MiddleRight;
 				unitLabels[i].Size = valueLabelSize;
