@@ -12,16 +12,15 @@ namespace Sydenor.UI.Device
 		protected const int ValueLabelWidth = 80;
 
 		/// <summary>
-		/// Must match the length of valueLabels and unitLabels and the literal 4 used in the loops
-		/// and in the bounds check of SetValueUnits.
+		/// The length of valueLabels and unitLabels, which the loops and the bounds check of
+		/// SetValueUnits go by.
 		/// </summary>
 		public const int ValuesCount = 4;
 
 		/// <summary>
-		/// Same 80 width as ValueLabelWidth. LayoutChildren hardcodes 80 and 320 (4 × 80) when
-		/// spacing the value columns.
+		/// The size of each value and unit label.
 		/// </summary>
-		private static readonly UnityEngine.Vector2 valueLabelSize = new UnityEngine.Vector2(80f, 30f);
+		private static readonly UnityEngine.Vector2 valueLabelSize = new UnityEngine.Vector2(ValueLabelWidth, LabelHeight);
 
 		protected PeldaRia.UI.UIImageLabel batteryValueLabel;
 
@@ -92,9 +91,9 @@ namespace Sydenor.UI.Device
 		/// <summary>
 		/// Fixed at four slots. SetValueUnits ignores any index outside 0..3.
 		/// </summary>
-		protected PeldaRia.UI.UILabel[] valueLabels = new PeldaRia.UI.UILabel[4];
+		protected PeldaRia.UI.UILabel[] valueLabels = new PeldaRia.UI.UILabel[ValuesCount];
 
-		protected PeldaRia.UI.UILabel[] unitLabels = new PeldaRia.UI.UILabel[4];
+		protected PeldaRia.UI.UILabel[] unitLabels = new PeldaRia.UI.UILabel[ValuesCount];
 
 		public System.Action DisplayAllButtonVisibilityChanged { get; set; }
 
@@ -178,16 +177,16 @@ namespace Sydenor.UI.Device
 			base.Initialize();
 			SetCornerRadius(16f);
 			BackgroundColor = Sydenor.UI.Colors.Yellow;
-			nameLabel.Height = 30f;
+			nameLabel.Height = LabelHeight;
 			nameLabel.FontSize = 25;
 			nameLabel.ResizeTextForBestFit = true;
 			nameLabel.ResizeTextMaxSize = 25;
 			nameLabel.ResizeTextMinSize = 16;
 			nameLabel.VerticalOverflow = UnityEngine.VerticalWrapMode.Truncate;
 			nameLabel.HorizontalOverflow = UnityEngine.HorizontalWrapMode.Wrap;
-			typeLabel.Height = 30f;
+			typeLabel.Height = LabelHeight;
 			typeLabel.Alignment = UnityEngine.TextAnchor.UpperLeft;
-			connectionStatusLabel.Height = 30f;
+			connectionStatusLabel.Height = LabelHeight;
 			batteryLabel = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 19, FontTypeFace.Proportional);
 			batteryLabel.name = "batteryLabel";
 			batteryLabel.Color = Sydenor.UI.Colors.Black;
@@ -203,15 +202,15 @@ namespace Sydenor.UI.Device
 			// A square of BottomMargin per side, so 44 × 44 with the default margins.
 			batteryValueLabel.Label.Size = new UnityEngine.Vector2(BottomMargin, BottomMargin);
 			batteryValueLabel.Label.Alignment = UnityEngine.TextAnchor.MiddleCenter;
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < ValuesCount; i++)
 			{
 				valueLabels[i] = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 36, FontTypeFace.Monospaced);
-				valueLabels[i].name = $"{"valueLabels"}{i}";
+				valueLabels[i].name = $"valueLabels{i}";
 				valueLabels[i].Color = Sydenor.UI.Colors.Black;
 				valueLabels[i].Alignment = UnityEngine.TextAnchor.MiddleRight;
 				valueLabels[i].Size = valueLabelSize;
 				unitLabels[i] = Sydenor.UI.Factories.LabelFactory.Create(base.transform, 16, FontTypeFace.Proportional);
-				unitLabels[i].name = $"{"unitLabels"}{i}";
+				unitLabels[i].name = $"unitLabels{i}";
 				unitLabels[i].Color = Sydenor.UI.Colors.Black;
 				unitLabels[i].Alignment = UnityEngine.TextAnchor.MiddleRight;
 				unitLabels[i].Size = valueLabelSize;
@@ -308,88 +307,88 @@ namespace Sydenor.UI.Device
 			iconImage.Left = SideMargin;
 			iconImage.Top = TopMargin + 5;
 			nameLabel.Left = 168f;
-			nameLabel.Width = Width - (float)SideMargin - 168f;
+			nameLabel.Width = Width - SideMargin - 168f;
 			nameLabel.Top = TopMargin;
 			typeLabel.Left = 170f;
-			typeLabel.Width = Width - (float)SideMargin - 170f;
+			typeLabel.Width = Width - SideMargin - 170f;
 			typeLabel.Top = nameLabel.Bottom;
 			signalImageView.Left = SideMargin;
 			connectionStatusLabel.TrimSize();
 			connectionStatusLabel.Left = signalImageView.Right + 15f;
-			connectionStatusLabel.Top = typeLabel.Bottom + (float)VerticalSpace;
+			connectionStatusLabel.Top = typeLabel.Bottom + VerticalSpace;
 			// Depends on batteryValueLabel.Left, which is assigned further down at line 280, so it
 			// uses the position left by the previous layout pass.
 			connectionStatusLabel.Width = batteryValueLabel.Left - connectionStatusLabel.Left;
 			signalImageView.CenterY = connectionStatusLabel.CenterY;
 			batteryLabel.TrimSize();
-			batteryLabel.Right = Width - (float)SideMargin;
+			batteryLabel.Right = Width - SideMargin;
 			batteryLabel.Top = connectionStatusLabel.Top;
 			batteryValueLabel.Right = batteryLabel.Left - 15f;
 			batteryValueLabel.Top = signalImageView.Top;
 			// Gap between the four 80-wide value columns, sized so the last column ends at Width -
 			// SideMargin. For example, Width 600 and SideMargin 25 give (600 - 50 - 320) / 3 ≈
 			// 76.7, so the columns start at 25, 181.7, 338.3 and 495, and the last ends at 575.
-			float num = (Width - 2f * (float)SideMargin - 320f) / 3f;
-			for (int i = 0; i < 4; i++)
+			float columnGap = (Width - 2f * SideMargin - ValuesCount * ValueLabelWidth) / 3f;
+			for (int i = 0; i < ValuesCount; i++)
 			{
-				valueLabels[i].Left = (float)SideMargin + (float)i * (num + 80f);
-				valueLabels[i].Top = signalImageView.Bottom + (float)VerticalSpace;
+				valueLabels[i].Left = SideMargin + i * (columnGap + ValueLabelWidth);
+				valueLabels[i].Top = signalImageView.Bottom + VerticalSpace;
 				unitLabels[i].Left = valueLabels[i].Left;
 				// Unit text sits just under its value, centred 10 below the value label's bottom.
 				unitLabels[i].CenterY = valueLabels[i].Bottom + 10f;
 			}
-			float num2 = valueLabels[0].Bottom;
-			// num2 is a running row centre. Each optional row that is shown advances it, so hidden
-			// rows leave no gap.
-			num2 += (float)(2 * VerticalSpace) + 25f;
+			float rowCenterY = valueLabels[0].Bottom;
+			// rowCenterY is a running row centre. Each optional row that is shown advances it, so
+			// hidden rows leave no gap.
+			rowCenterY += 2 * VerticalSpace + 25f;
 			if (ShowCrank)
 			{
 				crankLabel.Left = SideMargin;
-				crankLabel.CenterY = num2;
+				crankLabel.CenterY = rowCenterY;
 				crankInputField.CenterX = Width * 0.5f;
-				crankInputField.CenterY = num2;
-				crankButton.Right = Width - (float)SideMargin;
-				crankButton.CenterY = num2;
-				num2 += (float)VerticalSpace + 50f;
+				crankInputField.CenterY = rowCenterY;
+				crankButton.Right = Width - SideMargin;
+				crankButton.CenterY = rowCenterY;
+				rowCenterY += VerticalSpace + 50f;
 			}
 			if (ShowCalibration)
 			{
 				calibrationLabel.Left = SideMargin;
-				calibrationLabel.CenterY = num2;
-				CalibrationButton.Right = Width - (float)SideMargin;
-				CalibrationButton.CenterY = num2;
-				num2 += (float)VerticalSpace + 50f;
+				calibrationLabel.CenterY = rowCenterY;
+				CalibrationButton.Right = Width - SideMargin;
+				CalibrationButton.CenterY = rowCenterY;
+				rowCenterY += VerticalSpace + 50f;
 			}
 			if (ShowTrainer)
 			{
 				classicTrainerLabel.Left = SideMargin;
 				// The trainer label and the tire-size label are stacked so that the pair is
-				// centred on num2, level with ChangeTrainerButton.
-				classicTrainerLabel.CenterY = num2 - tireSizeLabel.Height / 2f;
+				// centred on rowCenterY, level with ChangeTrainerButton.
+				classicTrainerLabel.CenterY = rowCenterY - tireSizeLabel.Height / 2f;
 				tireSizeLabel.Left = 2 * SideMargin;
-				tireSizeLabel.CenterY = num2 + classicTrainerLabel.Height / 2f;
-				ChangeTrainerButton.Right = Width - (float)SideMargin;
-				ChangeTrainerButton.CenterY = num2;
-				num2 += (float)VerticalSpace + tireSizeLabel.Height + classicTrainerLabel.Height;
+				tireSizeLabel.CenterY = rowCenterY + classicTrainerLabel.Height / 2f;
+				ChangeTrainerButton.Right = Width - SideMargin;
+				ChangeTrainerButton.CenterY = rowCenterY;
+				rowCenterY += VerticalSpace + tireSizeLabel.Height + classicTrainerLabel.Height;
 			}
 			debugSupportsGearingLabel.Hidden = !ShowDebugSupportsGearing;
 			if (ShowDebugSupportsGearing)
 			{
 				debugSupportsGearingLabel.Size = new UnityEngine.Vector2(225f, 50f);
 				debugSupportsGearingLabel.Left = SideMargin;
-				debugSupportsGearingLabel.CenterY = num2;
+				debugSupportsGearingLabel.CenterY = rowCenterY;
 			}
 			DisconnectButton.CenterX = Width * 0.5f;
-			DisconnectButton.Bottom = (float)Height - (float)BottomMargin;
+			DisconnectButton.Bottom = Height - BottomMargin;
 			// The info view is placed only while it is still a child of this view. If it has been
 			// reparented, its position belongs to the new parent.
 			if (InfoView.Parent == base.transform)
 			{
-				InfoView.Size = new UnityEngine.Vector2(Width - 2f * (float)SideMargin, 125f);
+				InfoView.Size = new UnityEngine.Vector2(Width - 2f * SideMargin, 125f);
 				InfoView.Left = SideMargin;
-				InfoView.Bottom = DisconnectButton.Top - 1.5f * (float)VerticalSpace;
+				InfoView.Bottom = DisconnectButton.Top - 1.5f * VerticalSpace;
 			}
-			emptyLabel.TrimSize(Width - 2f * (float)SideMargin);
+			emptyLabel.TrimSize(Width - 2f * SideMargin);
 			emptyLabel.CenterX = Width * 0.5f;
 			filterLabel.TrimSize(emptyLabel.Width);
 			filterLabel.CenterX = Width * 0.5f;
@@ -397,9 +396,9 @@ namespace Sydenor.UI.Device
 			DisplayAllButton.CenterY = Height * 0.8f;
 			// Splits the space between the icon and DisplayAllButton into three equal gaps around
 			// the empty and filter labels.
-			float num3 = (DisplayAllButton.Top - iconImage.Bottom - emptyLabel.Height - filterLabel.Height) / 3f;
-			emptyLabel.Top = iconImage.Bottom + num3;
-			filterLabel.Top = emptyLabel.Bottom + num3;
+			float emptyStateGap = (DisplayAllButton.Top - iconImage.Bottom - emptyLabel.Height - filterLabel.Height) / 3f;
+			emptyLabel.Top = iconImage.Bottom + emptyStateGap;
+			filterLabel.Top = emptyLabel.Bottom + emptyStateGap;
 			// Pinned to the bottom-right corner, outside the margins.
 			DebugButton.Right = Width;
 			DebugButton.Bottom = Height;
@@ -408,7 +407,7 @@ namespace Sydenor.UI.Device
 		public override void Clear()
 		{
 			base.Clear();
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < ValuesCount; i++)
 			{
 				SetValueUnits(i, null, null);
 			}
@@ -437,15 +436,13 @@ namespace Sydenor.UI.Device
 			ShowCrankLengthViews(!showEmpty && ShowCrank);
 			ShowCalibrationViews(!showEmpty && ShowCalibration);
 			ShowClassicTrainerViews(!showEmpty && ShowTrainer);
-			PeldaRia.UI.UILabel[] array = valueLabels;
-			foreach (PeldaRia.UI.UILabel obj in array)
+			foreach (PeldaRia.UI.UILabel valueLabel in valueLabels)
 			{
-				obj.Hidden = showEmpty;
+				valueLabel.Hidden = showEmpty;
 			}
-			PeldaRia.UI.UILabel[] array2 = unitLabels;
-			foreach (PeldaRia.UI.UILabel obj2 in array2)
+			foreach (PeldaRia.UI.UILabel unitLabel in unitLabels)
 			{
-				obj2.Hidden = showEmpty;
+				unitLabel.Hidden = showEmpty;
 			}
 			emptyLabel.Hidden = !showEmpty;
 			// displayAllClicked is only ever set to true, so after one click the filter label and
@@ -493,9 +490,9 @@ namespace Sydenor.UI.Device
 		public void SetValueUnits(int index, string value, string units)
 		{
 			// Out-of-range indices are logged and dropped instead of throwing.
-			if (index < 0 || index >= 4)
+			if (index < 0 || index >= ValuesCount)
 			{
-				log.Warn($"Index {index} out of bounds, should be <0;{4}), ignoring");
+				log.Warn($"Index {index} out of bounds, should be <0;{ValuesCount}), ignoring");
 				return;
 			}
 			// A null value or unit clears the label, which is how Clear blanks all four slots.
