@@ -255,7 +255,7 @@ namespace Sydenor.UI.Dashboard
         }
 
         /// <summary>
-        /// Stops a starting training (the training issue's); the waiting indicator goes.
+        /// Stops a starting training; the waiting indicator goes.
         /// </summary>
         public void CancelStart()
         {
