@@ -365,8 +365,8 @@ namespace Sydenor.UI.Dashboard
 
 			routeDashboard.TrainingModeToggleBar.OnValueChanged.AddListener(selectedIndex =>
 			{
-				// Index 1 of the training mode bar means race mode; line 348 maps back the same
-				// way.
+				// Index 1 of the training mode bar means race mode; setting SelectedIndex below maps
+				// back the same way.
 				Controller.RaceMode = selectedIndex == 1;
 			});
 			

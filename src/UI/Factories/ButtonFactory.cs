@@ -36,9 +36,6 @@ namespace Sydenor.UI.Factories
             Create<UIButton>(parent, text, icon, size, style, ButtonColors.Transparent);
 
         /// <summary>
-        /// A transparent round button showing only the icon.
-        /// </summary>
-        /// <summary>
         /// A small button in white text on a faint white background, for dark panels.
         /// </summary>
         public static UIButton CreateWhite25(Transform parent, string text) =>
@@ -50,6 +47,9 @@ namespace Sydenor.UI.Factories
         public static UIButton CreateBlack25(Transform parent, string text, Sprite icon) =>
             Create<UIButton>(parent, text, icon, ButtonSize.Small, ButtonStyle.Plain, new ButtonColors(Colors.Black25, Colors.Black));
 
+        /// <summary>
+        /// A transparent round button showing only the icon.
+        /// </summary>
         public static UIIconButton CreateIconButton(Transform parent, Sprite icon) =>
             Create<UIIconButton>(parent, null, icon, ButtonSize.Plain, ButtonStyle.Round, ButtonColors.Transparent);
 
