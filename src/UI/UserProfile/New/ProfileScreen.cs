@@ -243,7 +243,7 @@ namespace Sydenor.UI.UserProfile.New
                 AvatarView.Width = leftColumnReferenceWidth;
                 // The height follows the width at a fixed ratio. For example, a width of 544 gives
                 // a height of about 696.
-                AvatarView.Height = AvatarView.Width / 0.7816092f;
+                AvatarView.Height = AvatarView.Width / AvatarView.ReferenceAspectRatio;
                 AvatarView.Left = 160f;
                 AvatarView.Top = top + 208f;
             }

@@ -78,7 +78,7 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
             titleLabel.TrimSize();
             result.Width = Width;
             result.Height = titleLabel.Height + 96;
-            titleLabel.Left = 160.0f;
+            titleLabel.Left = SideInset;
             titleLabel.Top = 64.0f;
 
             return result;
@@ -261,7 +261,7 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
                 case 1:
                     // 376 is the height of a challenge row; the empty state uses its own height,
                     // and both add the vertical gap.
-                    return (challenges.IsNullOrEmpty() ? EmptyChallengesListViewItem.ViewHeight : 376) + VerticalSpace;
+                    return (challenges.IsNullOrEmpty() ? EmptyChallengesListViewItem.ViewHeight : AchievementsListItemView.ReferenceItemHeight) + VerticalSpace;
 
                 case 2:
                     return PlaceholderListViewItem.ReferenceItemHeight + VerticalSpace;

@@ -80,7 +80,7 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
                 SetEmptyState(false);
 
                 // The six most recently finished challenges are taken, the same as MaxBadgeCount.
-                var lastChallenges = challenges.OrderByDescending(c => c.DateTo).Take(6);
+                var lastChallenges = challenges.OrderByDescending(c => c.DateTo).Take(MaxBadgeCount);
 
                 foreach (var challenge in lastChallenges)
                 {
