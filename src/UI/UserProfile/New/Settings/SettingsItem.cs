@@ -191,7 +191,7 @@ namespace Sydenor.UI.UserProfile.New.Settings
         /// </summary>
         public void SaveChanges()
         {
-            if (Double.TryParse(EditField.Text?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) && PeldaRia.Maths.VTMath.InBounds(value, (double)minimalValue, (double)maximalValue))
+            if (Double.TryParse(EditField.Text?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) && PeldaRia.Maths.VTMath.InBounds(value, minimalValue, maximalValue))
             {
                 changeValueAction.Invoke(value);
                 EndEdit();
