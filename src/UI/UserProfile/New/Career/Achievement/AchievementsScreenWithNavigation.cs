@@ -41,9 +41,9 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
 
             // The exact type check skips the empty-state and placeholder items, so only challenge
             // grids add focus nodes.
-            var photoCollections = achievementsList.VisibleItems.Where(i => i.GetType() == typeof(AchievementsListItemView));
+            var challengeRows = achievementsList.VisibleItems.Where(i => i.GetType() == typeof(AchievementsListItemView));
             
-            foreach (AchievementsListItemView item in photoCollections)
+            foreach (AchievementsListItemView item in challengeRows)
             {
                 for (int i = 0; i < item.Count; i++)
                 {
@@ -63,20 +63,18 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
             backButton.Down(firstItem);
 
             var columnCount = achievementsList.GetColumnCount();
-            var rowCount = photoCollections.Count();
+            var rowCount = challengeRows.Count();
             for (var i = 0; i < items.Count; i++)
             {
-                // Despite the names, "column" here is the grid row index and "row" is the position
-                // within that row.
-                var column = i / columnCount;
-                var row = i % columnCount;
+                var row = i / columnCount;
+                var column = i % columnCount;
 
-                var left = row > 0 ? items[i - 1] : null;
-                var right = (row < columnCount - 1 && i + 1 < items.Count) ? items[i + 1] : null;
-                var up = column > 0 ? items[i - columnCount] : backButton;
+                var left = column > 0 ? items[i - 1] : null;
+                var right = (column < columnCount - 1 && i + 1 < items.Count) ? items[i + 1] : null;
+                var up = row > 0 ? items[i - columnCount] : backButton;
                 // Moving down from a row above the last one that has no item directly below jumps
                 // to the last item.
-                var down = column < rowCount - 1 ? i + columnCount < items.Count ? items[i + columnCount] : lastItem : null;
+                var down = row < rowCount - 1 ? i + columnCount < items.Count ? items[i + columnCount] : lastItem : null;
 
                 items[i].Left(left).Right(right).Up(up).Down(down);
             }
