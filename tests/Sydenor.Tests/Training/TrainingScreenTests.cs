@@ -153,7 +153,7 @@ namespace Sydenor.Tests.Training
             var summary = StartScene.WaitFor<ActivityDetailScreenBase>();
             JsonNode uploaded = null;
             Assert.True(EngineLoop.RunUntil(() => { lock (TestApp.Server.Lock) return (uploaded = TestApp.Server.Array("activities").SingleOrDefault(a => (int)a["Id"] > 6000)?.DeepClone()) != null; }));
-            Assert.Equal(DashboardScene.Label(summary, "sydenorPointsValueLabel"), (string)uploaded["SydenorPoints"].ToString());
+            Assert.Equal(DashboardScene.Label(summary, "sydenorPointsValueLabel"), uploaded["SydenorPoints"].ToString());
             Assert.True((int)uploaded["SydenorPoints"] > ridePoints + 2);
         }
 
