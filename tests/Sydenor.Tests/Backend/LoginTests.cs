@@ -1,8 +1,6 @@
-using System;
 using Caliburn.Micro;
 using Sydenor.Backend.ExceptionHandling;
 using Sydenor.Backend.Login;
-using Sydenor.Backend.Settings;
 using Sydenor.Backend.User;
 using UnityEngine;
 using Xunit;

@@ -7,7 +7,6 @@ using Sydenor.Tests.Start;
 using Sydenor.UI.Dashboard.RouteDetail;
 using Sydenor.UI.Dashboard.RouteList;
 using Sydenor.UI.Dashboard.VirtualPartners;
-using Sydenor.UI.Dialog;
 using Sydenor.UI.Video;
 using UnityEngine;
 using Xunit;

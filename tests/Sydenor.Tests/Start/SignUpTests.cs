@@ -1,7 +1,6 @@
 using Sydenor.UI.Common;
 using Sydenor.UI.Login;
 using Sydenor.UI.Login.SignUp;
-using UnityEngine;
 using Xunit;
 
 namespace Sydenor.Tests.Start
