@@ -40,7 +40,8 @@ namespace Sydenor.Tests.UI
         {
             TestApp.Boot();
             var view = UIRect.Create<UICachedRawImageView>(WidgetCanvas.Create());
-            var url = TestApp.ServerUrl + "/cdn/career/career.json";
+            // An address of its own: the other test's download of career.json may still be running.
+            var url = TestApp.ServerUrl + "/cdn/career/career.json?raw";
             var arrived = false;
             System.EventHandler<MediaCacheEventArgs> refreshed = (_, e) => arrived |= e.Url == url;
             MediaCache.ItemRefreshed += refreshed;
