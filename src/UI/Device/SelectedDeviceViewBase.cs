@@ -316,8 +316,8 @@ namespace Sydenor.UI.Device
 			connectionStatusLabel.TrimSize();
 			connectionStatusLabel.Left = signalImageView.Right + 15f;
 			connectionStatusLabel.Top = typeLabel.Bottom + VerticalSpace;
-			// Depends on batteryValueLabel.Left, which is assigned further down at line 280, so it
-			// uses the position left by the previous layout pass.
+			// Depends on batteryValueLabel.Left, which is assigned further down, so it uses the
+			// position left by the previous layout pass.
 			connectionStatusLabel.Width = batteryValueLabel.Left - connectionStatusLabel.Left;
 			signalImageView.CenterY = connectionStatusLabel.CenterY;
 			batteryLabel.TrimSize();

@@ -259,8 +259,8 @@ namespace Sydenor.UI.UserProfile.New.Career.Achievement
             switch (section)
             {
                 case 1:
-                    // 376 is the height of a challenge row; the empty state uses its own height,
-                    // and both add the vertical gap.
+                    // A challenge row's height, or the empty state's own height; both add the
+                    // vertical gap.
                     return (challenges.IsNullOrEmpty() ? EmptyChallengesListViewItem.ViewHeight : AchievementsListItemView.ReferenceItemHeight) + VerticalSpace;
 
                 case 2:
